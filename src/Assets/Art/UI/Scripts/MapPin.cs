@@ -1,0 +1,11 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Wytchwood
+{
+	public class MapPin : MonoBehaviour
+	{
+	}
+}

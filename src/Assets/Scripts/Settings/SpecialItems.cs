@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class SpecialItems : ScriptableObject
+    {
+        public InventoryItem FireflyLantern;
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    namespace Tools
+    {
+        [ExecuteInEditMode]
+        public class QuadGenerator
+		{
+			public QuadGenerator()
+            {
+
+            }
+        }
+    }
+}

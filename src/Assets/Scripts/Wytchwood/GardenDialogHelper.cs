@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class GardenDialogHelper : MonoBehaviour
+    {
+        public WytchDialog DialogTemplate;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class DropCondition : ScriptableObject
+    {
+        public bool Inverse;
+
+        public virtual bool MeetsCondition(GameObject subject, LootTable lootTable, LootTableEntry lootTableEntry, bool isInteraction)
+        {
+            return true;
+        }
+    }
+}

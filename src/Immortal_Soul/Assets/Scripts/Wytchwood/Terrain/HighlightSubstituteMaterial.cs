@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class HighlightSubstituteMaterial : MonoBehaviour
+    {
+        public Material Material;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class Tag : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class Critter : Character
+    {
+        protected override void SetupAnimations()
+        {
+            base.SetupAnimations();
+
+            AnimationController.SetFootstepBone(0, 0, "footstep");
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+using Wytchwood;
+
+namespace Wytchwood
+{
+	public class SetFacingFromPhysics : MonoBehaviour
+	{
+		public Character Character;
+		public Rigidbody Body;
+
+		void Start()
+		{
+			this.Character = this.Character ?? this.GetComponent<Character>();
+			this.Body = this.Body ?? this.GetComponent<Rigidbody>();
+		}
+
+		void Update()
+		{
+			this.Character.CurrentFacingDir = this.Body.velocity.normalized;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Wytchwood
+{
+    /// <summary>
+    /// Inventory Class for the PlayerCharacter's QuestItem Inventory
+    /// </summary>
+    public class QuestItemInventory : Inventory
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class SpellCardIngredient : MonoBehaviour
+    {
+        public Entity Entity;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class Newt : Character
+    {
+		protected override void SetupAnimations() {
+			base.SetupAnimations();
+			AnimationController.AddNoMixingAnimation("eat");
+			AnimationController.SetFootstepBone(0,0,"footstep_left");
+			AnimationController.SetFootstepBone(1,0,"footstep_right");
+		}
+    }
+}

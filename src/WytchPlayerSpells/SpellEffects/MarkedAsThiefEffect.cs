@@ -1,0 +1,9 @@
+using UnityEngine;
+using MBEvents;
+
+namespace Wytchwood
+{
+    public class MarkedAsThiefEffect : SpellEffect
+    {
+    }
+}

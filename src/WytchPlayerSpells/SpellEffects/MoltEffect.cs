@@ -1,0 +1,65 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class MoltEffect : SpellEffect
+    {
+        private Character character;
+        private Entity entity;
+        private float interval;
+        private float spawnInterval;
+        private GameObject targetEntityToSpawn;
+
+        protected override void SpellAwake()
+        {
+            base.SpellAwake();
+            character = GetComponent<Character>();
+
+            entity = GetComponent<Entity>();
+
+            if (currentSpellEffectProperties.targetEntity)
+            {
+                targetEntityToSpawn = currentSpellEffectProperties.targetEntity;
+            }
+
+            else if (entity.hiddenItem)
+            {
+                targetEntityToSpawn = entity.hiddenItem;
+            }
+
+            else
+            {
+                Debug.LogError(gameObject.name + " does not have an appropriate entity assigned. Ending SpellEffect.");
+                OnEffectEnd();
+            }
+
+            interval = currentSpellEffectProperties.duration / currentSpellEffectProperties.frequency;
+        }
+
+        protected override void Update()
+        {
+            base.Update();
+
+            if (elapsed >= spawnInterval)
+            {
+                SpawnEntity();
+                spawnInterval += interval;
+            }
+        }
+
+        private void SpawnEntity()
+        {
+            for (int i = 0; i < (int)currentSpellEffectProperties.severity; i++)
+            {
+                LootManager.Instance.Drop(transform.position, targetEntityToSpawn, 1, false, -1, false);
+                Debug.Log(gameObject.name + " molted " + targetEntityToSpawn.name);
+            }
+        }
+
+        public override void Reset()
+        {
+            base.Reset();
+            spawnInterval = 0f;
+        }
+    }
+}

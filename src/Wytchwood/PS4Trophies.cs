@@ -1,0 +1,6 @@
+using UnityEngine;
+using Wytchwood;
+
+public class PS4Trophies
+{
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+	public class HitEffect : MonoBehaviour
+	{
+		private void Start()
+		{
+		}
+
+		private void Update()
+		{
+		}
+	}
+}

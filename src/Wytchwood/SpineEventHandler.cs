@@ -1,0 +1,12 @@
+using UnityEngine;
+using Wytchwood;
+
+public class SpineEventHandler : MonoBehaviour 
+{
+    void Start()
+    {
+    }
+    void Update()
+    {
+    }
+}

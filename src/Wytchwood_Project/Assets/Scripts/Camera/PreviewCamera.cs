@@ -1,0 +1,14 @@
+namespace Wytchwood;
+
+using UnityEngine;
+using MBEvents;
+using UnityEngine.UI;
+using TMPro;
+using DG.Tweening;
+using Rewired;
+using UnityEngine.Video;
+
+[ExecuteInEditMode]
+public class PreviewCamera : MonoBehaviour
+{
+}

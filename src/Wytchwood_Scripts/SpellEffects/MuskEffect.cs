@@ -1,0 +1,9 @@
+using MBEvents;
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class MuskEffect : SpellEffect
+    {
+    }
+}

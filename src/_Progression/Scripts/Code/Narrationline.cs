@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class Narrationline
+    {
+        public string Text;
+        public string Audio;
+    };
+}
