@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using MBEvents;
 using UnityEngine;
 using UnityEngine.AI;

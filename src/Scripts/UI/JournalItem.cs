@@ -1,4 +1,3 @@
-using Fungus;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,7 +7,6 @@ using UnityEngine.AI;
 
 using DG.Tweening;
 using Newtonsoft.Json;
-using UnityEngine.Experimental.AI;
 
 namespace Wytchwood
 {

@@ -20,7 +20,7 @@ namespace MBEvents
     public class MBEvent<T> : MBEventBase<T>
     {
 
-        public void Run(T Param1)
+        public void Run(T Param1 = default)
         {
             RunProtected(Param1);
         }
@@ -38,7 +38,7 @@ namespace MBEvents
     public class MBEvent<T1, T2,T3> : MBEventBase<T1, T2,T3>
     {
 
-        public void Run(T1 Param1, T2 Param2, T3 Param3)
+        public void Run(T1 Param1, T2 Param2 = default, T3 Param3 = default)
         {
             RunProtected(Param1, Param2,Param3);
         }

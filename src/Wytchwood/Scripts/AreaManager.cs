@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MBEvents;
-using MBUtility;
 using UnityEngine;
 
 namespace Wytchwood

@@ -10,7 +10,7 @@ public abstract class AttackType : MonoBehaviour
 		if (effector != null && this.SpellEffectProperties != null)
 		{
 			string str = "Wytchwood.";
-			Spell effectToApply = this.SpellEffectProperties.spellProperties.effectToApply;
+			var effectToApply = this.SpellEffectProperties.spellProperties.effectToApply;
 			this.spellEffectType = Type.GetType(str + effectToApply.ToString());
 			SpellEffect spellEffect = effector.GetComponent(this.spellEffectType) as SpellEffect;
 			if (spellEffect != null)

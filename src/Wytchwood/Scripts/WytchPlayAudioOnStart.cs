@@ -1,4 +1,3 @@
-using MBUtility;
 using UnityEngine;
 
 namespace Wytchwood

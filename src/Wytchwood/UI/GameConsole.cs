@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using Rewired;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;

@@ -1,11 +1,9 @@
 using UnityEngine;
 using TMPro;
-using Rewired;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
 using Wytchwood.Extensions;
-using TMPro.Examples;
 
 namespace Wytchwood
 {

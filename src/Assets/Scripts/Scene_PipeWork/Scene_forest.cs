@@ -1,6 +1,5 @@
 using System.Collections;
 using MBEvents;
-using Rewired.Data.Mapping;
 using UnityEngine;
 
 namespace Wytchwood

@@ -1,5 +1,4 @@
 using SoftMasking;
-using SoftMasking.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

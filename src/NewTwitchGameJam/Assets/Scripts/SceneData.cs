@@ -4,7 +4,6 @@ using UnityEngine;
 using System;
 using UnityEngine.SceneManagement;
 using MBEvents;
-using UnityJsonConverters;
 using DG.Tweening;
 using SubjectNerd.Utilities;
 

@@ -63,7 +63,7 @@ namespace Wytchwood
 
 			UIGame.Instance.EnableRemoteControl();
 			MonoBehaviourSingleton<WytchCamera>.Instance.characterToFollow = this.transform;
-			PlayerCharacter.Instance.ResetMovement(forceZeroVelocity: true);
+			PlayerCharacter.Instance.ResetMovement(true);
 			PlayerCharacter.Instance.noMovement = true;
 
 			setupFinished = true;
@@ -79,8 +79,8 @@ namespace Wytchwood
 			if (rwPlayer.GetButtonDown(6))
 			{
 				MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffect(
-						gameObject: gameObject,
-						particleEffect: deathParticleEffect.name
+						gameObject,
+						deathParticleEffect.name
 						);
 				Recall();
 			}
@@ -138,8 +138,8 @@ namespace Wytchwood
 				if (playPingEffect)
 				{
 					MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffectInWorld(
-						particleEffect: "moveping",
-						position: (NavMeshAgent.destination + Vector3.up * 0.05f)
+						"moveping",
+						(NavMeshAgent.destination + Vector3.up * 0.05f)
 						);
 				}
 
@@ -220,8 +220,8 @@ namespace Wytchwood
 			puppetRemoved = true;
 
 			MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffect(
-					gameObject: gameObject,
-					particleEffect: deathParticleEffect.name
+					gameObject,
+					deathParticleEffect.name
 					);
 
 			// TURN ON ENEMY AI
@@ -265,8 +265,8 @@ namespace Wytchwood
 			puppetRemoved = true;
 
 			MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffect(
-					gameObject: gameObject,
-					particleEffect: deathParticleEffect.name
+					gameObject,
+					deathParticleEffect.name
 					);
 
 			// TURN ON ENEMY AI

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Rewired;
 using DG.Tweening;
 using TMPro;
 using UnityEngine.U2D;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 

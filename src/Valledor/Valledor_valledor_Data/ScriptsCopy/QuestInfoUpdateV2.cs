@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using CollectionExtensions;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using MBEvents;
 using UnityEngine;
 using DG.Tweening;
 using Wytchwood;
-using GameSettings;
 using TMPro;
 using UnityEngine.UI;
 

@@ -166,7 +166,7 @@ namespace Wytchwood
 
         public void InitializeNewGameInventory()
         {
-            InventoryManager.Instance.AddItem(hiddenPlayerInventory, "item_ing_twig", 2, strict:true);
+            InventoryManager.Instance.AddItem(hiddenPlayerInventory, "item_ing_twig", 2, startingItem:true);
         }
 
         public void TakeDamage(int damage)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Wytchwood.MBEvents;
+using MBEvents;
 using UnityEngine;
 using Rewired;
 using EasyFeedback;

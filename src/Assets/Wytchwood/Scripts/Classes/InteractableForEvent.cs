@@ -1,7 +1,5 @@
  using DG.Tweening;
 using MBEvents;
-using Spine;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Wytchwood;

@@ -76,7 +76,7 @@ namespace Wytchwood
 			{
 				string s = "Wytchwood." + spellEffectProperty.spellProperties.effectToApply;
 				spellEffectType = Type.GetType(s);
-				if (effector != null && spellEffectProperty.spellProperties.effectToApply != EffectsToApply.None)
+				if (effector != null && spellEffectProperty.spellProperties.effectToApply != SpellEffects.None)
 				{
 					effector.AddComponent(spellEffectType);
 				}
@@ -89,6 +89,9 @@ namespace Wytchwood
         public virtual void OnAreaEffectStay(Collider collider) { }
         public virtual void OnAreaEffectEnter(Collider collider) { }
         public virtual void OnAreaEffectExit(Collider collider) { }
+        void OnTriggerEnter(Collider c) => OnAreaEffectEnter(c);
+        void OnTriggerStay(Collider c) => OnAreaEffectStay(c);
+        void OnTriggerExit(Collider c) => OnAreaEffectExit(c);
 
         protected bool OnAreaEffectValidation(){
             if (Dropped) return false;

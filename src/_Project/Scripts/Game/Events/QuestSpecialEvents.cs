@@ -251,7 +251,7 @@ namespace Wytchwood
             {
                 System.Type type = System.Type.GetType("Wytchwood." + spellEffectProperty.spellProperties.effectToApply.ToString());
 
-                if (spellEffectProperty.spellProperties.effectToApply != EffectType.None)
+                if (spellEffectProperty.spellProperties.effectToApply != SpellEffects.None)
                 {
                     Player.Instance.gameObject.AddComponent(type);
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using JetBrains.Annotations;
 using MBEvents;
 using Newtonsoft.Json;
 using TMPro;
@@ -551,7 +550,7 @@ namespace Wytchwood
         /// <param name="quantity"></param>
         /// <param name="startingItem"></param>
         /// <returns></returns>
-        public bool CanAddItem(Inventory inventory, string itemName, int quantity, int preferredSlotIndex = -1, bool startingItem = false)
+        public bool CanAddItem(Inventory inventory, string itemName, int quantity = 1, int preferredSlotIndex = -1, bool startingItem = false)
         {
             InventorySlot slot = null;
 
@@ -633,7 +632,7 @@ namespace Wytchwood
         /// <param name="quantity">The amount of this item to add.</param>
         /// <param name="startingItem">True to add the item without running the added-item events</param>
         /// <returns>True if the item was added, False otherwise</returns>
-        public bool AddItem(Inventory inventory, string itemName, int quantity, int preferredSlotIndex = -1, bool startingItem = false)
+        public bool AddItem(Inventory inventory, string itemName, int quantity = 1, int preferredSlotIndex = -1, bool startingItem = false)
         {
             InventoryItem item = Engine.Items[itemName].GetComponent<InventoryItem>();
           

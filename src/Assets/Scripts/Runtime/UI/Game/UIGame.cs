@@ -5,9 +5,7 @@ using MBEvents;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Wytchwood.Audio;
 using Wytchwood.Extensions;
-using Wytchwood.MapNode;
  
 namespace Wytchwood
 {

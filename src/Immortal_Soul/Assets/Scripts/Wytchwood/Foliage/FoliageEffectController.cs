@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Spine;
-using Spine.Unity;
 using UnityEngine;
-using UnityEngine.Experimental.Rendering;
 
 namespace Wytchwood
 {

@@ -1,7 +1,6 @@
 using System;
 using MBEvents;
 using Spine;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Rendering;
 

@@ -1,3 +1,4 @@
+using MBEvents;
 using UnityEngine;
 
 namespace Wytchwood
@@ -34,7 +35,7 @@ namespace Wytchwood
 				gameObject,
 				entry.ParticleEffect,
 				character.GetStateParticlePlayConditions(entry),
-				boneToParent:entry.boneName);
+				entry.boneName);
 			}
 		}
 		#endregion

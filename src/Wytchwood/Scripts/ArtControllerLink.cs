@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Wytchwood
+{
+    public class ArtControllerLink : MonoBehaviour
+    {
+        public ArtController ArtController;
+    }
+}

@@ -1,0 +1,64 @@
+// Stand-in for Unity (UnityEngine): Input (keyboard, mouse, axes), its state set by the host through Input's setters.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Pause = 19, Escape = 27, Space = 32, Comma = 44, Minus = 45, Period = 46, Slash = 47,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        BackQuote = 96, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
+    }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), heldLastFrame = new HashSet<KeyCode>();
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+
+        public static Vector3 mousePosition { get; set; }
+        public static Vector2 mouseScrollDelta { get; set; }
+
+        // Host side: press or release a key / mouse button (0-6) from now on; GetKeyDown/Up report the change for one frame.
+        public static void SetKey(KeyCode key, bool down) { if (down) held.Add(key); else held.Remove(key); }
+        public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
+        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
+
+        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return held.Contains(key) && !heldLastFrame.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && heldLastFrame.Contains(key); }
+        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+        public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
+        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
+        public static bool anyKey { get { return held.Count > 0; } }
+
+        public static bool anyKeyDown
+        {
+            get
+            {
+                foreach (var k in held) if (!heldLastFrame.Contains(k)) return true;
+                return false;
+            }
+        }
+
+        internal static void EndFrame()
+        {
+            heldLastFrame.Clear();
+            heldLastFrame.UnionWith(held);
+        }
+
+        internal static void ResetAll()
+        {
+            held.Clear();
+            heldLastFrame.Clear();
+            axes.Clear();
+            mousePosition = default;
+            mouseScrollDelta = default;
+        }
+    }
+}

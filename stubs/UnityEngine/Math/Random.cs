@@ -1,0 +1,70 @@
+// Stand-in for Unity (UnityEngine): the seedable global random generator (one System.Random so runs repeat).
+using System;
+
+namespace UnityEngine
+{
+    public static class Random
+    {
+        private static System.Random rng = new System.Random(0);
+
+        public static void InitState(int seed) => rng = new System.Random(seed);
+
+        public static float value => (float)rng.NextDouble();
+
+        public static int Range(int min, int max) => min < max ? rng.Next(min, max) : min > max ? rng.Next(max + 1, min + 1) : min;
+
+        public static float Range(float min, float max) => min + (max - min) * (float)(rng.Next(0, 16777217) / 16777216.0);
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                while (true)
+                {
+                    Vector2 p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
+                    if (p.sqrMagnitude <= 1f) return p;
+                }
+            }
+        }
+
+        public static Vector3 insideUnitSphere
+        {
+            get
+            {
+                while (true)
+                {
+                    Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
+                    if (p.sqrMagnitude <= 1f) return p;
+                }
+            }
+        }
+
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                while (true)
+                {
+                    Vector3 p = insideUnitSphere;
+                    if (p.sqrMagnitude > 1e-4f) return p.normalized;
+                }
+            }
+        }
+
+        public static Quaternion rotation
+        {
+            get
+            {
+                Quaternion q = new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
+                return q.normalized;
+            }
+        }
+
+        public static Color ColorHSV() => ColorHSV(0f, 1f, 0f, 1f, 0f, 1f);
+
+        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax)
+        {
+            return Color.HSVToRGB(Range(hueMin, hueMax), Range(saturationMin, saturationMax), Range(valueMin, valueMax));
+        }
+    }
+}

@@ -1,0 +1,138 @@
+// Stand-in for Unity (UnityEngine): rigidbodies moved by the frame loop (gravity, forces, drag), and joints holding their settings.
+using System;
+
+namespace UnityEngine
+{
+    public enum ForceMode
+    {
+        Force = 0,
+        Impulse = 1,
+        VelocityChange = 2,
+        Acceleration = 5
+    }
+
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0,
+        FreezePositionX = 2,
+        FreezePositionY = 4,
+        FreezePositionZ = 8,
+        FreezeRotationX = 16,
+        FreezeRotationY = 32,
+        FreezeRotationZ = 64,
+        FreezePosition = 14,
+        FreezeRotation = 112,
+        FreezeAll = 126
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+        public RigidbodyConstraints constraints { get; set; }
+        private Vector3 force, torque;
+        private bool sleeping;
+
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+
+        public void MovePosition(Vector3 p) => transform.position = p;
+        public void MoveRotation(Quaternion q) => transform.rotation = q;
+        public void Sleep() => sleeping = true;
+        public void WakeUp() => sleeping = false;
+        public bool IsSleeping() => sleeping;
+
+        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
+        {
+            sleeping = false;
+            switch (mode)
+            {
+                case ForceMode.Force: force += f / mass; break;
+                case ForceMode.Acceleration: force += f; break;
+                case ForceMode.Impulse: velocity += f / mass; break;
+                default: velocity += f; break;
+            }
+        }
+
+        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
+
+        public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
+        {
+            sleeping = false;
+            switch (mode)
+            {
+                case ForceMode.Force: torque += t / mass; break;
+                case ForceMode.Acceleration: torque += t; break;
+                case ForceMode.Impulse: angularVelocity += t / mass; break;
+                default: angularVelocity += t; break;
+            }
+        }
+
+        internal void Integrate(float dt)
+        {
+            Vector3 acc = force;
+            force = Vector3.zero;
+            Vector3 tq = torque;
+            torque = Vector3.zero;
+            if (isKinematic || sleeping)
+            {
+                return;
+            }
+            Vector3 v = velocity + (acc + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
+            v *= Math.Max(0f, 1f - drag * dt);
+            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
+            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+            velocity = v;
+            transform.position += v * dt;
+            Vector3 w = (angularVelocity + tq * dt) * Math.Max(0f, 1f - angularDrag * dt);
+            if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
+            if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
+            if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
+            angularVelocity = w;
+            if (w.sqrMagnitude > 0f)
+            {
+                transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * transform.rotation;
+            }
+        }
+    }
+
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody { get; set; }
+        public Vector3 anchor { get; set; }
+        public Vector3 connectedAnchor { get; set; }
+        public bool autoConfigureConnectedAnchor { get; set; } = true;
+        public float breakForce { get; set; } = float.PositiveInfinity;
+    }
+
+    public class FixedJoint : Joint
+    {
+    }
+
+    public class SpringJoint : Joint
+    {
+        public float spring { get; set; } = 10f;
+        public float damper { get; set; } = 0.2f;
+        public float minDistance { get; set; }
+        public float maxDistance { get; set; }
+    }
+
+    public struct SoftJointLimit
+    {
+        public float limit { get; set; }
+        public float bounciness { get; set; }
+        public float contactDistance { get; set; }
+    }
+
+    public class ConfigurableJoint : Joint
+    {
+        public SoftJointLimit linearLimit { get; set; }
+    }
+}

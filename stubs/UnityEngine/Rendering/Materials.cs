@@ -1,0 +1,292 @@
+// Stand-in for Unity (UnityEngine): shaders, materials and property blocks (values held by property id), textures, sprites, compute shaders.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class Shader : Object
+    {
+        private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        private static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+        private static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
+
+        // Stable id per property name, the same for the whole run.
+        public static int PropertyToID(string name)
+        {
+            if (!ids.TryGetValue(name, out int id))
+            {
+                id = ids.Count + 1;
+                ids[name] = id;
+            }
+            return id;
+        }
+
+        // One shader object per name, so shaders compare equal by name.
+        public static Shader Find(string name)
+        {
+            if (!shaders.TryGetValue(name, out Shader s))
+            {
+                s = new Shader { name = name };
+                shaders[name] = s;
+            }
+            return s;
+        }
+
+        public static void SetGlobalFloat(string name, float value) => globals[PropertyToID(name)] = value;
+
+        public static void SetGlobalVector(string name, Vector4 value) => globals[PropertyToID(name)] = value;
+
+        public static void SetGlobalTexture(string name, Texture value) => globals[PropertyToID(name)] = value;
+
+        public static void SetGlobalMatrix(string name, Matrix4x4 value) => globals[PropertyToID(name)] = value;
+
+        public static float GetGlobalFloat(string name) => globals.TryGetValue(PropertyToID(name), out object v) ? (float)v : 0f;
+
+        public static Vector4 GetGlobalVector(string name) => globals.TryGetValue(PropertyToID(name), out object v) ? (Vector4)v : default;
+    }
+
+    // Property values by id; also the store behind each Material.
+    public sealed class MaterialPropertyBlock
+    {
+        private readonly Dictionary<int, object> values = new Dictionary<int, object>();
+
+        internal void CopyFrom(MaterialPropertyBlock other)
+        {
+            foreach (var kv in other.values)
+            {
+                values[kv.Key] = kv.Value;
+            }
+        }
+
+        private T Get<T>(int id, T fallback) => values.TryGetValue(id, out object v) && v is T t ? t : fallback;
+
+        public bool HasProperty(string name) => values.ContainsKey(Shader.PropertyToID(name));
+
+        public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
+
+        public void SetFloat(int id, float value) => values[id] = value;
+
+        public float GetFloat(string name) => Get(Shader.PropertyToID(name), 0f);
+
+        public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
+
+        public void SetColor(int id, Color value) => values[id] = value;
+
+        public Color GetColor(string name) => Get(Shader.PropertyToID(name), default(Color));
+
+        public void SetVector(string name, Vector4 value) => values[Shader.PropertyToID(name)] = value;
+
+        public Vector4 GetVector(string name) => Get(Shader.PropertyToID(name), default(Vector4));
+
+        public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
+
+        public void SetTexture(int id, Texture value) => values[id] = value;
+
+        public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name), null);
+
+        public void Clear() => values.Clear();
+    }
+
+    public class Material : Object
+    {
+        private readonly MaterialPropertyBlock properties = new MaterialPropertyBlock();
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            renderQueue = source.renderQueue;
+            name = source.name;
+            properties.CopyFrom(source.properties);
+        }
+
+        public Shader shader { get; set; }
+
+        public int renderQueue { get; set; } = 2000;
+
+        public Color color
+        {
+            get => properties.HasProperty("_Color") ? properties.GetColor("_Color") : Color.white;
+            set => properties.SetColor("_Color", value);
+        }
+
+        public Texture mainTexture
+        {
+            get => properties.GetTexture("_MainTex");
+            set => properties.SetTexture("_MainTex", value);
+        }
+
+        public Vector2 mainTextureScale
+        {
+            get => properties.HasProperty("_MainTex_ST") ? (Vector2)properties.GetVector("_MainTex_ST") : Vector2.one;
+            set => properties.SetVector("_MainTex_ST", new Vector4(value.x, value.y, mainTextureOffset.x, mainTextureOffset.y));
+        }
+
+        public Vector2 mainTextureOffset
+        {
+            get
+            {
+                Vector4 st = properties.GetVector("_MainTex_ST");
+                return new Vector2(st.z, st.w);
+            }
+            set => properties.SetVector("_MainTex_ST", new Vector4(mainTextureScale.x, mainTextureScale.y, value.x, value.y));
+        }
+
+        public bool HasProperty(string name) => properties.HasProperty(name);
+
+        public void SetFloat(string name, float value) => properties.SetFloat(name, value);
+
+        public void SetFloat(int id, float value) => properties.SetFloat(id, value);
+
+        public float GetFloat(string name) => properties.GetFloat(name);
+
+        public void SetColor(string name, Color value) => properties.SetColor(name, value);
+
+        public void SetColor(int id, Color value) => properties.SetColor(id, value);
+
+        public Color GetColor(string name) => properties.GetColor(name);
+
+        public void SetVector(string name, Vector4 value) => properties.SetVector(name, value);
+
+        public Vector4 GetVector(string name) => properties.GetVector(name);
+
+        public void SetTexture(string name, Texture value) => properties.SetTexture(name, value);
+
+        public void SetTexture(int id, Texture value) => properties.SetTexture(id, value);
+
+        public Texture GetTexture(string name) => properties.GetTexture(name);
+
+        public bool SetPass(int pass) => true;
+    }
+
+    public abstract class Texture : Object
+    {
+        public virtual int width { get; set; }
+
+        public virtual int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        private Color[] pixels;
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color[width * height];
+        }
+
+        public Color[] GetPixels() => (Color[])pixels.Clone();
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors.Length != pixels.Length)
+            {
+                throw new ArgumentException("Texture2D.SetPixels: array size does not match the texture");
+            }
+            Array.Copy(colors, pixels, colors.Length);
+        }
+
+        public void Apply()
+        {
+        }
+    }
+
+    public enum RenderTextureFormat
+    {
+        ARGB32 = 0,
+        Depth = 1,
+        R8 = 16,
+        Default = 7
+    }
+
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format = RenderTextureFormat.Default)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        public bool enableRandomWrite { get; set; }
+
+        public bool Create() => true;
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
+        {
+            return new RenderTexture(width, height, depthBuffer, format);
+        }
+
+        public static void ReleaseTemporary(RenderTexture temp)
+        {
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+
+        public Rect rect { get; private set; }
+
+        public Vector2 pivot { get; private set; }
+
+        public float pixelsPerUnit { get; private set; } = 100f;
+
+        public Bounds bounds => new Bounds(new Vector3((rect.width * 0.5f - pivot.x) / pixelsPerUnit, (rect.height * 0.5f - pivot.y) / pixelsPerUnit), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit));
+
+        // pivot is given relative to the rect (0..1) and held in pixels, as Unity does.
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+        }
+    }
+
+    public sealed class ComputeBuffer
+    {
+        public ComputeBuffer(int count, int stride)
+        {
+            this.count = count;
+        }
+
+        public int count { get; }
+
+        public Array data { get; private set; }
+
+        public void SetData(Array data) => this.data = (Array)data.Clone();
+
+        public void Release() => data = null;
+    }
+
+    public sealed class ComputeShader : Object
+    {
+        private readonly List<string> kernels = new List<string>();
+        private readonly MaterialPropertyBlock values = new MaterialPropertyBlock();
+        private readonly Dictionary<string, object> bound = new Dictionary<string, object>();
+
+        public int FindKernel(string name)
+        {
+            if (!kernels.Contains(name))
+            {
+                kernels.Add(name);
+            }
+            return kernels.IndexOf(name);
+        }
+
+        public void SetTexture(int kernelIndex, string name, Texture texture) => bound[kernelIndex + "/" + name] = texture;
+
+        public void SetBuffer(int kernelIndex, string name, ComputeBuffer buffer) => bound[kernelIndex + "/" + name] = buffer;
+
+        public void SetFloat(string name, float value) => values.SetFloat(name, value);
+
+        public float GetFloat(string name) => values.GetFloat(name);
+
+        public void Dispatch(int kernelIndex, int threadGroupsX, int threadGroupsY, int threadGroupsZ)
+        {
+        }
+    }
+}

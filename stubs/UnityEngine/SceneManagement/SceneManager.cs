@@ -1,0 +1,247 @@
+// Stand-in for Unity (UnityEngine.SceneManagement): scenes registered by the host (UnityHost.RegisterScene), loading and unloading.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene : IEquatable<Scene>
+    {
+        internal int handleRaw;
+
+        internal Scene(int handle) { handleRaw = handle; }
+
+        SceneManager.SceneData Data { get { return SceneManager.DataOf(handleRaw); } }
+
+        public int handle { get { return handleRaw; } }
+        public string name { get { return Data?.name; } }
+        public string path { get { var d = Data; return d == null ? null : d.buildIndex >= 0 ? SceneUtility.GetScenePathByBuildIndex(d.buildIndex) : d.name; } }
+        public int buildIndex { get { return Data?.buildIndex ?? -1; } }
+        public bool isLoaded { get { return Data?.loaded ?? false; } }
+        public int rootCount { get { return GetRootGameObjects().Length; } }
+        public bool IsValid() { return Data != null; }
+
+        public GameObject[] GetRootGameObjects()
+        {
+            var r = new List<GameObject>();
+            foreach (var go in UnityHost.objects)
+                if (!go.destroyed && !go.isAsset && go.transform.parent == null && go.sceneRaw.handleRaw == handleRaw) r.Add(go);
+            return r.ToArray();
+        }
+
+        public static bool operator ==(Scene a, Scene b) { return a.handleRaw == b.handleRaw; }
+        public static bool operator !=(Scene a, Scene b) { return a.handleRaw != b.handleRaw; }
+        public bool Equals(Scene other) { return handleRaw == other.handleRaw; }
+        public override bool Equals(object obj) { return obj is Scene s && s.handleRaw == handleRaw; }
+        public override int GetHashCode() { return handleRaw; }
+    }
+
+    public static class SceneManager
+    {
+        internal sealed class SceneData
+        {
+            public int handle, buildIndex;
+            public string name;
+            public bool loaded;
+        }
+
+        sealed class Pending
+        {
+            public AsyncOperation op;
+            public int buildIndex;
+            public LoadSceneMode mode;
+        }
+
+        static readonly List<KeyValuePair<string, Action>> registered = new List<KeyValuePair<string, Action>>();
+        static readonly List<SceneData> loaded = new List<SceneData>();
+        static readonly List<Pending> pending = new List<Pending>();
+        static SceneData dontDestroy;
+        static int nextHandle;
+        static int active = -1;
+        static int loading = -1;
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event Action<Scene> sceneUnloaded;
+        public static event Action<Scene, Scene> activeSceneChanged;
+
+        public static int sceneCount { get { return loaded.Count; } }
+        public static int sceneCountInBuildSettings { get { return registered.Count; } }
+
+        internal static string NameOfBuildIndex(int i) { return i >= 0 && i < registered.Count ? registered[i].Key : null; }
+
+        internal static int BuildIndexOf(string name)
+        {
+            for (int i = 0; i < registered.Count; i++)
+                if (registered[i].Key == name || SceneUtility.GetScenePathByBuildIndex(i) == name) return i;
+            return -1;
+        }
+
+        internal static SceneData DataOf(int handle)
+        {
+            if (dontDestroy != null && dontDestroy.handle == handle) return dontDestroy;
+            foreach (var d in loaded) if (d.handle == handle) return d;
+            return null;
+        }
+
+        internal static Scene DontDestroyScene
+        {
+            get
+            {
+                if (dontDestroy == null) dontDestroy = new SceneData { handle = ++nextHandle, buildIndex = -1, name = "DontDestroyOnLoad", loaded = true };
+                return new Scene(dontDestroy.handle);
+            }
+        }
+
+        // The scene new objects go to: the one being built, else the active one.
+        internal static Scene TargetScene { get { return loading >= 0 ? new Scene(loading) : GetActiveScene(); } }
+
+        internal static void Register(string name, Action build)
+        {
+            int i = BuildIndexOf(name);
+            if (i >= 0) registered[i] = new KeyValuePair<string, Action>(name, build);
+            else registered.Add(new KeyValuePair<string, Action>(name, build));
+        }
+
+        public static Scene GetActiveScene()
+        {
+            if (DataOf(active) == null)
+            {
+                var d = new SceneData { handle = ++nextHandle, buildIndex = -1, name = "Untitled", loaded = true };
+                loaded.Add(d);
+                active = d.handle;
+            }
+            return new Scene(active);
+        }
+
+        public static bool SetActiveScene(Scene scene)
+        {
+            var d = DataOf(scene.handleRaw);
+            if (d == null || d == dontDestroy || !d.loaded) return false;
+            var old = GetActiveScene();
+            active = d.handle;
+            if (old != scene) activeSceneChanged?.Invoke(old, scene);
+            return true;
+        }
+
+        public static Scene GetSceneByName(string name)
+        {
+            foreach (var d in loaded) if (d.name == name) return new Scene(d.handle);
+            return default;
+        }
+
+        public static Scene GetSceneByBuildIndex(int buildIndex)
+        {
+            foreach (var d in loaded) if (d.buildIndex == buildIndex) return new Scene(d.handle);
+            return default;
+        }
+
+        public static Scene GetSceneAt(int index) { return new Scene(loaded[index].handle); }
+
+        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Load(BuildIndexOf(sceneName), sceneName, mode); }
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Load(sceneBuildIndex, "#" + sceneBuildIndex, mode); }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(BuildIndexOf(sceneName), sceneName, mode); }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(sceneBuildIndex, "#" + sceneBuildIndex, mode); }
+
+        static AsyncOperation Queue(int index, string label, LoadSceneMode mode)
+        {
+            if (index < 0 || index >= registered.Count)
+            {
+                Debug.LogError("Scene '" + label + "' couldn't be loaded because it has not been added to the build settings");
+                return null;
+            }
+            var op = new AsyncOperation();
+            pending.Add(new Pending { op = op, buildIndex = index, mode = mode });
+            return op;
+        }
+
+        // Called by the frame loop: finishes the queued asynchronous loads whose activation is allowed.
+        internal static void ProcessPending()
+        {
+            foreach (var p in pending.ToArray())
+            {
+                if (!p.op.allowSceneActivation) { p.op.progress = 0.9f; continue; }
+                pending.Remove(p);
+                Load(p.buildIndex, null, p.mode);
+                p.op.Finish();
+            }
+        }
+
+        static void Load(int index, string label, LoadSceneMode mode)
+        {
+            if (index < 0 || index >= registered.Count)
+            {
+                Debug.LogError("Scene '" + label + "' couldn't be loaded because it has not been added to the build settings");
+                return;
+            }
+            if (mode == LoadSceneMode.Single)
+                foreach (var d in loaded.ToArray()) Unload(d);
+            var data = new SceneData { handle = ++nextHandle, buildIndex = index, name = registered[index].Key, loaded = true };
+            loaded.Add(data);
+            var scene = new Scene(data.handle);
+            if (mode == LoadSceneMode.Single)
+            {
+                var old = new Scene(active);
+                active = data.handle;
+                activeSceneChanged?.Invoke(old, scene);
+                Time.LevelLoaded();
+            }
+            int before = loading;
+            loading = data.handle;
+            try { registered[index].Value?.Invoke(); }
+            finally { loading = before; }
+            sceneLoaded?.Invoke(scene, mode);
+        }
+
+        static void Unload(SceneData d)
+        {
+            var scene = new Scene(d.handle);
+            foreach (var go in scene.GetRootGameObjects()) go.DestroyNow();
+            d.loaded = false;
+            loaded.Remove(d);
+            sceneUnloaded?.Invoke(scene);
+        }
+
+        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        {
+            var d = DataOf(scene.handleRaw);
+            var op = new AsyncOperation();
+            if (d == null || d == dontDestroy) return null;
+            Unload(d);
+            if (active == d.handle) active = loaded.Count > 0 ? loaded[0].handle : -1;
+            op.Finish();
+            return op;
+        }
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
+        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
+
+        internal static void ResetAll()
+        {
+            registered.Clear();
+            loaded.Clear();
+            pending.Clear();
+            dontDestroy = null;
+            active = loading = -1;
+            sceneLoaded = null;
+            sceneUnloaded = null;
+            activeSceneChanged = null;
+        }
+    }
+
+    public static class SceneUtility
+    {
+        public static string GetScenePathByBuildIndex(int buildIndex)
+        {
+            string n = SceneManager.NameOfBuildIndex(buildIndex);
+            return n == null ? "" : "Assets/Scenes/" + n + ".unity";
+        }
+
+        public static int GetBuildIndexByScenePath(string scenePath)
+        {
+            for (int i = 0; i < SceneManager.sceneCountInBuildSettings; i++)
+                if (GetScenePathByBuildIndex(i) == scenePath || SceneManager.NameOfBuildIndex(i) == scenePath) return i;
+            return -1;
+        }
+    }
+}
