@@ -493,7 +493,7 @@ namespace Wytchwood
             CurrentObjective = null;
         }
 
-        public void UpdateCurrentObjective(bool newQuest)
+        public void UpdateCurrentObjective(bool newQuest = false)
         {
             //gets current objective from either current quest or from the objective sequence of the current quest
             CurrentObjective = null;

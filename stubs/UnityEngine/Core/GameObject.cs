@@ -90,7 +90,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && req != componentType && GetComponent(req) == null) AddComponent(req);
+                    if (req != null && req != componentType && typeof(Component).IsAssignableFrom(req) && GetComponent(req) == null) AddComponent(req);
             if (typeof(Transform).IsAssignableFrom(componentType))
             {
                 if (componentType.IsInstanceOfType(transform)) return transform;
@@ -99,6 +99,7 @@ namespace UnityEngine
                 return nt;
             }
             var c = (Component)Object.CreateLike(componentType);
+            Object.InitSerializedDefaults(c);
             AttachRaw(c);
             if (activeInHierarchy && c is MonoBehaviour mb) mb.Activate();
             return c;

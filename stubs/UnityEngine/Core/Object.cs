@@ -132,6 +132,26 @@ namespace UnityEngine
             catch (MissingMethodException) { return RuntimeHelpers.GetUninitializedObject(t); }
         }
 
+        // Like Unity's serialiser on a new component or asset: a null serialised list, array, UnityEvent or
+        // [Serializable] class gets an empty instance.
+        internal static void InitSerializedDefaults(object o, int depth = 0)
+        {
+            foreach (var f in CopyableFields(o.GetType()))
+            {
+                if (f.GetValue(o) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                Type t = f.FieldType;
+                object v = null;
+                if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+                else if (depth < 7 && t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    v = Activator.CreateInstance(t);
+                    InitSerializedDefaults(v, depth + 1);
+                }
+                if (v != null) f.SetValue(o, v);
+            }
+        }
+
         static readonly Dictionary<Type, List<FieldInfo>> fieldCache = new Dictionary<Type, List<FieldInfo>>();
 
         static List<FieldInfo> CopyableFields(Type type)

@@ -12,6 +12,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Object.CreateLike(type);
+            Object.InitSerializedDefaults(so);
             so.Created();
             return so;
         }

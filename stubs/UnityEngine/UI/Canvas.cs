@@ -1,4 +1,5 @@
 // Stand-in for Unity (UnityEngine, UnityEngine.UI): Canvas, CanvasGroup, the graphic raycaster and RectTransformUtility.
+using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -85,7 +86,7 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : BaseRaycaster
     {
-        // Every active raycast-target graphic under this canvas whose rectangle holds the pointer, top-most (last drawn) first.
+        // Every active raycast-target graphic under this canvas (not under a CanvasGroup blocking no raycasts) whose rectangle holds the pointer, top-most (last drawn) first.
         public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             Canvas canvas = GetComponentInParent<Canvas>();
@@ -94,7 +95,7 @@ namespace UnityEngine.UI
             for (int i = graphics.Length - 1; i >= 0; i--)
             {
                 Graphic g = graphics[i];
-                if (g.raycastTarget && g.isActiveAndEnabled && g.rectTransform != null
+                if (g.raycastTarget && g.isActiveAndEnabled && g.rectTransform != null && !Array.Exists(g.GetComponentsInParent<CanvasGroup>(), cg => !cg.blocksRaycasts)
                     && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position, cam))
                 {
                     resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, index = resultAppendList.Count });

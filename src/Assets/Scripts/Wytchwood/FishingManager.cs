@@ -52,7 +52,7 @@ namespace Wytchwood
         public Color TensionColor;
         public Color MaxTensionColor;
         public bool IsHooked;
-        private Player input;
+        private Rewired.Player input;
         private GameObject camFollowObj;
 
         private PlayerCharacter player;

@@ -119,7 +119,7 @@ namespace Wytchwood
             return anyDropped;
         }
 
-        public bool Drop(Vector3 position, GameObject dropObject, int amount = 1, bool IsInteraction = false, float speed = -1f, bool ObjectIsInstance=false)
+        public bool Drop(Vector3 position, GameObject dropObject, int amount = 1, bool IsInteraction = false, float speed = -1f, bool ObjectIsInstance=false, int slotResult = -1)
         {
             GameObject newItem;
             if (ObjectIsInstance)
@@ -144,7 +144,7 @@ namespace Wytchwood
             return anyDropped;
         }
 
-        public bool Drop(Vector3 position, Loot loot, GameObject subject = null, bool isInteraction = false, bool pop = false)
+        public bool Drop(Vector3 position, Loot loot, GameObject subject = null, bool isInteraction = false, bool pop = false, bool transferWeakness = false)
         {
             LootTable table = loot.LootTable;
             bool anyDropped = false;

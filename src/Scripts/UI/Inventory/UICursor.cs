@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using TMPro;
-using UnityEngine.U2D;
 using Wytchwood.Extensions;
 
 namespace Wytchwood

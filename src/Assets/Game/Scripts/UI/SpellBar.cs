@@ -374,6 +374,8 @@ namespace Wytchwood
             this.onBackCallbacks[this.selectedIndex]?.Invoke();
         }
 
+        public void SelectByIndex() => SelectByIndex(-1, selectedIndex);
+
         public void SelectByIndex(int currentIndex, int newIndex)
         {
             if (this.buttonImages.Count == 0)

@@ -337,7 +337,7 @@ namespace Wytchwood
 		// --------------------------
 		// Disabling Hiding
 		// --------------------------	
-		public virtual void DisableElement(bool disable)
+		public virtual void DisableElement(bool disable = true)
 		{
 			this.gameObject.SetActive(!disable);	
 			selectable = !disable;	

@@ -42,7 +42,7 @@ namespace Wytchwood
                 return false;
             }
         }
-        public static string TranslateAndAddToTerms( string term, string category, string english = null )
+        public static string TranslateAndAddToTerms( this string term, string category, string english = null )
         {
             if ( string.IsNullOrWhiteSpace( term ) )
                 return term;

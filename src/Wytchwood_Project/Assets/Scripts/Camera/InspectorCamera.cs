@@ -5,7 +5,6 @@ using MBEvents;
 using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
-using UnityEngine.Video;
 
 public class InspectorCamera : TimeScaleIndependentUpdate
 {

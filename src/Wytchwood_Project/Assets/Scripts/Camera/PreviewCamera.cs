@@ -5,7 +5,6 @@ using MBEvents;
 using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
-using UnityEngine.Video;
 
 [ExecuteInEditMode]
 public class PreviewCamera : MonoBehaviour

@@ -536,7 +536,7 @@ namespace Wytchwood
             HealthBar.HealthAdded(health);
         }
 
-        public void UpdateObjectiveUI(bool newQuest)
+        public void UpdateObjectiveUI(bool newQuest = false)
         {
             questInfoUpdate.InitializeCurrentTrackedObjective(Engine.Instance.CurrentObjective);
         }

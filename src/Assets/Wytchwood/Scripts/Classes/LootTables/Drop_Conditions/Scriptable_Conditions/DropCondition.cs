@@ -6,7 +6,7 @@ namespace Wytchwood
     {
         public bool Inverse;
 
-        public virtual bool MeetsCondition(GameObject subject, LootTable lootTable, LootTableEntry lootTableEntry, bool isInteraction)
+        public virtual bool MeetsCondition(GameObject subject, LootTable lootTable, LootTableEntry lootTableEntry, bool isInteraction = false)
         {
             return true;
         }

@@ -1,0 +1,8 @@
+namespace Wytchwood
+{
+    // Components told when their particle effect goes back to the pool.
+    public interface OnPooledInterface
+    {
+        void OnPooled();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Wytchwood
+{
+    public enum JournalFocus
+    {
+        QuestList,
+        ObjectiveList
+    }
+}
