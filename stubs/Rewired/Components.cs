@@ -1,4 +1,4 @@
-// Stand-in for Rewired (Rewired.UI.ControlMapper, Rewired.Components): the control-remapping screen and the player-mouse component.
+// Stand-in for Rewired (Rewired.UI.ControlMapper, Rewired.Components, Rewired): the control-remapping screen, the player-mouse component and the input manager object.
 using UnityEngine;
 
 namespace Rewired.UI.ControlMapper
@@ -23,6 +23,14 @@ namespace Rewired.UI.ControlMapper
 namespace Rewired.Components
 {
     public class PlayerMouse : MonoBehaviour
+    {
+    }
+}
+
+namespace Rewired
+{
+    // The scene object that hosts Rewired's input (Engine instantiates the "Rewired Input Manager" prefab when none is present).
+    public class InputManager : MonoBehaviour
     {
     }
 }

@@ -21,7 +21,8 @@ namespace Wytchwood
         JOURNAL,
         MODAL,
         SACK,
-        INPUTMAPPER
+        INPUTMAPPER,
+        NONE
     }
 
     public class UIManager : MBEvents.MonoBehaviourSingleton<UIManager>
