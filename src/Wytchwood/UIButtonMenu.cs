@@ -1,7 +1,6 @@
 using System;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Wytchwood
@@ -26,11 +25,6 @@ namespace Wytchwood
 
         public UIButtonMenu()
         {
-            onEnter = new UnityEvent();
-            onExit = new UnityEvent();
-            onClick = new UnityEvent();
-            onActivate = new UnityEvent();
-            onDeactivate = new UnityEvent();
             isInteractable = true;
             isSelectable = true;
         }

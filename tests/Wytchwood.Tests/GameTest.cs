@@ -33,6 +33,7 @@ namespace Wytchwood.Tests
             Rewired.ReInput.Reset();
             I2.Loc.LocalizationManager.Reset();
             UnityEngine.AI.NavMesh.ClearAreas();
+            typeof(Wytchwood.WytchLocalize).GetField("_languageSource", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
     }
 }

@@ -12,6 +12,7 @@ namespace Wytchwood
         [JsonProperty] public string PlantStarterName;
         [JsonProperty] public PlantStages NodePlantStage;
         [JsonProperty] public int DayPlanted;
+        [JsonProperty] public int TargetGrowthDay;
         [JsonProperty] public int LastDayWatered;
         [JsonProperty] public string CurrentWater;
         [JsonProperty] public MoonPhase PlantedMoonPhase;
@@ -38,13 +39,15 @@ namespace Wytchwood
             node.IsWatered = IsWatered;
             node.NodePlantStage = NodePlantStage;
             node.dayPlanted = DayPlanted;
+            node.TargetGrowthDay = TargetGrowthDay;
             node.lastDayWatered = LastDayWatered;
             node.currentWater = CurrentWater;
+            node.plantedMoonPhase = PlantedMoonPhase;
+            node.IsPlanted = IsPlanted;
             if (IsPlanted && PlantName != null)
             {
                 node.SpawnPlantFromName(PlantName, PlantStarterName, false, NodePlantStage);
             }
-            node.plantedMoonPhase = PlantedMoonPhase;
             return true;
         }
 
@@ -62,6 +65,7 @@ namespace Wytchwood
             PlantStarterName = node.PlantStarter != null ? node.PlantStarter.name : null;
             NodePlantStage = node.Plants.Count > 0 ? node.Plants[0].PlantStage : node.NodePlantStage;
             DayPlanted = node.dayPlanted;
+            TargetGrowthDay = node.TargetGrowthDay;
             LastDayWatered = node.lastDayWatered;
             CurrentWater = node.currentWater;
             PlantedMoonPhase = node.plantedMoonPhase;
