@@ -30,7 +30,7 @@ namespace Wytchwood.Example
             rewired.AddComponent<InputManager>();
             UnityHost.RegisterResource("Rewired Input Manager", rewired);
             enginePrefab = BuildEnginePrefab();
-            UnityHost.RegisterScene(MainMenu, () => AddGameEngine());
+            UnityHost.RegisterScene(MainMenu, BuildMainMenu);
             UnityHost.RegisterScene(WitchHouse, BuildWitchHouse);
         }
 
@@ -56,6 +56,9 @@ namespace Wytchwood.Example
         {
             AddGameEngine();
             new GameObject("_PlayerStart").transform.position = new Vector3(2f, 0f, 3f);
+            var chair = new GameObject("Chair").AddComponent<TransitionEntrance>();
+            chair.EntranceName = "chair";
+            chair.transform.position = new Vector3(-1f, 0f, 2f);
             var props = new GameObject("SceneProperties").AddComponent<SceneProperties>();
             props.DisplayName = "Witch House";
             props.IsInside = true;
@@ -71,6 +74,74 @@ namespace Wytchwood.Example
             chicken.AddComponent<Chicken>();
             AddSkeleton(chicken, AnimationSideCount.FourSided, new[] { "front", "back" }, "idle", "walk", "run", "eat", "peck", "sleep", "death");
             chicken.SetActive(true);
+            AddMap();
+        }
+
+        // The scene's map: a top-down map camera and the MapUpdate that hands the map sprite to the map page.
+        static void AddMap()
+        {
+            var go = new GameObject("MapCamera");
+            go.SetActive(false);
+            go.transform.position = new Vector3(0f, 50f, 0f);
+            go.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            var camera = go.AddComponent<Camera>();
+            camera.orthographic = true;
+            camera.orthographicSize = 40f;
+            go.AddComponent<MapCamera>().cameraComponent = camera;
+            go.SetActive(true);
+            var texture = new Texture2D(1024, 1024);
+            Set(new GameObject("MapUpdate").AddComponent<MapUpdate>(), "MapSprite", Sprite.Create(texture, new Rect(0f, 0f, 1024f, 1024f), new Vector2(0.5f, 0.5f)));
+        }
+
+        // The main menu canvas: engagement screen, menu buttons, save slot selector and settings pages.
+        static void BuildMainMenu()
+        {
+            AddGameEngine();
+            var root = new GameObject("MainMenuCanvas");
+            root.SetActive(false);
+            root.AddComponent<RectTransform>();
+            var menu = root.AddComponent<MainMenuV2>();
+            Wire(menu, "Credits", "engagementScreenRoot", "engagementScreenOverlay", "sceneScreenOverlay", "engagementScreenPrompt",
+                "engagementScreenEffects", "indicator", "menuButtonsRoot", "fileSelector", "backdrop", "backdropAnimator");
+            menu.engagementScreenRootCG = menu.engagementScreenRoot.AddComponent<CanvasGroup>();
+            Wire(menu.menuButtonsRoot.transform, menu, "continueButton", "newGameButton", "loadGameButton", "settingsButton", "feedbackButton", "exitButton");
+            menu.Credits.gameObject.SetActive(false);
+            menu.backdropAnimator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "Pan Down", length = 2f } } };
+            var files = menu.fileSelector;
+            files.mainMenu = menu;
+            Wire(files, "saveSlotParent", "saveSlotParentCG", "headerText", "mainPanel", "mainPanelCanvasGroup", "overlay", "confirmationPanel");
+            Wire(files.saveSlotParent, files, "slot1", "slot2", "slot3");
+            var confirm = files.confirmationPanel;
+            confirm.parent = files;
+            Wire(confirm, "mainPanel", "mainPanelCanvasGroup", "overlay", "mainMessage", "subMessage", "confirmButton", "denyButton", "selectionIndicator", "displaySave");
+            foreach (var slot in new[] { files.slot1, files.slot2, files.slot3, confirm.displaySave })
+                Wire(slot, "label", "dateGUI", "questTitleGUI", "questIcon");
+            confirm.gameObject.SetActive(false);
+            files.gameObject.SetActive(false);
+            menu.MainMenuSettings = Settings(menu);
+            root.SetActive(true);
+        }
+
+        // The settings page of a menu (main or in-game), with its graphics and audio pages.
+        static MainMenuSettings Settings(Component menu)
+        {
+            var go = Child(menu.gameObject, "Settings");
+            go.SetActive(false);
+            go.AddComponent<RectTransform>();
+            var settings = go.AddComponent<MainMenuSettings>();
+            settings.MainMenu = menu as MainMenuV2;
+            settings.IngameMenu = menu as UIMenuV2;
+            Wire(settings, "settingsButtonsRoot", "mapper");
+            Wire(settings.settingsButtonsRoot.transform, settings, "audioButton", "qualitySettingsButton", "remapSettingsButton", "languageSettingsButton",
+                "feedbackButton", "creditsButton", "dialogSpeedButton", "cameraSwayButton", "noControllerRumble", "backSettingsButton");
+            var graphics = go.AddComponent<MainMenuGraphics>();
+            Wire(graphics, "buttonsRoot");
+            Wire(graphics.buttonsRoot.transform, graphics, "fullScreenButton", "backButton");
+            var audio = go.AddComponent<MainMenuAudio>();
+            Wire(audio, "buttonsRoot");
+            Wire(audio.buttonsRoot.transform, audio, "volumeButton", "musicVolumeButton", "effectsVolumeButton", "backButton");
+            go.SetActive(true);
+            return settings;
         }
 
         static GameObject Instantiate(string item, Vector3 at)
@@ -113,7 +184,7 @@ namespace Wytchwood.Example
             Child(go, "AreaManager").AddComponent<AreaManager>();
             var cursor = Child(go, "Cursor");
             cursor.AddComponent<PlayerMouse>();
-            Wire(cursor.AddComponent<CursorManager>(), "cursor");
+            Wire(cursor.AddComponent<CursorManager>(), "cursor", "cursorGraphic", "cursorImage");
             var audio = Child(go, "WytchAudio").AddComponent<WytchAudio>();
             foreach (var group in new[] { "MasterGroup", "MusicGroup", "EffectsGroup", "GameGroup", "UIGroup", "AmbientGroup" })
                 Set(audio, group, new AudioMixerGroup { name = group });
@@ -176,16 +247,23 @@ namespace Wytchwood.Example
             go.tag = "Player";
             go.AddComponent<Entity>().DisplayName = "Wytch";
             go.AddComponent<NavMeshAgent>();
-            go.AddComponent<Health>();
             go.AddComponent<Inventory>().Slots = new List<InventorySlot>();
             go.AddComponent<HiddenPlayerInventory>().Slots = new List<InventorySlot>();
             go.AddComponent<PlayerToolInventory>().Slots = new List<InventorySlot>();
             go.AddComponent<QuestItemInventory>().Slots = new List<InventorySlot>();
             go.AddComponent<PlayerInput>();
             go.AddComponent<PlayerCharacter>();
-            go.AddComponent<Player>();
-            AddSkeleton(go, AnimationSideCount.SixSided, new[] { "front", "halffront", "halfback", "back" },
-                "idle", "walk", "run", "death", "sleep", "cast", "pickup", "interact", "place", "throw", "flinch", "attack").AddBone("back_foot1", "back");
+            go.AddComponent<Health>();
+            go.AddComponent<Player>().targetLayerMask = LayerMask.GetMask("Default", "Entity");
+            var skeleton = AddSkeleton(go, AnimationSideCount.SixSided, new[] { "front", "halffront", "halfback", "back" },
+                "idle", "walk", "run", "death", "sleep", "cast", "pickup", "interact", "place", "throw", "flinch", "attack");
+            skeleton.AddBone("back_foot1", "back");
+            skeleton.AddAnimation("wakeup_halffront2", 3f).AddEvent(2.9f, "wakeup_end");
+            go.AddComponent<CapsuleCollider>();
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var lamp = Child(go, "Lamp");
+            lamp.AddComponent<Light>().intensity = 0f;
+            lamp.AddComponent<PlayerLightController>();
             return go;
         }
 
@@ -205,10 +283,11 @@ namespace Wytchwood.Example
             foreach (var name in animations)
                 data.AddAnimation(name, name == "idle" || name == "walk" || name == "run" ? 1f : 0.5f);
             var spine = Child(owner, "Spine");
+            spine.AddComponent<MeshRenderer>();
             var skeleton = spine.AddComponent<SkeletonAnimation>();
             skeleton.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
             skeleton.skeletonDataAsset.skeletonData = data;
-            var animation = spine.AddComponent<SpineAnimationController>();
+            var animation = owner.AddComponent<SpineAnimationController>();
             animation.SkeletonAnimation = skeleton;
             animation.SideCount = sides;
             animation.StartRootAnimation = "idle";
@@ -236,7 +315,14 @@ namespace Wytchwood.Example
             Wire(manager.GameLayer.ItemBar, "indicator", "Indicator");
             Wire(manager.GameLayer.ItemBar.indicator, "PrimaryAction", "primaryActionText", "primaryActionImage");
             UI<Text>(manager.GameLayer.ItemBar.indicator.gameObject, "itemname");
-            Wire(manager.GameLayer.itemNotificationDisplay, "canvasGroup");
+            Wire(manager.GameLayer.itemNotificationDisplay, "canvasGroup", "notificationTemplate");
+            var notice = manager.GameLayer.itemNotificationDisplay.notificationTemplate;
+            UI<Image>(notice, "Icon");
+            UI<TextMeshProUGUI>(notice, "Text");
+            notice.SetActive(false);
+            Wire(manager.GameLayer, "GainedItemTemplate");
+            UI<Image>(manager.GameLayer.GainedItemTemplate, "Icon");
+            manager.GameLayer.GainedItemTemplate.SetActive(false);
             Wire(manager.GameLayer.HealthBar, "LowHealthSound");
             var tracker = manager.GameLayer.questInfoUpdate = manager.GameLayer.QuestInfo.gameObject.AddComponent<QuestInfoUpdateV2>();
             tracker.settings = trackerSettings;
@@ -245,19 +331,204 @@ namespace Wytchwood.Example
                 "newQuestTitleRect", "newQuestPromptRect", "newQuestAddedCanvasGroup", "newQuestTitleCanvasGroup", "newQuestPromptCanvasGroup",
                 "questCompletePanel", "questCompletePanelAlphaGroup", "questCompleteContentPanel", "questCompleteTitle", "questCompleteOverlay");
             UI<TextMeshProUGUI>(tracker.newQuestAddedRect.gameObject, "Text");
+            Wire(tracker, "newQuestAddeFlourishLeft", "newQuestAddeFlourishRight");
+            tracker.Obj_MapUsed = Asset<WytchQuestObjective>("Obj_MapUsed");
+            tracker.mainObjective = Objective(tracker.HUDObjectiveContainerPanel.gameObject, "Main Objective");
+            tracker.emptyPool = new List<HUDObjective>();
+            tracker.allHUDObjectives = new List<HUDObjective>();
+            for (int i = 1; i <= 6; i++)
+                tracker.allHUDObjectives.Add(Objective(tracker.HUDObjectiveContainerPanel.gameObject, "Sub Objective(" + i + ")"));
+            tracker.subObjectives = new List<HUDObjective>(tracker.allHUDObjectives);
+            BuildBook(root, manager);
+            BuildMap(root, manager);
+            BuildSack(root, manager);
+            var storybook = manager.StorybookLayer = UI<UIStorybook>(root, "Storybook");
+            storybook.charCount = new List<int>();
+            Wire(storybook, "BackgroundFade", "ForegroundFade", "Storybook", "displayText", "displayImage", "TextCover");
+            storybook.displayImage.gameObject.AddComponent<Coffee.UIExtensions.UIDissolve>();
+            storybook.TextCover.gameObject.AddComponent<Coffee.UIExtensions.UIDissolve>();
+            var console = manager.GameLayer.GameConsole.ConsoleMessageTemplate = UI<TextMeshProUGUI>(manager.GameLayer.GameConsole.gameObject, "ConsoleMessage");
+            console.gameObject.SetActive(false);
+            manager.GameLayer.NPCBarks.BarkTemplate = UnityHost.CreatePrefab("Bark");
+            manager.GameLayer.NPCBarks.BarkTemplate.AddComponent<RectTransform>();
+            manager.GameLayer.NPCBarks.BarkTemplate.AddComponent<Bark>().BarkText = UI<TextMeshProUGUI>(manager.GameLayer.NPCBarks.BarkTemplate, "Text");
             manager.ContainerLayer = UI<UIContainer>(root, "Container");
-            Wire(manager.ContainerLayer, "StoragePanel");
-            manager.ContainerLayer.StoragePanel.gameObject.SetActive(false);
+            Wire(manager.ContainerLayer, "Overlay", "SpellBookClosed", "StoragePanel");
+            var storage = manager.ContainerLayer.StoragePanel;
+            storage.RectTransform = storage.GetComponent<RectTransform>();
+            storage.LayoutGroup = UI<GridLayoutGroup>(storage.gameObject, "LayoutGroup");
+            storage.SlotPrefab = manager.GameLayer.ItemBar.SlotPrefab;
+            Wire(storage, "Indicator", "InspectorCardPoint", "Title", "FitSize");
+            manager.ContainerLayer.Hide();
+            BuildInspector(root, manager);
             manager.MenuLayer = UI<UIMenuV2>(root, "Menu");
-            Wire(manager.MenuLayer, "menuButtonsRoot", "indicator");
+            Wire(manager.MenuLayer, "menuButtonsRoot", "indicator", "menuRoot", "menuHeaderText", "blackoutOverlay");
             foreach (var button in new[] { "resumeButton", "settingsButton", "feedbackButton", "exitButton" })
                 Wire(manager.MenuLayer.menuButtonsRoot.GetComponent<RectTransform>(), manager.MenuLayer, button);
+            manager.MenuLayer.MainMenuSettings = Settings(manager.MenuLayer);
             var cursorLayer = Child(root, "Cursor");
             cursorLayer.AddComponent<RectTransform>();
             cursorLayer.AddComponent<Inventory>().Slots = new List<InventorySlot>();
             manager.CursorLayer = cursorLayer.AddComponent<UICursor>();
             Wire(manager.CursorLayer, "SlotOnCursor");
             UI<RectTransform>(manager.CursorLayer.SlotOnCursor.gameObject, "slot_container");
+        }
+
+        // The book's sack page: hotbar and tool slots (filled at Start), ingredient list, cursor slot, info panel and prompts.
+        static void BuildSack(GameObject root, UIManager manager)
+        {
+            var sack = manager.SackLayer = UI<UISack>(root, "Sack");
+            sack.UIBook = manager.BookLayer;
+            sack.SackItemPrefab = SackIcon(UnityHost.CreatePrefab("SackItem"));
+            sack.EquipmentItemPrefab = SackIcon(UnityHost.CreatePrefab("EquipmentItem"));
+            Wire(sack, "SackItemParent", "sackSelectionInfo", "viewLock", "descriptionContainer", "equipmentToggle", "ingredientsToggle",
+                "equipmentRect", "ingredientsRect", "equipmentViewLock", "confirmPrompt", "denyPrompt");
+            sack.gridLayoutGroup = sack.SackItemParent.gameObject.AddComponent<GridLayoutGroup>();
+            sack.gridLayoutGroup.cellSize = new Vector2(100f, 100f);
+            sack.HotbarGridLayoutGroup = UI<GridLayoutGroup>(sack.equipmentRect.gameObject, "hotbarParent");
+            sack.EquipmentGridLayoutGroup = UI<GridLayoutGroup>(sack.equipmentRect.gameObject, "equipmentInventoryParent");
+            sack.hotbarParent = sack.HotbarGridLayoutGroup.GetComponent<RectTransform>();
+            sack.hotbarParent.sizeDelta = new Vector2(600f, 100f);
+            sack.equipmentInventoryParent = sack.EquipmentGridLayoutGroup.GetComponent<RectTransform>();
+            sack.descriptionContainer.gameObject.AddComponent<CanvasGroup>();
+            foreach (var prompt in new[] { sack.confirmPrompt, sack.denyPrompt })
+                prompt.promptText = UI<TextMeshProUGUI>(prompt.gameObject, "Text");
+            sack.equipmentItems = new List<SackItemIconDisplay>();
+            sack.hotbarItems = new List<SackItemIconDisplay>();
+            sack.toolInventoryItems = new List<SackItemIconDisplay>();
+            sack.cursorItem = SackIcon(Child(sack.gameObject, "cursorItem")).GetComponent<SackItemIconDisplay>();
+            sack.cursorInventory = sack.cursorItem.gameObject.AddComponent<Inventory>();
+            sack.cursorInventory.Slots = new List<InventorySlot> { new InventorySlot() };
+            var equipmentCall = sack.gameObject.AddComponent<ToggleOnCall>();
+            (equipmentCall.Toggle, equipmentCall.Target, equipmentCall.Method) = (sack.equipmentToggle, sack, nameof(UISack.SwitchToEquipment));
+            var ingredientsCall = sack.gameObject.AddComponent<ToggleOnCall>();
+            (ingredientsCall.Toggle, ingredientsCall.Target, ingredientsCall.Method) = (sack.ingredientsToggle, sack, nameof(UISack.SwitchToIngredients));
+            foreach (Transform child in sack.transform)
+                child.gameObject.SetActive(false);
+        }
+
+        // A toggle's inspector-set On Value Changed call, stored as Unity stores it (target and method name): runs the method when it turns on.
+        public class ToggleOnCall : MonoBehaviour
+        {
+            public Toggle Toggle;
+            public MonoBehaviour Target;
+            public string Method;
+
+            void Awake()
+            {
+                Toggle.onValueChanged.AddListener(on =>
+                {
+                    if (on)
+                        Target.GetType().GetMethod(Method).Invoke(Target, null);
+                });
+            }
+        }
+
+        // A sack slot view: border image and button, the item icon and its amount.
+        static GameObject SackIcon(GameObject go)
+        {
+            go.AddComponent<RectTransform>();
+            var icon = go.AddComponent<SackItemIconDisplay>();
+            icon.borderImage = go.AddComponent<Image>();
+            icon.mbButton = go.AddComponent<MBButton>();
+            icon.displayIcon = UI<Image>(go, "Icon");
+            icon.iconRectTransform = icon.displayIcon.GetComponent<RectTransform>();
+            icon.displayAmount = UI<TextMeshProUGUI>(go, "Amount");
+            icon.displayAmountRect = icon.displayAmount.GetComponent<RectTransform>();
+            return go;
+        }
+
+        // The book's map page: map image with its fog mask, icon layer with the player's icon, cursor, info pane and title.
+        static void BuildMap(GameObject root, UIManager manager)
+        {
+            var go = Child(root, "Map");
+            go.AddComponent<RectTransform>();
+            var fog = go.AddComponent<CreateFogMask>();
+            fog.Shader = new ComputeShader();
+            fog.Material = new Material((Shader)null);
+            var map = manager.MapLayer = go.AddComponent<UIMap>();
+            map.UIBook = manager.BookLayer;
+            Wire(map, "MapRoot", "MapRect", "MapIconLayer", "MapFrame", "NoDataFoundWarning", "Cursor", "MapPinTemplate", "OverlayImage", "mapTitle", "infoPane");
+            map.MapRect.sizeDelta = map.MapIconLayer.sizeDelta = new Vector2(1024f, 1024f);
+            Wire(map.MapRect, map, "MapImage");
+            fog.MapImage = map.MapImage;
+            map.MapImage.material = fog.Material;
+            var iconLayer = map.MapIconLayer.gameObject.AddComponent<MapIconLayer>();
+            (iconLayer.selfRect, iconLayer.mapRect) = (map.MapIconLayer, map.MapRect);
+            map.MapIconParent = map.MapIconLayer;
+            Wire(map.MapIconLayer, map, "PlayerIcon");
+            map.PlayerIcon.GetComponent<RectTransform>().anchorMin = map.PlayerIcon.GetComponent<RectTransform>().anchorMax = Vector2.zero;
+            Wire(map.infoPane, "container", "entityName", "description", "entityIcon");
+            map.infoPane.container.gameObject.AddComponent<CanvasGroup>();
+            foreach (Transform child in go.transform)
+                child.gameObject.SetActive(false);
+        }
+
+        // The inspector: its cursor (ring, eye per act), close button, and the card with name, lore, weakness text and weakness list.
+        static void BuildInspector(GameObject root, UIManager manager)
+        {
+            var inspector = manager.InspectorLayer = UI<UIInspector>(root, "Inspector");
+            inspector.cardDismissDistance = 300f;
+            Wire(inspector, "Cursor", "InspectorCard", "closeButton");
+            var cursor = inspector.CursorLogic = inspector.Cursor.gameObject.AddComponent<InspectorCursor>();
+            Wire(cursor, "ringRect", "eyeRect");
+            cursor.eyeTypes = new List<GameObject>();
+            for (int i = 1; i <= 3; i++)
+                cursor.eyeTypes.Add(Child(cursor.eyeRect.gameObject, "eye_act" + i));
+            var card = inspector.InspectorCard;
+            Wire(card, "inspectorName");
+            card.loreText = UI<TextMeshProUGUI>(UI<RectTransform>(card.gameObject, "lore").gameObject, "loreText");
+            card.weaknessText = UI<TextMeshProUGUI>(UI<RectTransform>(card.gameObject, "weakness").gameObject, "weaknessText");
+            card.vulnerabilities = UI<RectTransform>(UI<RectTransform>(card.gameObject, "vulnerabilities_container").gameObject, "vulnerabilities").gameObject;
+            card.inspectorCursor = inspector.Cursor;
+            card.weakness_template = UI<InspectorCardWeakness>(card.gameObject, "inspectorcard_weakness_template").gameObject;
+            UI<RectTransform>(card.weakness_template, "highlight");
+            UI<Image>(card.weakness_template, "icon");
+            UI<TextMeshProUGUI>(card.weakness_template, "name");
+            card.weakness_template.SetActive(false);
+            card.gameObject.SetActive(false);
+            inspector.closeButton.gameObject.SetActive(false);
+        }
+
+        // The book (tab toggles, cover) and its journal page: quest list, objective list and their templates.
+        static void BuildBook(GameObject root, UIManager manager)
+        {
+            var book = manager.BookLayer = UI<UIBook>(root, "Book");
+            Wire(book, "CraftingToggle", "InventoryToggle", "MapToggle", "JournalToggle", "closeButton", "BookCoverGO", "BookContent");
+            var journal = manager.JournalLayer = UI<UIJournal>(root, "Journal");
+            journal.UIBook = book;
+            journal.emptyJournalSlots = new List<JournalObjective>();
+            Wire(journal, "QuestListIndicator", "QuestEntryListParent", "questViewLock", "QuestListScrollRect", "ObjectiveListIndicator",
+                "ObjectiveList", "QuestInfoTitle", "QuestInfoIcon", "ObjectiveListContainer", "objectiveViewLock", "questToggleGroup", "ItemList");
+            Wire(journal.QuestEntryListParent, journal, "InProgressQuestEntryListRect", "CompletedQuestEntryListRect");
+            journal.QuestListLayoutGroup = journal.QuestEntryListParent.gameObject.AddComponent<VerticalLayoutGroup>();
+            Wire(journal.ObjectiveList, journal, "MainObjectiveListRect", "CompletedObjectiveListRect");
+            journal.ObjectiveList.gameObject.AddComponent<CanvasGroup>();
+            Wire(UI<RectTransform>(journal.gameObject, "ObjectiveScroll"), journal, "ObjectiveScrollBar");
+            var templates = UI<RectTransform>(journal.gameObject, "Templates");
+            Wire(templates, journal, "QuestEntryTemplate", "NoQuestTemplate", "QuestInfoObjectiveTemplate", "CollectedItemTemplate");
+            var entry = journal.QuestEntryTemplate.gameObject.AddComponent<JournalQuestEntry>();
+            entry.gameObject.AddComponent<CanvasGroup>();
+            Wire(entry, "questIcon", "questName", "box", "trackedText", "prompt", "underline", "mbButton", "mbButtonPrompt");
+            UI<TextMeshProUGUI>(entry.trackedText.gameObject, "Text");
+            journal.QuestInfoObjectiveTemplate.gameObject.AddComponent<MBButton>();
+            var objective = journal.QuestInfoObjectiveTemplate.gameObject.AddComponent<JournalObjective>();
+            objective.addedInfo = new List<ObjectiveInfo>();
+            Wire(objective, "ObjectiveTitleText", "ObjectiveStatusIcon", "ObjectiveStatusCheck", "back", "ObjectiveBodyRectTransform", "ObjectiveInfoPrefab", "spacer", "subLine", "completionIcon");
+            journal.CollectedItemTemplate.gameObject.AddComponent<JournalItem>();
+            foreach (Transform template in templates.transform)
+                template.gameObject.SetActive(false);
+        }
+
+        // A line of the quest HUD: its text, check mark, item icon and progress bar.
+        static HUDObjective Objective(GameObject parent, string name)
+        {
+            var objective = UI<HUDObjective>(parent, name);
+            objective.rectTransform = objective.GetComponent<RectTransform>();
+            objective.canvasGroup = objective.gameObject.AddComponent<CanvasGroup>();
+            objective.checkAnimation = new List<Sprite>();
+            Wire(objective, "objectiveText", "checkMark", "ItemIcon", "animationSlider", "progress", "fillBar", "progressionValue");
+            return objective;
         }
 
         // An inventory slot view: a button with the item icon under "Mask" and the quantity text.
@@ -267,6 +538,7 @@ namespace Wytchwood.Example
             go.AddComponent<RectTransform>();
             go.AddComponent<Image>();
             go.AddComponent<Button>();
+            go.AddComponent<MBButton>();
             go.AddComponent<ItemContainerGridItem>();
             UI<Image>(UI<RectTransform>(go, "Mask").gameObject, "Icon");
             UI<TextMeshProUGUI>(go, "Quantity");
@@ -295,6 +567,11 @@ namespace Wytchwood.Example
                 var go = Child(parent.gameObject, name);
                 go.AddComponent<RectTransform>();
                 object value = field.FieldType == typeof(GameObject) ? go : field.FieldType == typeof(RectTransform) ? go.transform : go.AddComponent(field.FieldType);
+                if (value is UIButton button)
+                {
+                    button.rectTransform = (RectTransform)go.transform;
+                    button.canvasGroup = go.AddComponent<CanvasGroup>();
+                }
                 field.SetValue(owner, value);
             }
         }
@@ -305,11 +582,10 @@ namespace Wytchwood.Example
             foreach (var scene in new[] { "default", WitchHouse })
             {
                 var s = Child(root, scene);
-                var sceneData = Child(s, "scene");
-                Child(s, "map").AddComponent<MapInformation>().SceneToReferenceMapData = scene;
+                var props = Child(s, "scene").AddComponent<SceneProperties>();
+                Child(s, "map").AddComponent<MapInformation>();
                 if (scene == WitchHouse)
                 {
-                    var props = sceneData.AddComponent<SceneProperties>();
                     props.DisplayName = "Witch House";
                     props.IsInside = true;
                 }

@@ -45,7 +45,7 @@ namespace Wytchwood.Tests
             var skeleton = spine.AddComponent<SkeletonAnimation>();
             skeleton.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
             skeleton.skeletonDataAsset.skeletonData = data;
-            var animation = spine.AddComponent<SpineAnimationController>();
+            var animation = go.AddComponent<SpineAnimationController>();
             animation.SkeletonAnimation = skeleton;
             animation.SideCount = AnimationSideCount.FourSided;
             animation.StartRootAnimation = "idle";
@@ -142,10 +142,7 @@ namespace Wytchwood.Tests
             Boot();
             Random.InitState(3);
             Keyword("Player");
-            var wolf = new GameObject("Wolf");
-            wolf.transform.position = new Vector3(30f, 0f, 0f);
-            wolf.AddComponent<Entity>().Keywords.Add(Keyword("Predator"));
-            wolf.AddComponent<SphereCollider>().radius = 0.5f;
+            var wolf = Threat(new Vector3(30f, 0f, 0f));
             var squirrel = Creature<Squirrel>(Vector3.zero, "[{'$type':'Wytchwood.Behaviors.WanderBehavior','MinWanderDistance':1,'MaxWanderDistance':2}," +
                 "{'$type':'Wytchwood.Behaviors.FleeBehavior','EntityKeywords':['Predator'],'RetreatMinRange':5,'RetreatMaxRange':6," +
                 "'behaviorTriggers':[{'$type':'Wytchwood.ProximityTrigger','EntityKeywordNames':['Predator'],'Range':3}]}]");
@@ -245,15 +242,7 @@ namespace Wytchwood.Tests
         public void LampVolume_LightsAndHoldsPlayerLampOnlyWithLantern()
         {
             Boot();
-            // The player's body and lamp as its prefab carries them.
             Player player = Player.Instance;
-            player.gameObject.AddComponent<CapsuleCollider>();
-            player.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-            var lamp = new GameObject("Lamp");
-            lamp.transform.SetParent(player.transform, false);
-            player.PlayerLight = lamp.AddComponent<Light>();
-            player.PlayerLight.intensity = 0f;
-            player.lightController = lamp.AddComponent<PlayerLightController>();
             int lit = 0;
             player.Event_OnEnableLamp.AddListener(() => lit++);
             var volume = new GameObject("LampVolume");
@@ -312,11 +301,6 @@ namespace Wytchwood.Tests
         public void TimeManager_DayPassesFiringDayEventsThenAdvancesDayAndMoon()
         {
             Boot();
-            new GameObject("Lamp").AddComponent<Light>().transform.SetParent(Player.Instance.transform);
-            // The witch house's bed-side entrance, where the player wakes after the day ends.
-            var chair = new GameObject("chair");
-            chair.AddComponent<TransitionEntrance>().EntranceName = Engine.Instance.PlayerSettings.WitchHouseRespawnEntrance;
-            Object.DontDestroyOnLoad(chair);
             TimeLightSettings settings = Engine.Instance.TimeLightSettings;
             // Minutes of the day: mid-day at 0.1, lamps at 0.15, concluding at 0.2, end-day audio at 0.25, end at 0.3.
             Set(settings, "midDayTime", 0.1f);
@@ -345,7 +329,226 @@ namespace Wytchwood.Tests
             UnityHost.RunFrames(600);
             Assert.Equal("started", fired[^1]);
             Assert.Equal(MoonPhase.WaxingCrescent, time.CurrentMoonPhase);
-            Assert.Equal(1, fired.FindAll(f => f.StartsWith("mid")).Count);
+            Assert.Single(fired, f => f.StartsWith("mid"));
+        }
+        // A threat the creatures' keyword searches find.
+        static GameObject Threat(Vector3 at)
+        {
+            var wolf = new GameObject("Wolf");
+            wolf.transform.position = at;
+            wolf.AddComponent<Entity>().Keywords.Add(Keyword("Predator"));
+            wolf.AddComponent<SphereCollider>().radius = 0.5f;
+            return wolf;
+        }
+
+        [Fact]
+        public void WarnTree_SequenceAlertsBeforeEachWarnRepeatsItTheSetCountThenMarksTheThreat()
+        {
+            Boot();
+            var wolf = Threat(new Vector3(1.5f, 0f, 0f));
+            var squirrel = Creature<Squirrel>(Vector3.zero, "[{'$type':'Wytchwood.Behaviors.WarnBehavior','MinNumWarnings':2,'MaxNumWarnings':2," +
+                "'WarnAnimation':true,'MinWarningDelay':0.5,'MaxWarningDelay':0.5," +
+                "'behaviorTriggers':[{'$type':'Wytchwood.ProximityTrigger','EntityKeywordNames':['Predator'],'Range':3}]}]");
+            var ai = squirrel.GetComponent<UtilityTreeController>();
+            int warns = 0;
+            string action = null;
+            for (int i = 0; i < 240 && ai.CurrentBehavior?.GetVariable<Vector3>("ThreatPosition") != wolf.transform.position; i++)
+            {
+                UnityHost.RunFrame();
+                if (squirrel.AnimationController.CurrentAction == "warn" && action != "warn")
+                {
+                    warns++;
+                    Assert.NotNull(wolf.GetComponent<Alerted>());
+                }
+                action = squirrel.AnimationController.CurrentAction;
+            }
+            Assert.IsType<Wytchwood.Behaviors.WarnBehavior>(ai.CurrentBehavior);
+            Assert.Equal(wolf.transform.position, ai.CurrentBehavior.GetVariable<Vector3>("ThreatPosition"));
+            Assert.Equal(2, warns);
+            Assert.True(squirrel.IsHostile);
+        }
+
+        // A spell item whose SpellAction applies the effect for a second, cast on the target as Spell.Cast runs it.
+        static void Cast(GameObject target, SpellEffects effect, System.Action<SpellEffectPropertiesHolder> set = null)
+        {
+            var action = Item<Spell>("item_spell_" + effect).gameObject.AddComponent<SpellAction>();
+            action.spellEffectProperty = ScriptableObject.CreateInstance<SpellEffectProperties>();
+            action.spellEffectProperty.spellProperties.effectToApply = effect;
+            action.spellEffectProperty.spellProperties.duration = 1f;
+            set?.Invoke(action.spellEffectProperty.spellProperties);
+            Assert.True(action.GetComponent<Spell>().Cast(target));
+        }
+
+        [Fact]
+        public void SpellEffects_StopSlowTeleportDropShapeshiftChangeTheCreatureThenRevert()
+        {
+            Boot();
+            Random.InitState(5);
+            var squirrel = Creature<Squirrel>(new Vector3(5f, 0f, 5f));
+            var bag = squirrel.gameObject.AddComponent<Inventory>();
+            bag.Slots = new List<InventorySlot> { new InventorySlot(), new InventorySlot() };
+            UnityHost.RunFrames(2);
+            InventoryManager.Instance.AddItem(bag, "item_ing_twig", 2);
+            squirrel.NavMeshAgent.SetDestination(new Vector3(15f, 0f, 5f));
+
+            Cast(squirrel.gameObject, SpellEffects.StopEffect);
+            UnityHost.RunFrame();
+            Vector3 at = squirrel.transform.position;
+            UnityHost.RunFrames(30);
+            Assert.Equal(at, squirrel.transform.position);
+            UnityHost.RunFrames(60);
+            Assert.Null(squirrel.GetComponent<StopEffect>());
+            Assert.True(squirrel.transform.position.x > at.x + 0.5f);
+
+            Cast(squirrel.gameObject, SpellEffects.SlowEffect, p => p.severity = 0.25f);
+            Assert.Equal(0.25f, squirrel.movementMultiplier);
+            UnityHost.RunFrames(30);
+            Assert.InRange(squirrel.movementMultiplier, 0.55f, 0.7f);
+            UnityHost.RunFrames(32);
+            Assert.Null(squirrel.GetComponent<SlowEffect>());
+            Assert.Equal(1f, squirrel.movementMultiplier);
+
+            at = squirrel.transform.position;
+            Cast(squirrel.gameObject, SpellEffects.TeleportEffect, p => p.radius = 3f);
+            Assert.InRange(Vector3.Distance(at, squirrel.transform.position), 0.1f, 3f);
+
+            int twigs = Object.FindObjectsOfType<InventoryItem>().Length;
+            Cast(squirrel.gameObject, SpellEffects.DropRandomEffect);
+            Assert.Equal(1, InventoryManager.Instance.GetItemCountByName(bag, "item_ing_twig"));
+            Assert.Equal(twigs + 1, Object.FindObjectsOfType<InventoryItem>().Length);
+
+            var wolf = Creature<Squirrel>(new Vector3(40f, 0f, 40f));
+            var own = squirrel.GetComponentInChildren<SkeletonAnimation>().skeletonDataAsset;
+            var keywords = squirrel.Entity.Keywords;
+            Cast(squirrel.gameObject, SpellEffects.ShapeShiftEffect, p =>
+            {
+                p.targetEntity = wolf.gameObject;
+                p.keywordsToAssume.Add(Keyword("Predator"));
+            });
+            Assert.Same(wolf.GetComponentInChildren<SkeletonAnimation>().skeletonDataAsset, squirrel.GetComponentInChildren<SkeletonAnimation>().skeletonDataAsset);
+            Assert.Equal("Predator", Assert.Single(squirrel.Entity.Keywords).name);
+            UnityHost.RunFrames(62);
+            Assert.Null(squirrel.GetComponent<ShapeShiftEffect>());
+            Assert.Same(own, squirrel.GetComponentInChildren<SkeletonAnimation>().skeletonDataAsset);
+            Assert.Same(keywords, squirrel.Entity.Keywords);
+        }
+
+        [Fact]
+        public void Puppet_PlacedPuppetIsSteeredWhilePlayerStandsThenRecalledAsItem()
+        {
+            Boot();
+            var puppet = Item<Spell>("item_puppet");
+            puppet.CastStyle = CastStyle.PLACE;
+            puppet.gameObject.AddComponent<NavMeshAgent>();
+            puppet.gameObject.AddComponent<PuppetAction>();
+            Inventory bag = PlayerCharacter.Instance.Inventory;
+            InventoryManager.Instance.AddItem(bag, "item_puppet");
+            UnityHost.RunFrame();
+            Vector3 home = Player.Instance.transform.position;
+
+            PlayerCharacter.Instance.OnPlace(InventoryManager.Instance.GetFirstSlotByName(bag, "item_puppet"));
+            UnityHost.RunFrames(2);
+            var controlled = Assert.Single(Object.FindObjectsOfType<RemoteControlledCharacter>());
+            Assert.Equal(0, InventoryManager.Instance.GetItemCountByName(bag, "item_puppet"));
+            Assert.True(UIGame.Instance.puppetRecallPrompt.activeSelf);
+            Assert.Same(controlled.transform, WytchCamera.Instance.characterToFollow);
+            var input = Rewired.ReInput.players.GetPlayer(0);
+            input.SetAxis(0, 1f);
+            UnityHost.RunFrames(60);
+            input.SetAxis(0, 0f);
+            Assert.True(controlled.transform.position.x > home.x + 1f);
+            Assert.Equal(home, Player.Instance.transform.position);
+
+            input.SetButton(6, true);
+            UnityHost.RunFrames(2);
+            input.SetButton(6, false);
+            Assert.True(controlled == null);
+            Assert.Equal(1, InventoryManager.Instance.GetItemCountByName(bag, "item_puppet"));
+            Assert.False(UIGame.Instance.puppetRecallPrompt.activeSelf);
+            Assert.False(PlayerCharacter.Instance.noMovement);
+        }
+        static GameObject Body(string name, Transform parent, Vector3 at)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.transform.position = at;
+            go.AddComponent<Rigidbody>().useGravity = false;
+            return go;
+        }
+
+        [Fact]
+        public void Fishing_BaitOnWaterHooksFishWhoseStaminaRunsOutUnderTensionThenCatchSpawnsFromTable()
+        {
+            Boot();
+            Player player = Player.Instance;
+            Vector3 water = player.transform.position + new Vector3(0f, 0f, 6f);
+            NavMesh.SetArea(new Bounds(water, new Vector3(10f, 1f, 8f)), NavMesh.GetAreaFromName("Water"));
+            new GameObject("GroundRenderer").AddComponent<GroundRenderer>();
+            var manager = new GameObject("FishingManager").AddComponent<FishingManager>();
+            manager.FishingSplashPrefab = UnityHost.CreatePrefab("splash");
+            manager.StaminaLowerRate = 2f;
+            // The shore: a fishable area around the player, its body of water stocked for the bait.
+            var shore = new GameObject("Shore");
+            shore.transform.position = player.transform.position;
+            var box = shore.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(20f, 4f, 20f);
+            var area = shore.AddComponent<Area>();
+            area.AreaName = "shore";
+            area.Tags.Add("fishable");
+            var worm = UnityHost.CreatePrefab("bait_worm");
+            UnityHost.RegisterResource("Entities/items/Placeholder_Fishing/Items/bait_worm", worm);
+            var table = ScriptableObject.CreateInstance<FishingLootTable>();
+            table.fishes.Add(new FishingCells { BaitObject = worm, FishObject = Item<InventoryItem>("item_fish_trout").gameObject });
+            Engine.Instance.CurrentSceneProperties.bodyOfWater = new List<FishingSpot> { new FishingSpot { fishingAreasConnectedToWater = { area }, table = table } };
+            UnityHost.RunFrames(3);
+            player.gameObject.AddComponent<FishingSpotFinder>().FindSpot("bait_worm");
+
+            // The bait as it lands: graphics, the underwater eye the player steers and the hook the fish bites.
+            var bait = new GameObject("Bait");
+            bait.SetActive(false);
+            bait.transform.position = water;
+            var fishBait = bait.AddComponent<FishBait>();
+            bait.AddComponent<Throwable>();
+            fishBait.GraphicsObj = new GameObject("Graphics");
+            fishBait.GraphicsObj.transform.SetParent(bait.transform, false);
+            fishBait.UnderwaterEyeObj = Body("Eye", bait.transform, water);
+            fishBait.EyeBody = fishBait.UnderwaterEyeObj.GetComponent<Rigidbody>();
+            fishBait.UnderwaterHookObj = Body("Hook", bait.transform, water);
+            fishBait.UnderwaterHookObj.AddComponent<Entity>().Keywords.Add(Keyword("FishBait"));
+            fishBait.UnderwaterHookObj.AddComponent<SphereCollider>().radius = 0.2f;
+            fishBait.LineRenderer = bait.AddComponent<LineRenderer>();
+            bait.SetActive(true);
+            UnityHost.RunFrames(2);
+            Assert.Same(fishBait, manager.FishBait);
+            Assert.True(TimeManager.Instance.IsTimeFrozen);
+
+            var fish = Creature<FishCharacter>(water + new Vector3(0f, 0f, 3f), "[{'$type':'Wytchwood.Behaviors.FishEatBaitBehavior','LungeDistance':1," +
+                "'behaviorTriggers':[{'$type':'Wytchwood.ProximityTrigger','EntityKeywordNames':['FishBait'],'Range':5}]}]");
+            fish.gameObject.AddComponent<Rigidbody>().useGravity = false;
+            var stamina = fish.gameObject.AddComponent<Stamina>();
+            for (int i = 0; i < 300 && !manager.IsHooked; i++)
+                UnityHost.RunFrame();
+            Assert.True(fish.IsHooked);
+            Assert.Same(fish, manager.FishCharacter);
+            Assert.Empty(fishBait.UnderwaterHookObj.GetComponent<Entity>().Keywords);
+
+            // The player pulls the eye away until the line is taut: the fish tires and is caught.
+            fishBait.UnderwaterEyeObj.transform.position = fishBait.UnderwaterHookObj.transform.position + new Vector3(2.5f, 0f, 0f);
+            UnityHost.RunFrames(20);
+            Assert.True(stamina.Percent < 1f);
+            Assert.False(fish.IsCaught);
+            for (int i = 0; i < 120 && !fish.IsCaught; i++)
+                UnityHost.RunFrame();
+            Assert.True(fish.IsCaught);
+            Assert.InRange(stamina.Percent, 0f, manager.StaminaCatchThreshold);
+
+            Rewired.ReInput.players.GetPlayer(0).SetButton(RewiredActions.INTERACT, true);
+            UnityHost.RunFrames(2);
+            Assert.True(fish == null);
+            Assert.False(manager.IsFishing);
+            Assert.False(TimeManager.Instance.IsTimeFrozen);
+            Assert.Contains(Object.FindObjectsOfType<InventoryItem>(), i => i.name == "item_fish_trout");
         }
     }
 }

@@ -34,6 +34,7 @@ namespace Wytchwood.Tests
             I2.Loc.LocalizationManager.Reset();
             UnityEngine.AI.NavMesh.ClearAreas();
             typeof(Wytchwood.WytchLocalize).GetField("_languageSource", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            typeof(Wytchwood.PlayerCharacter).GetField("cheatGodMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         }
     }
 }

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Wytchwood.Tests
 {
-    // Jobs 26 quests, 31 dialog, 34 audio, 36 localisation.
+    // Jobs 26 quests, 29 map, 30 inspector, 31 dialog, 34 audio, 36 localisation.
     public class StoryTests : GameTest
     {
         [Fact]
@@ -61,6 +61,235 @@ namespace Wytchwood.Tests
             Assert.False(quest.GameSet_Added);
             UnityHost.RunFrames(70);
             Assert.True(quest.GameSet_Added);
+        }
+
+        [Fact]
+        public void QuestHud_ShowsNewQuestThenTracksItsObjectiveAndTicksItOff()
+        {
+            Boot();
+            var hud = UIGame.Instance.questInfoUpdate;
+            var find = Asset<WytchQuestObjective>("Obj_FindRaven");
+            find.DisplayName = "Find the raven";
+            var feed = Asset<WytchQuestObjective>("Obj_Feed");
+            feed.DisplayName = "Feed it";
+            var quest = AddQuest("QuestRaven", find, feed);
+            quest.DisplayName = "The Raven";
+
+            Event(e => e.AddQuest = quest).DoEvent();
+            UnityHost.RunFrames(90);
+            Assert.Equal("The Raven", hud.newQuestTitle.text);
+            Assert.True(hud.newQuestPanel.gameObject.activeSelf);
+            UnityHost.RunFrames(600);
+            Assert.False(hud.newQuestPanel.gameObject.activeSelf);
+            Assert.Equal("The Raven", hud.questName.text);
+            Assert.Equal("Find the raven", hud.mainObjective.objectiveText.text);
+
+            Event(e => e.CompleteObjective = find).DoEvent();
+            UnityHost.RunFrames(90);
+            Assert.True(hud.mainObjective.checkMark.enabled);
+            UnityHost.RunFrames(120);
+            Assert.Equal("Feed it", hud.mainObjective.objectiveText.text);
+        }
+
+        [Fact]
+        public void Journal_OpenedByInputListsAddedQuestsWithTrackedObjectives()
+        {
+            Boot();
+            var journal = UIJournal.Instance;
+            var goat = Engine.Quests["QuestGoat"];
+            var find = Asset<WytchQuestObjective>("Obj_FindRaven");
+            find.DisplayName = "Find the raven";
+            var raven = AddQuest("QuestRaven", find);
+            raven.DisplayName = "The Raven";
+            Event(e => e.AddQuest = goat).DoEvent();
+            Event(e => e.AddQuest = raven).DoEvent();
+            Event(e => e.CompleteObjective = goat.ObjectiveSequence[0]).DoEvent();
+            UnityHost.RunFrames(180); // the scene's fade-in ends and the player's input goes live
+
+            Press(102);
+            Assert.Equal(Focus.JOURNAL, UIManager.Instance.Focus);
+            var entries = journal.InProgressQuestEntryListRect.GetComponentsInChildren<JournalQuestEntry>();
+            Assert.Equal(new[] { "The Raven", "The Goat" }, Array.ConvertAll(entries, e => e.questName.text));
+            Assert.True(entries[0].tracked);
+            Press(ActionID.UISelectDown);
+            Assert.Equal("The Goat", journal.QuestInfoTitle.text);
+            Assert.Equal("Visit the forest", journal.MainObjectiveListRect.GetComponentInChildren<JournalObjective>().ObjectiveTitleText.text);
+            Assert.Equal("Find the goat", journal.CompletedObjectiveListRect.GetComponentInChildren<JournalObjective>().ObjectiveTitleText.text);
+            Press(60); // track
+            Assert.True(entries[1].tracked && !entries[0].tracked);
+            Assert.Same(goat, Engine.Instance.CurrentQuest);
+            Assert.Same(goat.ObjectiveSequence[1], Engine.Instance.CurrentObjective);
+
+            Press(ActionID.UICancel);
+            Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
+        }
+
+        [Fact]
+        public void Map_RecordsVisitedPlacesThenOpenedShowsTitleIconInfoAndTeleportsToTheCursor()
+        {
+            Boot();
+            UnityHost.RunFrames(180);
+            MapEntity("Well", new Vector3(22f, 0f, 5f));
+            var visited = SaveManager.Instance.GetData<MapInformationData>(Scenes.WitchHouse + "_map", Scenes.WitchHouse).visitedPositions;
+            var player = Player.Instance.transform;
+            player.position = new Vector3(20f, 0f, 0f);
+            UnityHost.RunFrames(100);
+            player.position = new Vector3(24f, 0f, 0f); // too near the last place to record
+            UnityHost.RunFrames(100);
+            Assert.Equal(new[] { new Vector3(20f, 0f, 0f) }, visited);
+
+            Press(87);
+            var map = UIMap.Instance;
+            Assert.Equal(Focus.MAP, UIManager.Instance.Focus);
+            Assert.Equal("Witch House", map.mapTitle.text);
+            var well = Array.Find(map.MapIconParent.GetComponentsInChildren<MapIcon>(), i => i.ReferenceObjectEntity != null);
+            Input.mousePosition = well.RectTransform.position;
+            UnityHost.RunFrames(2);
+            Assert.Equal("Well", map.infoPane.entityName.text);
+            MBEvents.MBConsole.ExecuteLine("Teleport");
+            Assert.True(Vector3.Distance(new Vector3(22f, 0f, 5f), player.position) < 1f, player.position.ToString());
+            MBEvents.MBConsole.ExecuteLine("ShowAllMap");
+            Assert.Null(map.MapImage.material);
+            MBEvents.MBConsole.ExecuteLine("ResetMap");
+            Assert.Same(map.GetComponent<CreateFogMask>().Material, map.MapImage.material);
+        }
+
+        [Fact]
+        public void MapIcons_HiddenUntilAVisitedPlaceIsNearUnlessPermanent()
+        {
+            Boot();
+            UnityHost.RunFrames(180);
+            MapEntity("Tower", new Vector3(-30f, 0f, -30f));
+            MapEntity("Shrine", new Vector3(30f, 0f, 30f)).GetComponent<MapIconHandler>().permanent = true;
+            Press(87);
+            Assert.Equal(new[] { "Shrine" }, ShownIcons());
+            Press(ActionID.UICancel);
+            Player.Instance.transform.position = new Vector3(-25f, 0f, -25f);
+            UnityHost.RunFrames(100);
+            Press(87);
+            Assert.Equal(new[] { "Shrine", "Tower" }, ShownIcons());
+        }
+
+        [Fact]
+        public void Inspector_CursorOnACreatureShowsItsCardAndTeachesOnlyUnhiddenWeaknessRecipes()
+        {
+            Boot();
+            UnityHost.RunFrames(180);
+            var raven = new GameObject("Raven");
+            raven.transform.position = Player.Instance.transform.position + new Vector3(2f, 0f, 1f);
+            raven.AddComponent<SphereCollider>().radius = 0.5f;
+            var entity = raven.AddComponent<Entity>();
+            entity.DisplayName = "Raven";
+            entity.Lore = "A clever bird.";
+            entity.tieredWeaknesses.Add(Weakness("item_food_seeds", "Seeds"));
+            entity.tieredWeaknesses.Add(Weakness("item_potion_sleep", "Sleep Potion", Asset<WytchQuestObjective>("Obj_Secret")));
+
+            Press(31);
+            Assert.Equal(Focus.INSPECTOR, UIManager.Instance.Focus);
+            Input.mousePosition = WytchCamera.Instance.CameraComponent.WorldToScreenPoint(raven.transform.position);
+            UnityHost.RunFrames(30);
+            var card = UIInspector.Instance.InspectorCard;
+            Assert.True(card.gameObject.activeSelf);
+            Assert.Equal("Raven", card.inspectorName.text);
+            Assert.Equal("A clever bird.", card.loreText.text);
+            Assert.Equal(new[] { "Seeds", "Unknown" }, Array.ConvertAll(card.vulnerabilities.GetComponentsInChildren<TextMeshProUGUI>(), t => t.text));
+            Assert.Contains("item_food_seeds", Player.Instance.Character.DiscoveredRecipes);
+            Assert.DoesNotContain("item_potion_sleep", Player.Instance.Character.DiscoveredRecipes);
+
+            Input.mousePosition = Vector3.zero; // the cursor moved away: the card goes
+            UnityHost.RunFrames(5);
+            Assert.False(card.gameObject.activeSelf);
+            Assert.Null(UIInspector.Instance.currentSelectedEntity);
+            Press(31);
+            Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
+        }
+
+        [Fact]
+        public void Barks_OneBubbleABarkerReplacedOnlyWhenInterruptingAndTimedOut()
+        {
+            Boot();
+            var barks = UIGame.Instance.NPCBarks;
+            var wytch = Player.Instance.gameObject;
+            UIGame.Instance.Event_AddBark.Run(Bark("Hmm."), wytch, true);
+            UIGame.Instance.Event_AddBark.Run(Bark("Ignored."), wytch, false);
+            UnityHost.RunFrame();
+            Assert.Equal(new[] { "Hmm." }, BarkTexts(barks));
+            UIGame.Instance.Event_AddBark.Run(Bark("Oh!"), wytch, true);
+            UnityHost.RunFrame();
+            Assert.Equal(new[] { "Oh!" }, BarkTexts(barks));
+            UnityHost.RunFrames(200);
+            Assert.Empty(BarkTexts(barks));
+        }
+
+        [Fact]
+        public void ConsoleMessages_QueuedOneAtATimeDuplicatesDroppedAndTimedOut()
+        {
+            Boot();
+            var console = UIGame.Instance.GameConsole;
+            console.AddConsoleMessage("Found a twig", ConsoleMessageType.Default);
+            console.AddConsoleMessage("Found a twig", ConsoleMessageType.Default);
+            console.AddConsoleMessage("Found a mushroom", ConsoleMessageType.Default);
+            UnityHost.RunFrame();
+            Assert.Equal(new[] { "Found a twig" }, ShownMessages(console));
+            UnityHost.RunFrames(330);
+            Assert.Equal(new[] { "Found a mushroom" }, ShownMessages(console));
+            UnityHost.RunFrames(330);
+            Assert.Empty(ShownMessages(console));
+        }
+
+        [Fact]
+        public void Camera_FollowsThePlayerUnlessFrozenAndFlashFadesOut()
+        {
+            Boot();
+            UnityHost.RunFrames(180);
+            var cam = WytchCamera.Instance;
+            var player = Player.Instance.transform;
+            var offset = new Vector3(0f, cam.height, -cam.distance);
+            Assert.True(cam.distance > 0f);
+            Assert.True(Vector3.Distance(player.position + offset, cam.transform.position) < 0.5f);
+
+            Engine.Instance.Event_CameraFreeze.Run(true);
+            var frozenAt = cam.transform.position;
+            player.position += new Vector3(6f, 0f, 0f);
+            UnityHost.RunFrames(30);
+            Assert.Equal(frozenAt, cam.transform.position);
+            Engine.Instance.Event_CameraFreeze.Run(false);
+            UnityHost.RunFrames(180);
+            Assert.True(Vector3.Distance(player.position + offset, cam.transform.position) < 0.5f);
+
+            Engine.Instance.Event_CameraFlash.Run(0.5f);
+            Assert.NotNull(cam.CameraComponent.GetComponent<UnityStandardAssets.ImageEffects.ScreenOverlay>());
+            UnityHost.RunFrames(60);
+            Assert.Null(cam.CameraComponent.GetComponent<UnityStandardAssets.ImageEffects.ScreenOverlay>());
+        }
+
+        [Fact]
+        public void Storybook_PagesShownInTurnByConfirmThenEventsAfterAndBackToGame()
+        {
+            Boot();
+            UnityHost.RunFrames(180);
+            var book = UIStorybook.Instance;
+            var story = Asset<WytchStorybook>("Story_Intro");
+            foreach (var text in new[] { "Once upon a time.", "The end." })
+                story.Pages.Add(new StorybookPages { paragraphs = new List<StorybookParagraph> { new StorybookParagraph { Text = text } } });
+            int after = 0;
+            story.DoEventsAfter.Add(Event(e => e.CallMethod.AddListener(() => after++)));
+
+            Event(e => e.StartStorybookSequence = story).DoEvent();
+            Assert.Equal(Focus.STORYBOOK, UIManager.Instance.Focus);
+            Assert.Equal("Once upon a time.\n\n", book.displayText.text);
+            UnityHost.RunFrames(600);
+            Assert.Equal(book.displayText.text.Length, book.displayText.maxVisibleCharacters);
+            Press(ActionID.UIConfirm);
+            UnityHost.RunFrames(300);
+            Assert.Equal("The end.\n\n", book.displayText.text);
+            Assert.Equal(0, after);
+            Press(ActionID.UIConfirm);
+            Press(ActionID.UIConfirm);
+            Press(ActionID.UIConfirm);
+            UnityHost.RunFrames(600);
+            Assert.Equal(1, after);
+            Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
         }
 
         [Fact]
@@ -168,10 +397,61 @@ namespace Wytchwood.Tests
             Assert.Equal("French", LocalizationManager.CurrentLanguage);
         }
 
+        // An entity with a map icon, its icon placed from the map's lower left corner.
+        static Entity MapEntity(string name, Vector3 at)
+        {
+            var icon = UnityHost.CreatePrefab("MapIcon");
+            icon.AddComponent<RectTransform>().anchorMin = Vector2.zero;
+            icon.GetComponent<RectTransform>().anchorMax = Vector2.zero;
+            icon.AddComponent<MapIcon>();
+            var go = new GameObject(name);
+            go.transform.position = at;
+            go.AddComponent<MapIconHandler>().MapIconPrefab = icon;
+            var entity = go.AddComponent<Entity>();
+            entity.DisplayName = name;
+            return entity;
+        }
+
+        static string[] ShownIcons()
+        {
+            var icons = Array.FindAll(UIMap.Instance.MapIconParent.GetComponentsInChildren<MapIcon>(), i => i.ReferenceObjectEntity != null);
+            var names = Array.ConvertAll(icons, i => i.ReferenceObjectEntity.name);
+            Array.Sort(names);
+            return names;
+        }
+
+        // A weakness to an item that has a recipe, hidden until the given objectives are complete.
+        static TieredWeakness Weakness(string name, string displayName, params WytchQuestObjective[] hiddenUntil)
+        {
+            var item = UnityHost.CreatePrefab(name);
+            item.AddComponent<Entity>().DisplayName = displayName;
+            item.AddComponent<Recipe>();
+            var weakness = new TieredWeakness { item = item.AddComponent<InventoryItem>() };
+            weakness.hiddenUntilCompleted.AddRange(hiddenUntil);
+            return weakness;
+        }
+
         static void Boot()
         {
             Scenes.Register();
             Scenes.Boot();
+        }
+
+        static BarkEntry Bark(string text)
+        {
+            var bark = Asset<BarkEntry>("Bark_" + text);
+            bark.barkText = text;
+            return bark;
+        }
+
+        static string[] BarkTexts(NPCBarks barks)
+        {
+            return Array.ConvertAll(barks.GetComponentsInChildren<Bark>(), b => b.BarkText.text);
+        }
+
+        static string[] ShownMessages(GameConsole console)
+        {
+            return Array.ConvertAll(console.GetComponentsInChildren<TextMeshProUGUI>(), t => t.text);
         }
 
         static int Twigs()

@@ -62,10 +62,12 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        // Newest first (the game relies on it: a thrown FishBait updates before the scene's FishingManager).
         static void Each(string message)
         {
-            foreach (var mb in behaviours.ToArray())
-                if (mb.started && mb.isActiveAndEnabled) mb.Message(message);
+            var all = behaviours.ToArray();
+            for (int i = all.Length - 1; i >= 0; i--)
+                if (all[i].started && all[i].isActiveAndEnabled) all[i].Message(message);
         }
 
         static void RunInvokes()

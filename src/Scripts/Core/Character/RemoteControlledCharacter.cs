@@ -78,7 +78,7 @@ namespace Wytchwood
 
 			if (rwPlayer.GetButtonDown(6))
 			{
-				MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffect(
+				if (deathParticleEffect) MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffect(
 						gameObject,
 						deathParticleEffect.name
 						);
@@ -219,7 +219,7 @@ namespace Wytchwood
 
 			puppetRemoved = true;
 
-			MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffect(
+			if (deathParticleEffect) MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffect(
 					gameObject,
 					deathParticleEffect.name
 					);
@@ -264,7 +264,7 @@ namespace Wytchwood
 
 			puppetRemoved = true;
 
-			MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffect(
+			if (deathParticleEffect) MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffect(
 					gameObject,
 					deathParticleEffect.name
 					);

@@ -615,6 +615,7 @@ namespace Wytchwood
             UpdateMapView();
             UpdateMapZoom();
             PopulateIcons();
+            UpdateHiddenIcons();
             SetupIcons();
             FocusMapToPlayer();
             OverlayImage.color = Color.black;

@@ -1,0 +1,375 @@
+using System.Collections.Generic;
+using System.Linq;
+using MBEvents;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.AI;
+using Wytchwood.Example;
+using Xunit;
+
+namespace Wytchwood.Tests
+{
+    // Jobs 10-15, 17, 21, 37: targeting, pickup, inventories, containers, crafting, spells, loot, damage, generators.
+    public class ItemTests : GameTest
+    {
+        const string Twig = "item_ing_twig", Mushroom = "item_ing_mushroom", Lantern = "item_tool_lamp";
+
+        public ItemTests()
+        {
+            Scenes.Register();
+            Scenes.Boot();
+            for (int i = 0; i < 600 && (Engine.Instance.FadingInScene || !string.IsNullOrEmpty(Wytch.AnimationController.CurrentAction)); i++)
+                UnityHost.RunFrame();
+            NewItem(Lantern);
+        }
+
+        static PlayerCharacter Wytch => PlayerCharacter.Instance;
+
+        static int Count(Inventory inventory, string item) => InventoryManager.Instance.GetItemCountByName(inventory, item);
+
+        static List<InventoryItem> InWorld(string item) =>
+            Object.FindObjectsOfType<InventoryItem>().Where(i => i.name == item && !Engine.Items.ContainsValue(i)).ToList();
+
+        static Inventory Chest(int slots, string item = null, int quantity = 0)
+        {
+            var go = new GameObject("chest");
+            go.AddComponent<Entity>().DisplayName = "Chest";
+            var inventory = go.AddComponent<Inventory>();
+            inventory.Slots = Enumerable.Range(0, slots).Select(i => new InventorySlot()).ToList();
+            var container = go.AddComponent<ItemContainer>();
+            container.UINumColumns = slots;
+            container.UINumRows = 1;
+            if (item != null)
+                InventoryManager.Instance.AddItem(inventory, item, quantity);
+            UnityHost.RunFrames(2);
+            return inventory;
+        }
+
+        // A prefab registered with the engine as the boot registers items.
+        static InventoryItem NewItem(string name, bool ingredient = false)
+        {
+            var go = UnityHost.CreatePrefab(name);
+            go.AddComponent<Entity>().DisplayName = name;
+            var item = go.AddComponent<InventoryItem>();
+            item.IsIngredient = ingredient;
+            item.MaxStack = 99;
+            Engine.Items[name] = item;
+            return item;
+        }
+
+        static Character Creature(Vector3 at)
+        {
+            var go = new GameObject("rabbit");
+            go.SetActive(false);
+            go.transform.position = at;
+            go.AddComponent<Entity>().DisplayName = "Rabbit";
+            go.AddComponent<NavMeshAgent>();
+            var character = go.AddComponent<Character>();
+            character.CharacterProperties = ScriptableObject.CreateInstance<CharacterProperties>();
+            var spine = new GameObject("Spine");
+            spine.transform.SetParent(go.transform);
+            var skeleton = spine.AddComponent<SkeletonAnimation>();
+            var data = new Spine.SkeletonData { Name = "rabbit" };
+            data.AddBone("root");
+            data.AddAnimation("idle", 1f);
+            skeleton.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+            skeleton.skeletonDataAsset.skeletonData = data;
+            var animation = spine.AddComponent<SpineAnimationController>();
+            animation.SkeletonAnimation = skeleton;
+            animation.SideCount = AnimationSideCount.OneSided;
+            animation.StartRootAnimation = "idle";
+            go.SetActive(true);
+            UnityHost.RunFrames(2);
+            return character;
+        }
+
+        // The player's action animation carrying the spine event the game's code waits for.
+        static void PlayerAnimation(string name, string spineEvent)
+        {
+            var data = Wytch.AnimationController.SkeletonAnimation.skeletonDataAsset.skeletonData;
+            if (data.FindAnimation(name) == null)
+                data.AddAnimation(name, 0.5f).AddEvent(0.2f, spineEvent);
+        }
+
+        [Fact]
+        public void Target_NearestInteractableIsTargetedAndFarOneWalkedTo()
+        {
+            var twigs = InWorld(Twig).OrderBy(t => Vector3.Distance(t.transform.position, Wytch.transform.position)).ToList();
+            UnityHost.RunFrames(5);
+            Assert.Equal(twigs[0].Entity, Player.Instance.TargetEntity);
+
+            Wytch.NavMeshAgent.Warp(twigs[0].transform.position + new Vector3(0f, 0f, 8f));
+            UnityHost.RunFrames(2);
+            Player.Instance.Event_OnInteractButtonDown.Run();
+            Assert.True(Player.Instance.IsMovingToInteract);
+        }
+
+        [Fact]
+        public void PickUp_IngredientGoesToHiddenInventoryToolToToolInventory()
+        {
+            var twig = InWorld(Twig)[0];
+            int before = Count(Wytch.HiddenPlayerInventory, Twig);
+            PlayerAnimation("pickup_front", "pickup_grab");
+            Wytch.StartPickup(twig.gameObject);
+            UnityHost.RunFrames(120);
+            Assert.Equal(before + 1, Count(Wytch.HiddenPlayerInventory, Twig));
+            Assert.True(twig == null);
+
+            var lantern = Object.Instantiate(Engine.Items[Lantern]);
+            Assert.True(InteractionManager.Instance.Interact(Wytch.gameObject, lantern.gameObject, false));
+            UnityHost.RunFrames(2);
+            Assert.Equal(1, Count(Wytch.Inventory, Lantern));
+            Assert.Equal(0, Count(Wytch.HiddenPlayerInventory, Lantern));
+        }
+
+        [Fact]
+        public void AddItem_StacksByMaxStackAndDropsOverflow()
+        {
+            Engine.Items[Lantern].MaxStack = 2;
+            var chest = Chest(2);
+            InventoryManager.Instance.AddItem(chest, Lantern, 2);
+            InventoryManager.Instance.AddItem(chest, Lantern, 1);
+            Assert.Equal(new[] { 2, 1 }, chest.Slots.Select(s => s.Quantity));
+            Assert.False(InventoryManager.Instance.CanAddItem(chest, Lantern, 2));
+
+            InventoryManager.Instance.AddItem(chest, Lantern, 2);
+            Assert.Equal(new[] { 2, 1 }, chest.Slots.Select(s => s.Quantity));
+            Assert.Single(InWorld(Lantern));
+        }
+
+        [Fact]
+        public void ConsoleSpawnItem_PutsItemAtPlayerAndRejectsUnknownName()
+        {
+            var lines = new List<string>();
+            MBConsole.LineAdded += (line, color) => lines.Add(line);
+            var scene = InWorld(Mushroom);
+            MBConsole.ExecuteLine("console_SpawnItem Toadstool");
+            MBConsole.ExecuteLine("console_SpawnItem Mushroom");
+            Assert.Contains(lines, l => l.Contains("No item display name found"));
+            var spawned = InWorld(Mushroom).Except(scene).ToList();
+            Assert.Single(spawned);
+            Assert.Equal(Wytch.transform.position, spawned[0].transform.position);
+        }
+
+        [Fact]
+        public void Container_VillagerTakesItemsFromStorage()
+        {
+            var chest = Chest(3, Mushroom, 3);
+            var villager = Creature(Vector3.zero);
+            var pouch = villager.gameObject.AddComponent<Inventory>();
+            pouch.Slots = new List<InventorySlot> { new InventorySlot(pouch, 0) };
+            villager.GetType().GetField("inventory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(villager, pouch);
+            var take = villager.gameObject.AddComponent<TakeItemFromStorage>();
+            take.ItemName = Mushroom;
+            take.Quantity = 2;
+
+            Assert.True(InteractionManager.Instance.Interact(villager.gameObject, chest.gameObject));
+            Assert.Equal(1, Count(chest, Mushroom));
+            Assert.Equal(2, Count(pouch, Mushroom));
+        }
+
+        [Fact]
+        public void StoragePanel_OpenedChestGivesIngredientToSackAndToolToItemBar()
+        {
+            var chest = Chest(2, Mushroom, 3);
+            InventoryManager.Instance.AddItem(chest, Lantern, 1);
+            int mushrooms = Count(Wytch.HiddenPlayerInventory, Mushroom);
+            Assert.True(InteractionManager.Instance.Interact(Wytch.gameObject, chest.gameObject));
+            UnityHost.RunFrames(2);
+            Assert.Equal(Focus.CONTAINER, UIManager.Instance.Focus);
+            Assert.Same(chest, UIContainer.Instance.StoragePanel.Inventory);
+
+            UIManager.Instance.Event_InputConfirm.Run();
+            Assert.Equal(mushrooms + 3, Count(Wytch.HiddenPlayerInventory, Mushroom));
+            UIManager.Instance.Event_InputSelectRight.Run();
+            UIManager.Instance.Event_InputConfirm.Run();
+            UnityHost.RunFrames(60);
+            Assert.Equal(1, Count(Wytch.Inventory, Lantern));
+            Assert.All(chest.Slots, s => Assert.True(s.IsEmpty));
+
+            UIManager.Instance.Event_InputCancel.Run();
+            Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
+        }
+
+        [Fact]
+        public void Sack_ConfirmMovesItemFromItemBarToToolInventory()
+        {
+            InventoryManager.Instance.AddItem(Wytch.Inventory, Lantern, 1, 0);
+            UIGame.Instance.UIEvent_Inventory();
+            UnityHost.RunFrames(2);
+            Assert.Equal(Focus.SACK, UIManager.Instance.Focus);
+
+            UIManager.Instance.Event_InputConfirm.Run();
+            UIManager.Instance.Event_InputSelectDown.Run();
+            UIManager.Instance.Event_InputConfirm.Run();
+            Assert.Equal(0, Count(Wytch.Inventory, Lantern));
+            Assert.Equal(1, Count(Wytch.PlayerToolInventory, Lantern));
+
+            UIManager.Instance.Event_InputCancel.Run();
+            Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
+        }
+
+        [Fact]
+        public void Craft_RemovesIngredientsAddsItemAndRefusesWhenShort()
+        {
+            var broom = NewItem("item_tool_broom");
+            var recipe = broom.gameObject.AddComponent<Recipe>();
+            recipe.RequiredIngredients.Add(Engine.Items[Twig].gameObject);
+            recipe.RequiredIngredients.Add(Engine.Items[Twig].gameObject);
+            recipe.RequiredIngredients.Add(Engine.Items[Mushroom].gameObject);
+            InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Twig, 3);
+            InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Mushroom, 1);
+            int twigs = Count(Wytch.HiddenPlayerInventory, Twig);
+
+            Assert.True(Player.Instance.Character.OnCraft(recipe));
+            Assert.Equal(twigs - 2, Count(Wytch.HiddenPlayerInventory, Twig));
+            Assert.Equal(0, Count(Wytch.HiddenPlayerInventory, Mushroom));
+            Assert.Equal(1, Count(Wytch.Inventory, "item_tool_broom"));
+
+            Assert.False(Player.Instance.Character.OnCraft(recipe));
+            Assert.Equal(twigs - 2, Count(Wytch.HiddenPlayerInventory, Twig));
+            Assert.Equal(1, Count(Wytch.Inventory, "item_tool_broom"));
+        }
+
+        [Fact]
+        public void PickUp_RecipeItemTeachesItsRecipeAndIngredientRecipes()
+        {
+            var dust = NewItem("item_ing_dust", true);
+            dust.gameObject.AddComponent<Recipe>().RequiredIngredients.Add(Engine.Items[Twig].gameObject);
+            var potion = NewItem("item_potion");
+            potion.gameObject.AddComponent<Recipe>().RequiredIngredients.Add(dust.gameObject);
+            var found = Object.Instantiate(potion);
+            InteractionManager.Instance.Interact(Wytch.gameObject, found.gameObject, false);
+            UnityHost.RunFrames(2);
+            Assert.Contains("item_potion", Wytch.DiscoveredRecipes);
+            Assert.Contains("item_ing_dust", Wytch.DiscoveredRecipes);
+        }
+
+        [Fact]
+        public void CastSpell_PutsEffectOnCreatureForDurationAndConsumesItem()
+        {
+            var sleep = NewItem("item_spell_sleep");
+            var spell = sleep.gameObject.AddComponent<Spell>();
+            spell.CastStyle = CastStyle.CAST;
+            var action = sleep.gameObject.AddComponent<SpellAction>();
+            action.spellEffectProperty = ScriptableObject.CreateInstance<SpellEffectProperties>();
+            action.spellEffectProperty.spellProperties.effectToApply = SpellEffects.SleepEffect;
+            action.spellEffectProperty.spellProperties.duration = 2f;
+            InventoryManager.Instance.AddItem(Wytch.PlayerToolInventory, "item_spell_sleep", 2);
+            var slot = InventoryManager.Instance.GetFirstSlotByName(Wytch.PlayerToolInventory, "item_spell_sleep");
+            var rabbit = Creature(Wytch.transform.position + Vector3.right);
+            PlayerAnimation("spellcast_front", "spellcast");
+
+            Wytch.AnimationController.SetAction("spellcast_front", slot, rabbit.gameObject);
+            UnityHost.RunFrames(30);
+            Assert.NotNull(rabbit.GetComponent<SleepEffect>());
+            Assert.True(rabbit.IsSleeping);
+            Assert.Equal(1, slot.Quantity);
+
+            UnityHost.RunFrames(150);
+            Assert.Null(rabbit.GetComponent<SleepEffect>());
+            Assert.False(rabbit.IsSleeping);
+        }
+
+        LootTable Table(params LootTableEntry[] entries)
+        {
+            var table = ScriptableObject.CreateInstance<LootTable>();
+            table.Entries = entries.ToList();
+            return table;
+        }
+
+        [Fact]
+        public void LootDrop_SpawnsEntriesByChanceAndConditions()
+        {
+            var rabbit = Creature(new Vector3(10f, 0f, 10f));
+            var loot = rabbit.gameObject.AddComponent<Loot>();
+            loot.LootTable = Table(
+                new LootTableEntry { Item = Engine.Items[Mushroom].gameObject, NumToSpawn = 1, Chance = 1f, Conditions = new List<DropCondition> { ScriptableObject.CreateInstance<DropIfSleeping>() } },
+                new LootTableEntry { Item = Engine.Items[Lantern].gameObject, NumToSpawn = 1, Chance = 0f, Conditions = new List<DropCondition>() });
+
+            var scene = InWorld(Mushroom);
+            Assert.False(LootManager.Instance.Drop(rabbit.transform.position, loot, rabbit.gameObject));
+            Assert.Empty(InWorld(Mushroom).Except(scene));
+
+            rabbit.SetSleep(true);
+            Assert.True(LootManager.Instance.Drop(rabbit.transform.position, loot, rabbit.gameObject));
+            Assert.Single(InWorld(Mushroom).Except(scene));
+            Assert.Empty(InWorld(Lantern));
+        }
+
+        [Fact]
+        public void DropLootOnInteract_DropsOncePerDay()
+        {
+            var bush = new GameObject("bush");
+            bush.SetActive(false);
+            bush.AddComponent<Entity>().DisplayName = "Bush";
+            bush.AddComponent<Loot>().LootTable = Table(new LootTableEntry { Item = Engine.Items[Mushroom].gameObject, NumToSpawn = 1, Chance = 1f, Conditions = new List<DropCondition>() });
+            bush.AddComponent<LootDropConditions>().OneDropPerDay = true;
+            bush.AddComponent<DropLootOnInteract>();
+            bush.SetActive(true);
+            UnityHost.RunFrames(2);
+            var scene = InWorld(Mushroom);
+
+            Assert.True(InteractionManager.Instance.Interact(Wytch.gameObject, bush));
+            Assert.Single(InWorld(Mushroom).Except(scene));
+            Assert.False(InteractionManager.Instance.CanInteract(Wytch.gameObject, bush));
+            InteractionManager.Instance.Interact(Wytch.gameObject, bush);
+            Assert.Single(InWorld(Mushroom).Except(scene));
+        }
+
+        [Fact]
+        public void TakeDamage_LowersHealthProtectionBlocksDeathDropsItemsAndReturnsHome()
+        {
+            var health = Wytch.Health;
+            Wytch.TakeDamage(2);
+            Assert.Equal(health.max - 2, health.Current);
+            Wytch.TakeDamage(1);
+            Assert.Equal(health.max - 2, health.Current);
+
+            UnityHost.RunFrames(90);
+            Wytch.gameObject.AddComponent<ProtectionEffect>();
+            Wytch.TakeDamage(1);
+            UnityHost.RunFrame();
+            Assert.Equal(health.max - 2, health.Current);
+            Assert.Null(Wytch.GetComponent<ProtectionEffect>());
+
+            InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Mushroom, 10);
+            int items = Count(Wytch.HiddenPlayerInventory, Mushroom);
+            UnityHost.RunFrames(90);
+            Wytch.TakeDamage(health.max);
+            Assert.True(Wytch.IsDead);
+            Assert.Equal(0, health.Current);
+            Assert.True(Count(Wytch.HiddenPlayerInventory, Mushroom) < items);
+
+            UnityHost.RunFrames(900);
+            Assert.False(Wytch.IsDead);
+            Assert.Equal(health.max, health.Current);
+        }
+
+        [Fact]
+        public void Generator_SpawnsOnCallAndRefillsOnlyPickedUpItems()
+        {
+            var areaGo = new GameObject("twig_area");
+            areaGo.SetActive(false);
+            areaGo.AddComponent<BoxCollider>().size = new Vector3(6f, 1f, 6f);
+            var area = areaGo.AddComponent<ItemGeneratorArea>();
+            area.ItemToSpawn = Engine.Items[Twig].gameObject;
+            area.NumberOfItems = 3;
+            area.RegenStyle = RegenerationStyle.ON_CALL;
+            var activator = new GameObject("activator").AddComponent<GeneratorActivator>();
+            activator.generatorsToCall = new List<ItemGeneratorArea> { area };
+            areaGo.SetActive(true);
+            UnityHost.RunFrames(2);
+            var scene = InWorld(Twig);
+
+            activator.ActivateGenerator();
+            var spawned = InWorld(Twig).Except(scene).ToList();
+            Assert.Equal(3, spawned.Count);
+
+            InteractionManager.Instance.Interact(Wytch.gameObject, spawned[0].gameObject, false);
+            UnityHost.RunFrames(2);
+            activator.ActivateGenerator();
+            Assert.Equal(scene.Count + 3, InWorld(Twig).Count);
+        }
+    }
+}
