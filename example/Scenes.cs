@@ -323,7 +323,9 @@ namespace Wytchwood.Example
             Wire(manager.GameLayer, "GainedItemTemplate");
             UI<Image>(manager.GameLayer.GainedItemTemplate, "Icon");
             manager.GameLayer.GainedItemTemplate.SetActive(false);
-            Wire(manager.GameLayer.HealthBar, "LowHealthSound");
+            Wire(manager.GameLayer.HealthBar, "LowHealthSound", "pips");
+            for (int i = 0; i < 5; i++)
+                UI<Image>(manager.GameLayer.HealthBar.pips.gameObject, "Pip" + i);
             var tracker = manager.GameLayer.questInfoUpdate = manager.GameLayer.QuestInfo.gameObject.AddComponent<QuestInfoUpdateV2>();
             tracker.settings = trackerSettings;
             Wire(tracker, "mainCanvasGroup", "objectivesPanel", "objectivesPanelAlphaGroup", "HUDObjectiveContainerPanel", "HUDObjectiveContainerPanelAlphaGroup",
@@ -372,6 +374,11 @@ namespace Wytchwood.Example
             manager.CursorLayer = cursorLayer.AddComponent<UICursor>();
             Wire(manager.CursorLayer, "SlotOnCursor");
             UI<RectTransform>(manager.CursorLayer.SlotOnCursor.gameObject, "slot_container");
+            var popup = UnityHost.CreatePrefab("Popup");
+            popup.AddComponent<RectTransform>();
+            popup.AddComponent<Popup>();
+            UI<TextMeshProUGUI>(popup, "Text");
+            Set(UI<PopupManager>(root, "Popups"), "popupPrefab", popup);
         }
 
         // The book's sack page: hotbar and tool slots (filled at Start), ingredient list, cursor slot, info panel and prompts.

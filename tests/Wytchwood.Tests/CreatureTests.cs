@@ -467,6 +467,41 @@ namespace Wytchwood.Tests
             Assert.False(UIGame.Instance.puppetRecallPrompt.activeSelf);
             Assert.False(PlayerCharacter.Instance.noMovement);
         }
+
+        [Fact]
+        public void FearWard_PlacedWardFearsCreaturesInItsAreaButNotTheCasterUntilTheyLeave()
+        {
+            Boot();
+            var item = Item<Spell>("item_fear_ward");
+            item.CastStyle = CastStyle.PLACE;
+            var area = item.gameObject.AddComponent<SphereCollider>();
+            area.isTrigger = true;
+            area.radius = 2f;
+            item.gameObject.AddComponent<FearWard>().FearDuration = 0.5f;
+            Inventory bag = PlayerCharacter.Instance.Inventory;
+            InventoryManager.Instance.AddItem(bag, "item_fear_ward");
+            Vector3 away = Player.Instance.transform.position + new Vector3(10f, 0f, 0f);
+            var squirrel = Creature<Squirrel>(away);
+            squirrel.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+            UnityHost.RunFrame();
+
+            PlayerCharacter.Instance.OnPlace(InventoryManager.Instance.GetFirstSlotByName(bag, "item_fear_ward"));
+            var ward = Assert.Single(Object.FindObjectsOfType<FearWard>(), w => w.IsActive);
+            UnityHost.RunFrames(2);
+            Assert.Null(squirrel.GetComponent<Feared>());
+            Assert.Null(Player.Instance.GetComponent<Feared>());
+
+            squirrel.transform.position = ward.transform.position + new Vector3(1f, 0f, 0f);
+            UnityHost.RunFrames(60);
+            Assert.Same(ward.gameObject, squirrel.GetComponent<Feared>().FearSource);
+            Assert.Null(Player.Instance.GetComponent<Feared>());
+            squirrel.transform.position = away;
+            UnityHost.RunFrames(20);
+            Assert.NotNull(squirrel.GetComponent<Feared>());
+            UnityHost.RunFrames(20);
+            Assert.Null(squirrel.GetComponent<Feared>());
+        }
+
         static GameObject Body(string name, Transform parent, Vector3 at)
         {
             var go = new GameObject(name);

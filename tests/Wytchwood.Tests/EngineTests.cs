@@ -170,6 +170,16 @@ namespace Wytchwood.Tests
             return MainMenu();
         }
 
+        // New Game chosen from the main menu (the first free slot), played until the witch house is ready.
+        static void NewGame()
+        {
+            Boot(Scenes.MainMenu);
+            MainMenu();
+            Press(ActionID.UISelectDown);
+            Press(ActionID.UIConfirm);
+            RunUntilReady();
+        }
+
         static string SlotPath(int slot)
         {
             return Path.Combine(Application.persistentDataPath, SaveManager.DirectoryName, SaveManager.SaveFileName + slot + ".sav");
@@ -197,11 +207,7 @@ namespace Wytchwood.Tests
         [Fact]
         public void SaveAndLoad_ContinueRestoresItemsQuestAndTimeInAFreshRun()
         {
-            Boot(Scenes.MainMenu);
-            MainMenu();
-            Press(ActionID.UISelectDown);
-            Press(ActionID.UIConfirm);
-            RunUntilReady();
+            NewGame();
             InventoryManager.Instance.AddItem(Bag, "item_ing_mushroom", 3);
             Engine.Quests["QuestGoat"].SetAdded();
             Engine.Objectives["Obj_FindGoat"].SetComplete();
@@ -381,6 +387,82 @@ namespace Wytchwood.Tests
             Assert.Equal(new Vector3(10f, 0f, 5f), Player.Instance.transform.position);
             Assert.True(File.Exists(save));
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
+        }
+
+        [Fact]
+        public void LoadGame_SlotPanelListsSlotsAndTheConfirmedSlotIsLoaded()
+        {
+            NewGame();
+            TimeManager.Instance.Day = 3;
+            MBConsole.ExecuteLine("console_Save");
+
+            var menu = Restart();
+            var files = menu.fileSelector;
+            Select(menu.menuButtonGroup, () => menu.currentSelectionIndex, menu.loadGameButton);
+            Press(ActionID.UIConfirm);
+            Assert.True(files.inFocus);
+            Assert.Equal("No Current Quest", files.slot1.questTitleGUI.text);
+            Assert.Equal("No Data", files.slot2.questTitleGUI.text);
+            Assert.False(files.slot2.isInteractable);
+            Press(ActionID.UIConfirm);
+            Assert.True(files.confirmationPanel.inFocus);
+            Press(ActionID.UISelectDown);
+            Press(ActionID.UIConfirm);
+            RunUntilReady();
+
+            Assert.Equal(Scenes.WitchHouse, SceneManager.GetActiveScene().name);
+            Assert.Equal(0, PreferencesManager.Data.GameSlot);
+            Assert.Equal(3, TimeManager.Instance.Day);
+        }
+
+        [Fact]
+        public void Hud_DamageDropsHealthPipsAndHealingBringsThemBack()
+        {
+            Boot();
+            WakeUp();
+            var pips = UIManager.Instance.GameLayer.HealthBar.pips;
+            int Shown() => Array.FindAll(pips.GetComponentsInChildren<UnityEngine.UI.Image>(), p => p.transform != pips).Length;
+
+            PlayerCharacter.Instance.TakeDamage(2);
+            UnityHost.RunFrames(60);
+            Assert.Equal(3, Shown());
+            PlayerCharacter.Instance.AddHealth(1);
+            UnityHost.RunFrames(60);
+            Assert.Equal(4, Shown());
+        }
+
+        [Fact]
+        public void Popup_TargetedEntityShowingItsNameGetsANamePopupRemovedWhenTargetIsLost()
+        {
+            Boot();
+            var sign = new GameObject("Sign").AddComponent<Entity>();
+            sign.DisplayName = "Old Sign";
+
+            Player.Instance.Event_TargetEntityChanged.Run(sign);
+            var popup = UnityEngine.Object.FindObjectOfType<Popup>();
+            Assert.Equal("Old Sign", popup.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+            Player.Instance.Event_TargetEntityChanged.Run(null);
+            UnityHost.RunFrame();
+            Assert.True(popup == null);
+        }
+
+        [Fact]
+        public void Cursor_HiddenWhenAGamepadIsUsedAndShownAgainForKeyboardAndMouse()
+        {
+            Boot();
+            WakeUp();
+            var cursor = CursorManager.Instance.cursor.gameObject;
+            Assert.True(cursor.activeSelf);
+
+            var pad = ReInput.ConnectJoystick("Pad", Guid.NewGuid());
+            Input0.SetAxis(15, 1f, pad);
+            UnityHost.RunFrames(2);
+            Assert.Equal(InputMode.Gamepad, PlayerInput.CurrentInputMode);
+            Assert.False(cursor.activeSelf);
+            Input0.SetAxis(15, 0f, pad);
+            Input0.SetAxis(15, 1f);
+            UnityHost.RunFrames(2);
+            Assert.True(cursor.activeSelf);
         }
 
         [Fact]

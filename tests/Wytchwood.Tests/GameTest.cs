@@ -29,6 +29,7 @@ namespace Wytchwood.Tests
         static void ResetHost()
         {
             UnityHost.Reset();
+            UnityEngine.Random.InitState(0);
             DG.Tweening.DOTween.KillAll();
             Rewired.ReInput.Reset();
             I2.Loc.LocalizationManager.Reset();

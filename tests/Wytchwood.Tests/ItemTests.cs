@@ -334,12 +334,12 @@ namespace Wytchwood.Tests
             Assert.Null(Wytch.GetComponent<ProtectionEffect>());
 
             InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Mushroom, 10);
-            int items = Count(Wytch.HiddenPlayerInventory, Mushroom);
+            int items = Wytch.HiddenPlayerInventory.Slots.Sum(s => s.Quantity);
             UnityHost.RunFrames(90);
             Wytch.TakeDamage(health.max);
             Assert.True(Wytch.IsDead);
             Assert.Equal(0, health.Current);
-            Assert.True(Count(Wytch.HiddenPlayerInventory, Mushroom) < items);
+            Assert.True(Wytch.HiddenPlayerInventory.Slots.Sum(s => s.Quantity) < items);
 
             UnityHost.RunFrames(900);
             Assert.False(Wytch.IsDead);
