@@ -1,5 +1,6 @@
 using UnityEngine;
 using Spine.Unity;
+using Spine;
 
 namespace Wytchwood
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
+using Rewired;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;

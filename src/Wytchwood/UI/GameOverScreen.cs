@@ -1,5 +1,6 @@
 using UnityEngine;
 using TMPro;
+using Rewired;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;

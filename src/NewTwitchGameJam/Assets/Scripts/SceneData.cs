@@ -4,6 +4,7 @@ using UnityEngine;
 using System;
 using UnityEngine.SceneManagement;
 using MBEvents;
+using UnityJsonConverters;
 using DG.Tweening;
 using SubjectNerd.Utilities;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Rewired;
 using DG.Tweening;
 using TMPro;
 using Wytchwood.Extensions;

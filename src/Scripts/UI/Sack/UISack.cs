@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
+using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,7 @@
  using DG.Tweening;
 using MBEvents;
+using Spine;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Wytchwood;

@@ -1,5 +1,7 @@
  using DG.Tweening;
 using MBEvents;
+using Spine;
+using Spine.Unity;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;

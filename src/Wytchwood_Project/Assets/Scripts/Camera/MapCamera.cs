@@ -5,6 +5,7 @@ using MBEvents;
 using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
+using Rewired;
 
 public class MapCamera : MonoBehaviour
 {

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Spine;
+using Spine.Unity;
 using UnityEngine;
 
 namespace Wytchwood

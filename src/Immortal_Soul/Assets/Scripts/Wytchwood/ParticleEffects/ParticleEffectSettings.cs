@@ -1,6 +1,7 @@
 using System;
 using MBEvents;
 using Spine;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Rendering;
 

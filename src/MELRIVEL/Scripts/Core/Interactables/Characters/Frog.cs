@@ -1,3 +1,4 @@
+using Spine;
 using UnityEngine;
 
 namespace Wytchwood
