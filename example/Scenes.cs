@@ -204,7 +204,7 @@ namespace Wytchwood.Example
         }
 
         // An asset as Unity loads it: serialised lists empty rather than null, serialisable classes created.
-        static T Asset<T>(string name, string displayName = null) where T : ScriptableObject
+        public static T Asset<T>(string name, string displayName = null) where T : ScriptableObject
         {
             var asset = ScriptableObject.CreateInstance<T>();
             asset.name = name;
@@ -213,7 +213,7 @@ namespace Wytchwood.Example
             return asset;
         }
 
-        static void Deserialized(object target)
+        public static void Deserialized(object target)
         {
             foreach (var field in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
@@ -268,7 +268,7 @@ namespace Wytchwood.Example
         }
 
         // A Spine child: one bone per side with its feet and state-effect bones, and the named animations.
-        static Spine.SkeletonData AddSkeleton(GameObject owner, AnimationSideCount sides, string[] sideBones, params string[] animations)
+        public static Spine.SkeletonData AddSkeleton(GameObject owner, AnimationSideCount sides, string[] sideBones, params string[] animations)
         {
             var data = new Spine.SkeletonData { Name = owner.name };
             data.AddBone("root");
@@ -561,7 +561,7 @@ namespace Wytchwood.Example
         }
 
         // Fills each named reference of a component with a new UI child holding the field's type, as the prefab's inspector would.
-        static void Wire(Component owner, params string[] fields)
+        public static void Wire(Component owner, params string[] fields)
         {
             Wire(owner, owner, fields);
         }
@@ -635,7 +635,7 @@ namespace Wytchwood.Example
             }
         }
 
-        static void Set(object target, string field, object value)
+        public static void Set(object target, string field, object value)
         {
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using BehaviorFramework;
 using Spine.Unity;
 using UnityEngine;
@@ -14,47 +13,6 @@ namespace Wytchwood.Tests
     // Jobs 16, 18-20, 22-25, 39: spell effects, creature AI, creatures, remote control, fishing, gardening, time, lamps, visuals.
     public class CreatureTests : GameTest
     {
-        static void Boot()
-        {
-            Scenes.Register();
-            Scenes.Boot();
-        }
-
-        // A creature as its prefab would be: entity, nav agent, the character, a four-sided spine body, optional AI JSON.
-        static T Creature<T>(Vector3 at, string behaviours = null) where T : Character
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            go.transform.position = at;
-            go.AddComponent<Entity>().DisplayName = typeof(T).Name;
-            go.AddComponent<NavMeshAgent>();
-            go.AddComponent<SphereCollider>().radius = 0.5f;
-            var character = go.AddComponent<T>();
-            character.CharacterProperties = ScriptableObject.CreateInstance<CharacterProperties>();
-            var data = new Spine.SkeletonData { Name = typeof(T).Name };
-            data.AddBone("root");
-            foreach (var side in new[] { "front", "back" })
-            {
-                data.AddBone(side, "root");
-                data.AddBone(side + "_state_effects", side);
-            }
-            foreach (var name in new[] { "idle", "walk", "run", "death", "sleep", "cast", "attack", "warn", "eat" })
-                data.AddAnimation(name, name == "idle" || name == "walk" || name == "run" ? 1f : 0.5f);
-            var spine = new GameObject("Spine");
-            spine.transform.SetParent(go.transform, false);
-            var skeleton = spine.AddComponent<SkeletonAnimation>();
-            skeleton.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
-            skeleton.skeletonDataAsset.skeletonData = data;
-            var animation = go.AddComponent<SpineAnimationController>();
-            animation.SkeletonAnimation = skeleton;
-            animation.SideCount = AnimationSideCount.FourSided;
-            animation.StartRootAnimation = "idle";
-            if (behaviours != null)
-                go.AddComponent<UtilityTreeController>().SerializedBehaviors = behaviours;
-            go.SetActive(true);
-            return character;
-        }
-
         [Fact]
         public void Wander_CreatureWalksToAPointInRangeThenIdles()
         {
@@ -91,17 +49,6 @@ namespace Wytchwood.Tests
             Assert.True(squirrel == null);
         }
 
-        // An item prefab registered by name as the Engine's item map would hold it.
-        static T Item<T>(string name) where T : Component
-        {
-            var go = UnityHost.CreatePrefab(name);
-            go.AddComponent<Entity>().DisplayName = name;
-            var item = go.AddComponent<InventoryItem>();
-            item.MaxStack = 99;
-            Engine.Items[name] = item;
-            return go.AddComponent<T>();
-        }
-
         static KeyWord Keyword(string name)
         {
             var keyword = ScriptableObject.CreateInstance<KeyWord>();
@@ -116,20 +63,17 @@ namespace Wytchwood.Tests
         {
             Boot();
             var squirrel = Creature<Squirrel>(new Vector3(5f, 0f, 5f));
-            var action = Item<Spell>("item_potion_sleep").gameObject.AddComponent<SpellAction>();
-            action.spellEffectProperty = ScriptableObject.CreateInstance<SpellEffectProperties>();
-            action.spellEffectProperty.spellProperties.effectToApply = SpellEffects.SleepEffect;
-            action.spellEffectProperty.spellProperties.duration = 1f;
-            Inventory bag = PlayerCharacter.Instance.Inventory;
+            SpellItem("item_potion_sleep", SpellEffects.SleepEffect, 1f);
+            Inventory bag = Wytch.Inventory;
             Assert.True(InventoryManager.Instance.AddItem(bag, "item_potion_sleep", 2));
             UnityHost.RunFrames(2);
 
-            PlayerCharacter.Instance.OnCastTarget(InventoryManager.Instance.GetFirstSlotByName(bag, "item_potion_sleep"), squirrel.gameObject);
+            Wytch.OnCastTarget(InventoryManager.Instance.GetFirstSlotByName(bag, "item_potion_sleep"), squirrel.gameObject);
             UnityHost.RunFrame();
             Assert.NotNull(squirrel.GetComponent<SleepEffect>());
             Assert.True(squirrel.IsSleeping);
             Assert.Equal("sleep", squirrel.AnimationController.CurrentRoot);
-            Assert.Equal(1, InventoryManager.Instance.GetItemCountByName(bag, "item_potion_sleep"));
+            Assert.Equal(1, Count(bag, "item_potion_sleep"));
             UnityHost.RunFrames(62);
             Assert.Null(squirrel.GetComponent<SleepEffect>());
             Assert.False(squirrel.IsSleeping);
@@ -184,12 +128,12 @@ namespace Wytchwood.Tests
         public void Garden_SeedPlantedGrowsWhenWateredAndDiesWhenLeftDry()
         {
             Boot();
-            var plant = Item<Plant>("plant_nightshade");
+            var plant = NewItem("plant_nightshade").gameObject.AddComponent<Plant>();
             plant.DaysToGrow = 2;
             plant.growthConditions.Add(new GrowthConditions { noCondition = true });
-            var seed = Item<GardenPlantable>("item_seed_nightshade");
+            var seed = NewItem("item_seed_nightshade").gameObject.AddComponent<GardenPlantable>();
             seed.Plant = plant.gameObject;
-            Inventory bag = PlayerCharacter.Instance.Inventory;
+            Inventory bag = Wytch.Inventory;
             InventoryManager.Instance.AddItem(bag, "item_seed_nightshade", 2);
             TimeManager.Instance.Day = 3;
             var watered = GardenBed(Player.Instance.transform.position + Vector3.right);
@@ -199,7 +143,7 @@ namespace Wytchwood.Tests
             Assert.True(watered.IsPlanted);
             Assert.Equal(3, watered.Plants.Count);
             Assert.All(watered.Plants, p => Assert.Equal(PlantStages.Mound, p.PlantStage));
-            Assert.Equal(1, InventoryManager.Instance.GetItemCountByName(bag, "item_seed_nightshade"));
+            Assert.Equal(1, Count(bag, "item_seed_nightshade"));
             watered.WaterNode("water");
             var dry = GardenBed(Player.Instance.transform.position + Vector3.left * 0.5f);
             seed.Use();
@@ -292,22 +236,17 @@ namespace Wytchwood.Tests
             Assert.True(made.gameObject.activeSelf);
         }
 
-        static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-        }
-
         [Fact]
         public void TimeManager_DayPassesFiringDayEventsThenAdvancesDayAndMoon()
         {
             Boot();
             TimeLightSettings settings = Engine.Instance.TimeLightSettings;
             // Minutes of the day: mid-day at 0.1, lamps at 0.15, concluding at 0.2, end-day audio at 0.25, end at 0.3.
-            Set(settings, "midDayTime", 0.1f);
-            Set(settings, "lampOnTime", 0.15f);
-            Set(settings, "conclusionStartTime", 0.2f);
-            Set(settings, "endDayAudioStartTime", 0.25f);
-            Set(settings, "totalDayTime", 0.3f);
+            Scenes.Set(settings, "midDayTime", 0.1f);
+            Scenes.Set(settings, "lampOnTime", 0.15f);
+            Scenes.Set(settings, "conclusionStartTime", 0.2f);
+            Scenes.Set(settings, "endDayAudioStartTime", 0.25f);
+            Scenes.Set(settings, "totalDayTime", 0.3f);
             settings.DebugTimeScale = 60f; // one second of day time a frame
             TimeManager time = TimeManager.Instance;
             time.Day = 1;
@@ -371,10 +310,7 @@ namespace Wytchwood.Tests
         // A spell item whose SpellAction applies the effect for a second, cast on the target as Spell.Cast runs it.
         static void Cast(GameObject target, SpellEffects effect, System.Action<SpellEffectPropertiesHolder> set = null)
         {
-            var action = Item<Spell>("item_spell_" + effect).gameObject.AddComponent<SpellAction>();
-            action.spellEffectProperty = ScriptableObject.CreateInstance<SpellEffectProperties>();
-            action.spellEffectProperty.spellProperties.effectToApply = effect;
-            action.spellEffectProperty.spellProperties.duration = 1f;
+            var action = SpellItem("item_spell_" + effect, effect, 1f);
             set?.Invoke(action.spellEffectProperty.spellProperties);
             Assert.True(action.GetComponent<Spell>().Cast(target));
         }
@@ -414,7 +350,7 @@ namespace Wytchwood.Tests
 
             int twigs = Object.FindObjectsOfType<InventoryItem>().Length;
             Cast(squirrel.gameObject, SpellEffects.DropRandomEffect);
-            Assert.Equal(1, InventoryManager.Instance.GetItemCountByName(bag, "item_ing_twig"));
+            Assert.Equal(1, Count(bag, "item_ing_twig"));
             Assert.Equal(twigs + 1, Object.FindObjectsOfType<InventoryItem>().Length);
 
             var wolf = Creature<Squirrel>(new Vector3(40f, 0f, 40f));
@@ -437,55 +373,54 @@ namespace Wytchwood.Tests
         public void Puppet_PlacedPuppetIsSteeredWhilePlayerStandsThenRecalledAsItem()
         {
             Boot();
-            var puppet = Item<Spell>("item_puppet");
+            var puppet = NewItem("item_puppet").gameObject.AddComponent<Spell>();
             puppet.CastStyle = CastStyle.PLACE;
             puppet.gameObject.AddComponent<NavMeshAgent>();
             puppet.gameObject.AddComponent<PuppetAction>();
-            Inventory bag = PlayerCharacter.Instance.Inventory;
+            Inventory bag = Wytch.Inventory;
             InventoryManager.Instance.AddItem(bag, "item_puppet");
             UnityHost.RunFrame();
             Vector3 home = Player.Instance.transform.position;
 
-            PlayerCharacter.Instance.OnPlace(InventoryManager.Instance.GetFirstSlotByName(bag, "item_puppet"));
+            Wytch.OnPlace(InventoryManager.Instance.GetFirstSlotByName(bag, "item_puppet"));
             UnityHost.RunFrames(2);
             var controlled = Assert.Single(Object.FindObjectsOfType<RemoteControlledCharacter>());
-            Assert.Equal(0, InventoryManager.Instance.GetItemCountByName(bag, "item_puppet"));
+            Assert.Equal(0, Count(bag, "item_puppet"));
             Assert.True(UIGame.Instance.puppetRecallPrompt.activeSelf);
             Assert.Same(controlled.transform, WytchCamera.Instance.characterToFollow);
-            var input = Rewired.ReInput.players.GetPlayer(0);
-            input.SetAxis(0, 1f);
+            Input0.SetAxis(0, 1f);
             UnityHost.RunFrames(60);
-            input.SetAxis(0, 0f);
+            Input0.SetAxis(0, 0f);
             Assert.True(controlled.transform.position.x > home.x + 1f);
             Assert.Equal(home, Player.Instance.transform.position);
 
-            input.SetButton(6, true);
+            Input0.SetButton(6, true);
             UnityHost.RunFrames(2);
-            input.SetButton(6, false);
+            Input0.SetButton(6, false);
             Assert.True(controlled == null);
-            Assert.Equal(1, InventoryManager.Instance.GetItemCountByName(bag, "item_puppet"));
+            Assert.Equal(1, Count(bag, "item_puppet"));
             Assert.False(UIGame.Instance.puppetRecallPrompt.activeSelf);
-            Assert.False(PlayerCharacter.Instance.noMovement);
+            Assert.False(Wytch.noMovement);
         }
 
         [Fact]
         public void FearWard_PlacedWardFearsCreaturesInItsAreaButNotTheCasterUntilTheyLeave()
         {
             Boot();
-            var item = Item<Spell>("item_fear_ward");
+            var item = NewItem("item_fear_ward").gameObject.AddComponent<Spell>();
             item.CastStyle = CastStyle.PLACE;
             var area = item.gameObject.AddComponent<SphereCollider>();
             area.isTrigger = true;
             area.radius = 2f;
             item.gameObject.AddComponent<FearWard>().FearDuration = 0.5f;
-            Inventory bag = PlayerCharacter.Instance.Inventory;
+            Inventory bag = Wytch.Inventory;
             InventoryManager.Instance.AddItem(bag, "item_fear_ward");
             Vector3 away = Player.Instance.transform.position + new Vector3(10f, 0f, 0f);
             var squirrel = Creature<Squirrel>(away);
             squirrel.gameObject.AddComponent<Rigidbody>().isKinematic = true;
             UnityHost.RunFrame();
 
-            PlayerCharacter.Instance.OnPlace(InventoryManager.Instance.GetFirstSlotByName(bag, "item_fear_ward"));
+            Wytch.OnPlace(InventoryManager.Instance.GetFirstSlotByName(bag, "item_fear_ward"));
             var ward = Assert.Single(Object.FindObjectsOfType<FearWard>(), w => w.IsActive);
             UnityHost.RunFrames(2);
             Assert.Null(squirrel.GetComponent<Feared>());
@@ -534,7 +469,7 @@ namespace Wytchwood.Tests
             var worm = UnityHost.CreatePrefab("bait_worm");
             UnityHost.RegisterResource("Entities/items/Placeholder_Fishing/Items/bait_worm", worm);
             var table = ScriptableObject.CreateInstance<FishingLootTable>();
-            table.fishes.Add(new FishingCells { BaitObject = worm, FishObject = Item<InventoryItem>("item_fish_trout").gameObject });
+            table.fishes.Add(new FishingCells { BaitObject = worm, FishObject = NewItem("item_fish_trout").gameObject });
             Engine.Instance.CurrentSceneProperties.bodyOfWater = new List<FishingSpot> { new FishingSpot { fishingAreasConnectedToWater = { area }, table = table } };
             UnityHost.RunFrames(3);
             player.gameObject.AddComponent<FishingSpotFinder>().FindSpot("bait_worm");
@@ -578,7 +513,7 @@ namespace Wytchwood.Tests
             Assert.True(fish.IsCaught);
             Assert.InRange(stamina.Percent, 0f, manager.StaminaCatchThreshold);
 
-            Rewired.ReInput.players.GetPlayer(0).SetButton(RewiredActions.INTERACT, true);
+            Input0.SetButton(RewiredActions.INTERACT, true);
             UnityHost.RunFrames(2);
             Assert.True(fish == null);
             Assert.False(manager.IsFishing);

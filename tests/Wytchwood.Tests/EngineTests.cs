@@ -40,31 +40,6 @@ namespace Wytchwood.Tests
             lines.Add(line);
         }
 
-        static void Boot(string scene = Scenes.WitchHouse)
-        {
-            Scenes.Register();
-            Scenes.Boot(scene);
-        }
-
-        // Runs frames until the witch has woken up and has control (the wake-up animation's end event).
-        static void WakeUp()
-        {
-            for (int i = 0; i < 600 && (Engine.Instance.FadingInScene || !PlayerInput.Instance.enabled || Time.time < PlayerCharacter.Instance.StallMovementUntil); i++)
-                UnityHost.RunFrame();
-        }
-
-        static Rewired.Player Input0 => ReInput.players.GetPlayer(0);
-
-        static void Press(int action)
-        {
-            Input0.SetButton(action, true);
-            UnityHost.RunFrame();
-            Input0.SetButton(action, false);
-            UnityHost.RunFrame();
-        }
-
-        static Inventory Bag => PlayerCharacter.Instance.Inventory;
-
         [Fact]
         public void Boot_LoadsSettingsAddsManagersFillsMapsSpawnsPlayerAndRegistersCommands()
         {
@@ -163,9 +138,7 @@ namespace Wytchwood.Tests
         // A fresh run of the program: everything reset, then the main menu booted with the same data folder.
         static MainMenuV2 Restart()
         {
-            UnityHost.Reset();
-            DG.Tweening.DOTween.KillAll();
-            ReInput.Reset();
+            ResetHost();
             Boot(Scenes.MainMenu);
             return MainMenu();
         }
@@ -208,7 +181,7 @@ namespace Wytchwood.Tests
         public void SaveAndLoad_ContinueRestoresItemsQuestAndTimeInAFreshRun()
         {
             NewGame();
-            InventoryManager.Instance.AddItem(Bag, "item_ing_mushroom", 3);
+            InventoryManager.Instance.AddItem(Wytch.Inventory, "item_ing_mushroom", 3);
             Engine.Quests["QuestGoat"].SetAdded();
             Engine.Objectives["Obj_FindGoat"].SetComplete();
             TimeManager.Instance.Day = 4;
@@ -223,7 +196,7 @@ namespace Wytchwood.Tests
             RunUntilReady();
 
             Assert.True(Scenes.WitchHouse == SceneManager.GetActiveScene().name, string.Join("|", errors));
-            Assert.Equal(3, InventoryManager.Instance.GetItemCountByName(Bag, "item_ing_mushroom"));
+            Assert.Equal(3, Count(Wytch.Inventory, "item_ing_mushroom"));
             Assert.True(Engine.Quests["QuestGoat"].GameSet_Added);
             Assert.True(Engine.Objectives["Obj_FindGoat"].GameSet_Completed);
             Assert.Same(Engine.Quests["QuestGoat"], Engine.Instance.CurrentQuest);
@@ -264,8 +237,7 @@ namespace Wytchwood.Tests
         [Fact]
         public void Pause_PauseButtonStopsTimeResumeReturnsToGameExitSavesAndQuitsToMenu()
         {
-            Boot();
-            WakeUp();
+            Boot(wakeUp: true);
             var menu = UIManager.Instance.MenuLayer;
 
             Press(50);
@@ -311,8 +283,7 @@ namespace Wytchwood.Tests
         [Fact]
         public void Input_MoveAxisDrivesPlayerInGameOnlyAndButtonsRouteToFocusedLayer()
         {
-            Boot();
-            WakeUp();
+            Boot(wakeUp: true);
             var start = Player.Instance.transform.position;
             int confirms = 0;
             UIManager.Instance.Event_InputConfirm.AddListener(() => confirms++);
@@ -361,8 +332,7 @@ namespace Wytchwood.Tests
         [Fact]
         public void SceneChange_ExitAutosavesAndPlacesPlayerAtNamedEntrance()
         {
-            Boot();
-            WakeUp();
+            Boot(wakeUp: true);
             string save = SaveManager.Instance.GetLastSaveGamePath();
             Assert.False(File.Exists(save));
             UnityHost.RegisterScene("forest", () =>
@@ -418,8 +388,7 @@ namespace Wytchwood.Tests
         [Fact]
         public void Hud_DamageDropsHealthPipsAndHealingBringsThemBack()
         {
-            Boot();
-            WakeUp();
+            Boot(wakeUp: true);
             var pips = UIManager.Instance.GameLayer.HealthBar.pips;
             int Shown() => Array.FindAll(pips.GetComponentsInChildren<UnityEngine.UI.Image>(), p => p.transform != pips).Length;
 
@@ -449,8 +418,7 @@ namespace Wytchwood.Tests
         [Fact]
         public void Cursor_HiddenWhenAGamepadIsUsedAndShownAgainForKeyboardAndMouse()
         {
-            Boot();
-            WakeUp();
+            Boot(wakeUp: true);
             var cursor = CursorManager.Instance.cursor.gameObject;
             Assert.True(cursor.activeSelf);
 

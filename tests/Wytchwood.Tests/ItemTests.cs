@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MBEvents;
-using Spine.Unity;
 using UnityEngine;
-using UnityEngine.AI;
-using Wytchwood.Example;
 using Xunit;
 
 namespace Wytchwood.Tests
@@ -16,16 +13,9 @@ namespace Wytchwood.Tests
 
         public ItemTests()
         {
-            Scenes.Register();
-            Scenes.Boot();
-            for (int i = 0; i < 600 && (Engine.Instance.FadingInScene || !string.IsNullOrEmpty(Wytch.AnimationController.CurrentAction)); i++)
-                UnityHost.RunFrame();
+            Boot(wakeUp: true);
             NewItem(Lantern);
         }
-
-        static PlayerCharacter Wytch => PlayerCharacter.Instance;
-
-        static int Count(Inventory inventory, string item) => InventoryManager.Instance.GetItemCountByName(inventory, item);
 
         static List<InventoryItem> InWorld(string item) =>
             Object.FindObjectsOfType<InventoryItem>().Where(i => i.name == item && !Engine.Items.ContainsValue(i)).ToList();
@@ -43,44 +33,6 @@ namespace Wytchwood.Tests
                 InventoryManager.Instance.AddItem(inventory, item, quantity);
             UnityHost.RunFrames(2);
             return inventory;
-        }
-
-        // A prefab registered with the engine as the boot registers items.
-        static InventoryItem NewItem(string name, bool ingredient = false)
-        {
-            var go = UnityHost.CreatePrefab(name);
-            go.AddComponent<Entity>().DisplayName = name;
-            var item = go.AddComponent<InventoryItem>();
-            item.IsIngredient = ingredient;
-            item.MaxStack = 99;
-            Engine.Items[name] = item;
-            return item;
-        }
-
-        static Character Creature(Vector3 at)
-        {
-            var go = new GameObject("rabbit");
-            go.SetActive(false);
-            go.transform.position = at;
-            go.AddComponent<Entity>().DisplayName = "Rabbit";
-            go.AddComponent<NavMeshAgent>();
-            var character = go.AddComponent<Character>();
-            character.CharacterProperties = ScriptableObject.CreateInstance<CharacterProperties>();
-            var spine = new GameObject("Spine");
-            spine.transform.SetParent(go.transform);
-            var skeleton = spine.AddComponent<SkeletonAnimation>();
-            var data = new Spine.SkeletonData { Name = "rabbit" };
-            data.AddBone("root");
-            data.AddAnimation("idle", 1f);
-            skeleton.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
-            skeleton.skeletonDataAsset.skeletonData = data;
-            var animation = spine.AddComponent<SpineAnimationController>();
-            animation.SkeletonAnimation = skeleton;
-            animation.SideCount = AnimationSideCount.OneSided;
-            animation.StartRootAnimation = "idle";
-            go.SetActive(true);
-            UnityHost.RunFrames(2);
-            return character;
         }
 
         // The player's action animation carrying the spine event the game's code waits for.
@@ -155,7 +107,8 @@ namespace Wytchwood.Tests
         public void Container_VillagerTakesItemsFromStorage()
         {
             var chest = Chest(3, Mushroom, 3);
-            var villager = Creature(Vector3.zero);
+            var villager = Creature<Character>(Vector3.zero);
+            UnityHost.RunFrames(2);
             var pouch = villager.gameObject.AddComponent<Inventory>();
             pouch.Slots = new List<InventorySlot> { new InventorySlot(pouch, 0) };
             villager.GetType().GetField("inventory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(villager, pouch);
@@ -248,16 +201,11 @@ namespace Wytchwood.Tests
         [Fact]
         public void CastSpell_PutsEffectOnCreatureForDurationAndConsumesItem()
         {
-            var sleep = NewItem("item_spell_sleep");
-            var spell = sleep.gameObject.AddComponent<Spell>();
-            spell.CastStyle = CastStyle.CAST;
-            var action = sleep.gameObject.AddComponent<SpellAction>();
-            action.spellEffectProperty = ScriptableObject.CreateInstance<SpellEffectProperties>();
-            action.spellEffectProperty.spellProperties.effectToApply = SpellEffects.SleepEffect;
-            action.spellEffectProperty.spellProperties.duration = 2f;
+            SpellItem("item_spell_sleep", SpellEffects.SleepEffect, 2f).GetComponent<Spell>().CastStyle = CastStyle.CAST;
             InventoryManager.Instance.AddItem(Wytch.PlayerToolInventory, "item_spell_sleep", 2);
             var slot = InventoryManager.Instance.GetFirstSlotByName(Wytch.PlayerToolInventory, "item_spell_sleep");
-            var rabbit = Creature(Wytch.transform.position + Vector3.right);
+            var rabbit = Creature<Character>(Wytch.transform.position + Vector3.right);
+            UnityHost.RunFrames(2);
             PlayerAnimation("spellcast_front", "spellcast");
 
             Wytch.AnimationController.SetAction("spellcast_front", slot, rabbit.gameObject);
@@ -281,7 +229,8 @@ namespace Wytchwood.Tests
         [Fact]
         public void LootDrop_SpawnsEntriesByChanceAndConditions()
         {
-            var rabbit = Creature(new Vector3(10f, 0f, 10f));
+            var rabbit = Creature<Character>(new Vector3(10f, 0f, 10f));
+            UnityHost.RunFrames(2);
             var loot = rabbit.gameObject.AddComponent<Loot>();
             loot.LootTable = Table(
                 new LootTableEntry { Item = Engine.Items[Mushroom].gameObject, NumToSpawn = 1, Chance = 1f, Conditions = new List<DropCondition> { ScriptableObject.CreateInstance<DropIfSleeping>() } },

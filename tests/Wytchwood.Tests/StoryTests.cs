@@ -1,13 +1,10 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using I2.Loc;
 using Rewired;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.UI;
 using Wytchwood.Example;
 using Xunit;
 
@@ -20,21 +17,21 @@ namespace Wytchwood.Tests
         public void Quest_AddedByEventThenObjectivesCompleteInOrderByItemsAndEvents()
         {
             Boot();
-            var getTwig = Asset<WytchQuestObjective>("Obj_GetTwig");
-            getTwig.CompleteOnAllItemsObtained.Add(Item("item_ing_twig"));
-            var talk = Asset<WytchQuestObjective>("Obj_Talk");
+            var getTwig = Scenes.Asset<WytchQuestObjective>("Obj_GetTwig");
+            getTwig.CompleteOnAllItemsObtained.Add(Engine.Items["item_ing_twig"]);
+            var talk = Scenes.Asset<WytchQuestObjective>("Obj_Talk");
             var quest = AddQuest("QuestTwig", getTwig, talk);
             var completeTalk = Event(e => e.CompleteObjective = talk);
 
             Assert.True(Event(e => e.AddQuest = quest).DoEvent());
             Assert.True(quest.GameSet_Added);
-            Assert.Contains("QuestTwig", PlayerCharacter.Instance.AddedQuests);
+            Assert.Contains("QuestTwig", Wytch.AddedQuests);
             Assert.Same(getTwig, Engine.Instance.CurrentObjective);
 
             completeTalk.DoEvent();
             Assert.False(talk.GameSet_Completed);
 
-            InventoryManager.Instance.AddItem(PlayerCharacter.Instance.HiddenPlayerInventory, "item_ing_twig");
+            InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, "item_ing_twig");
             Assert.True(getTwig.GameSet_Completed);
             Assert.Same(talk, Engine.Instance.CurrentObjective);
 
@@ -48,7 +45,7 @@ namespace Wytchwood.Tests
         public void Quest_EventGatedByObjectivesAndDelayedUntilItsTime()
         {
             Boot();
-            var first = Asset<WytchQuestObjective>("Obj_First");
+            var first = Scenes.Asset<WytchQuestObjective>("Obj_First");
             var quest = AddQuest("QuestGate", first);
             var gated = Event(e => e.AddQuest = quest);
             gated.OnlyIfComplete.Add(first);
@@ -68,10 +65,8 @@ namespace Wytchwood.Tests
         {
             Boot();
             var hud = UIGame.Instance.questInfoUpdate;
-            var find = Asset<WytchQuestObjective>("Obj_FindRaven");
-            find.DisplayName = "Find the raven";
-            var feed = Asset<WytchQuestObjective>("Obj_Feed");
-            feed.DisplayName = "Feed it";
+            var find = Scenes.Asset<WytchQuestObjective>("Obj_FindRaven", "Find the raven");
+            var feed = Scenes.Asset<WytchQuestObjective>("Obj_Feed", "Feed it");
             var quest = AddQuest("QuestRaven", find, feed);
             quest.DisplayName = "The Raven";
 
@@ -97,8 +92,7 @@ namespace Wytchwood.Tests
             Boot();
             var journal = UIJournal.Instance;
             var goat = Engine.Quests["QuestGoat"];
-            var find = Asset<WytchQuestObjective>("Obj_FindRaven");
-            find.DisplayName = "Find the raven";
+            var find = Scenes.Asset<WytchQuestObjective>("Obj_FindRaven", "Find the raven");
             var raven = AddQuest("QuestRaven", find);
             raven.DisplayName = "The Raven";
             Event(e => e.AddQuest = goat).DoEvent();
@@ -106,29 +100,28 @@ namespace Wytchwood.Tests
             Event(e => e.CompleteObjective = goat.ObjectiveSequence[0]).DoEvent();
             UnityHost.RunFrames(180); // the scene's fade-in ends and the player's input goes live
 
-            Press(102);
+            Press(102, 30);
             Assert.Equal(Focus.JOURNAL, UIManager.Instance.Focus);
             var entries = journal.InProgressQuestEntryListRect.GetComponentsInChildren<JournalQuestEntry>();
             Assert.Equal(new[] { "The Raven", "The Goat" }, Array.ConvertAll(entries, e => e.questName.text));
             Assert.True(entries[0].tracked);
-            Press(ActionID.UISelectDown);
+            Press(ActionID.UISelectDown, 30);
             Assert.Equal("The Goat", journal.QuestInfoTitle.text);
             Assert.Equal("Visit the forest", journal.MainObjectiveListRect.GetComponentInChildren<JournalObjective>().ObjectiveTitleText.text);
             Assert.Equal("Find the goat", journal.CompletedObjectiveListRect.GetComponentInChildren<JournalObjective>().ObjectiveTitleText.text);
-            Press(60); // track
+            Press(60, 30); // track
             Assert.True(entries[1].tracked && !entries[0].tracked);
             Assert.Same(goat, Engine.Instance.CurrentQuest);
             Assert.Same(goat.ObjectiveSequence[1], Engine.Instance.CurrentObjective);
 
-            Press(ActionID.UICancel);
+            Press(ActionID.UICancel, 30);
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
         }
 
         [Fact]
         public void Map_RecordsVisitedPlacesThenOpenedShowsTitleIconInfoAndTeleportsToTheCursor()
         {
-            Boot();
-            UnityHost.RunFrames(180);
+            Boot(wakeUp: true);
             MapEntity("Well", new Vector3(22f, 0f, 5f));
             var visited = SaveManager.Instance.GetData<MapInformationData>(Scenes.WitchHouse + "_map", Scenes.WitchHouse).visitedPositions;
             var player = Player.Instance.transform;
@@ -138,7 +131,7 @@ namespace Wytchwood.Tests
             UnityHost.RunFrames(100);
             Assert.Equal(new[] { new Vector3(20f, 0f, 0f) }, visited);
 
-            Press(87);
+            Press(87, 30);
             var map = UIMap.Instance;
             Assert.Equal(Focus.MAP, UIManager.Instance.Focus);
             Assert.Equal("Witch House", map.mapTitle.text);
@@ -157,24 +150,22 @@ namespace Wytchwood.Tests
         [Fact]
         public void MapIcons_HiddenUntilAVisitedPlaceIsNearUnlessPermanent()
         {
-            Boot();
-            UnityHost.RunFrames(180);
+            Boot(wakeUp: true);
             MapEntity("Tower", new Vector3(-30f, 0f, -30f));
             MapEntity("Shrine", new Vector3(30f, 0f, 30f)).GetComponent<MapIconHandler>().permanent = true;
-            Press(87);
+            Press(87, 30);
             Assert.Equal(new[] { "Shrine" }, ShownIcons());
-            Press(ActionID.UICancel);
+            Press(ActionID.UICancel, 30);
             Player.Instance.transform.position = new Vector3(-25f, 0f, -25f);
             UnityHost.RunFrames(100);
-            Press(87);
+            Press(87, 30);
             Assert.Equal(new[] { "Shrine", "Tower" }, ShownIcons());
         }
 
         [Fact]
         public void Inspector_CursorOnACreatureShowsItsCardAndTeachesOnlyUnhiddenWeaknessRecipes()
         {
-            Boot();
-            UnityHost.RunFrames(180);
+            Boot(wakeUp: true);
             var raven = new GameObject("Raven");
             raven.transform.position = Player.Instance.transform.position + new Vector3(2f, 0f, 1f);
             raven.AddComponent<SphereCollider>().radius = 0.5f;
@@ -182,9 +173,9 @@ namespace Wytchwood.Tests
             entity.DisplayName = "Raven";
             entity.Lore = "A clever bird.";
             entity.tieredWeaknesses.Add(Weakness("item_food_seeds", "Seeds"));
-            entity.tieredWeaknesses.Add(Weakness("item_potion_sleep", "Sleep Potion", Asset<WytchQuestObjective>("Obj_Secret")));
+            entity.tieredWeaknesses.Add(Weakness("item_potion_sleep", "Sleep Potion", Scenes.Asset<WytchQuestObjective>("Obj_Secret")));
 
-            Press(31);
+            Press(31, 30);
             Assert.Equal(Focus.INSPECTOR, UIManager.Instance.Focus);
             Input.mousePosition = WytchCamera.Instance.CameraComponent.WorldToScreenPoint(raven.transform.position);
             UnityHost.RunFrames(30);
@@ -200,7 +191,7 @@ namespace Wytchwood.Tests
             UnityHost.RunFrames(5);
             Assert.False(card.gameObject.activeSelf);
             Assert.Null(UIInspector.Instance.currentSelectedEntity);
-            Press(31);
+            Press(31, 30);
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
         }
 
@@ -240,8 +231,7 @@ namespace Wytchwood.Tests
         [Fact]
         public void Camera_FollowsThePlayerUnlessFrozenAndFlashFadesOut()
         {
-            Boot();
-            UnityHost.RunFrames(180);
+            Boot(wakeUp: true);
             var cam = WytchCamera.Instance;
             var player = Player.Instance.transform;
             var offset = new Vector3(0f, cam.height, -cam.distance);
@@ -266,10 +256,9 @@ namespace Wytchwood.Tests
         [Fact]
         public void Storybook_PagesShownInTurnByConfirmThenEventsAfterAndBackToGame()
         {
-            Boot();
-            UnityHost.RunFrames(180);
+            Boot(wakeUp: true);
             var book = UIStorybook.Instance;
-            var story = Asset<WytchStorybook>("Story_Intro");
+            var story = Scenes.Asset<WytchStorybook>("Story_Intro");
             foreach (var text in new[] { "Once upon a time.", "The end." })
                 story.Pages.Add(new StorybookPages { paragraphs = new List<StorybookParagraph> { new StorybookParagraph { Text = text } } });
             int after = 0;
@@ -280,13 +269,13 @@ namespace Wytchwood.Tests
             Assert.Equal("Once upon a time.\n\n", book.displayText.text);
             UnityHost.RunFrames(600);
             Assert.Equal(book.displayText.text.Length, book.displayText.maxVisibleCharacters);
-            Press(ActionID.UIConfirm);
+            Press(ActionID.UIConfirm, 30);
             UnityHost.RunFrames(300);
             Assert.Equal("The end.\n\n", book.displayText.text);
             Assert.Equal(0, after);
-            Press(ActionID.UIConfirm);
-            Press(ActionID.UIConfirm);
-            Press(ActionID.UIConfirm);
+            Press(ActionID.UIConfirm, 30);
+            Press(ActionID.UIConfirm, 30);
+            Press(ActionID.UIConfirm, 30);
             UnityHost.RunFrames(600);
             Assert.Equal(1, after);
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
@@ -297,15 +286,15 @@ namespace Wytchwood.Tests
         {
             Boot();
             var dialogUI = DialogLayer();
-            InventoryManager.Instance.AddItem(PlayerCharacter.Instance.HiddenPlayerInventory, "item_ing_twig", 2);
-            int twigs = Twigs();
+            InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, "item_ing_twig", 2);
+            int twigs = Count(Wytch.HiddenPlayerInventory, "item_ing_twig");
             int after = 0;
-            var dialog = Asset<WytchDialog>("Dialog_Raven");
+            var dialog = Scenes.Asset<WytchDialog>("Dialog_Raven");
             dialog.Localize = true;
             dialog.DialogLines.Add(new DialogLine { Title = "Raven", Line = "Caw." });
             dialog.DialogLines.Add(new DialogLine { Title = "Wytch", Line = "Hush." });
             dialog.ResponsePrompt = "Give a twig?";
-            dialog.Responses.Add(new DialogResponse { Name = "Give", ResponseItem = Item("item_ing_twig"), ResponseItemType = ResponseItemType.RequireItemConsume });
+            dialog.Responses.Add(new DialogResponse { Name = "Give", ResponseItem = Engine.Items["item_ing_twig"], ResponseItemType = ResponseItemType.RequireItemConsume });
             dialog.Responses.Add(new DialogResponse { Name = "Leave", ExitOption = true });
             dialog.DoEventsAfter.Add(Event(e => e.CallMethod.AddListener(() => after++)));
 
@@ -314,15 +303,15 @@ namespace Wytchwood.Tests
             Assert.Equal(Focus.DIALOG, UIManager.Instance.Focus);
             Assert.Equal("Raven", dialogUI.TitleText.text);
             Assert.Equal("Caw.", dialogUI.DialogText.text);
-            Press(ActionID.UIConfirm);
+            Press(ActionID.UIConfirm, 30);
             Assert.Equal("Wytch", dialogUI.TitleText.text);
-            Press(ActionID.UIConfirm);
-            Press(ActionID.UIConfirm);
+            Press(ActionID.UIConfirm, 30);
+            Press(ActionID.UIConfirm, 30);
             Assert.Equal("Give a twig?", dialogUI.ResponsePromptText.text);
-            Press(ActionID.UIConfirm);
+            Press(ActionID.UIConfirm, 30);
             UnityHost.RunFrames(60);
 
-            Assert.Equal(twigs - 1, Twigs());
+            Assert.Equal(twigs - 1, Count(Wytch.HiddenPlayerInventory, "item_ing_twig"));
             Assert.Equal(1, after);
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
         }
@@ -331,10 +320,10 @@ namespace Wytchwood.Tests
         public void Audio_EventPlaysItsLoopOnceAFrameAndStopEventStopsIt()
         {
             Boot();
-            var loop = Asset<WytchAudioEvent>("Play_amb_cauldron");
+            var loop = Scenes.Asset<WytchAudioEvent>("Play_amb_cauldron");
             loop.Loop = true;
             loop.Clip = AudioClip.Create("cauldron", 44100, 1, 44100, false);
-            var stop = Asset<WytchAudioEvent>("Stop_amb_cauldron");
+            var stop = Scenes.Asset<WytchAudioEvent>("Stop_amb_cauldron");
             stop.IsStopEvent = true;
             foreach (var e in new[] { loop, stop })
             {
@@ -431,15 +420,9 @@ namespace Wytchwood.Tests
             return weakness;
         }
 
-        static void Boot()
-        {
-            Scenes.Register();
-            Scenes.Boot();
-        }
-
         static BarkEntry Bark(string text)
         {
-            var bark = Asset<BarkEntry>("Bark_" + text);
+            var bark = Scenes.Asset<BarkEntry>("Bark_" + text);
             bark.barkText = text;
             return bark;
         }
@@ -454,28 +437,9 @@ namespace Wytchwood.Tests
             return Array.ConvertAll(console.GetComponentsInChildren<TextMeshProUGUI>(), t => t.text);
         }
 
-        static int Twigs()
-        {
-            return InventoryManager.Instance.GetItemCountByName(PlayerCharacter.Instance.HiddenPlayerInventory, "item_ing_twig");
-        }
-
-        static void Press(int action)
-        {
-            var player = ReInput.players.GetPlayer(0);
-            player.SetButton(action, true);
-            UnityHost.RunFrame();
-            player.SetButton(action, false);
-            UnityHost.RunFrames(30);
-        }
-
-        static InventoryItem Item(string name)
-        {
-            return Engine.Instance.SpawnablePrefabs.Find(p => p.name == name).GetComponent<InventoryItem>();
-        }
-
         static WytchQuest AddQuest(string name, params WytchQuestObjective[] objectives)
         {
-            var quest = Asset<WytchQuest>(name);
+            var quest = Scenes.Asset<WytchQuest>(name);
             quest.ObjectiveSequence.AddRange(objectives);
             Engine.Instance.WytchQuests.Add(quest);
             Engine.Instance.LoadAllQuests();
@@ -484,28 +448,10 @@ namespace Wytchwood.Tests
 
         static WytchEvent Event(Action<WytchEvent> set)
         {
-            var e = Serialized(new WytchEvent());
+            var e = new WytchEvent();
+            Scenes.Deserialized(e);
             set(e);
             return e;
-        }
-
-        static T Asset<T>(string name) where T : ScriptableObject
-        {
-            var asset = Serialized(ScriptableObject.CreateInstance<T>());
-            asset.name = name;
-            return asset;
-        }
-
-        // As Unity deserialises: lists, events and serialisable classes created, never null.
-        static T Serialized<T>(T target)
-        {
-            foreach (var f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-            {
-                var t = f.FieldType;
-                if (f.GetValue(target) == null && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t != typeof(string) && !t.IsArray && t.GetConstructor(Type.EmptyTypes) != null)
-                    f.SetValue(target, Activator.CreateInstance(t));
-            }
-            return target;
         }
 
         // The dialog layer of the UI prefab, wired as its inspector would, and registered with the UIManager.
@@ -515,32 +461,18 @@ namespace Wytchwood.Tests
             go.SetActive(false);
             go.transform.SetParent(UIManager.Instance.transform);
             go.AddComponent<RectTransform>();
-            if (CursorManager.Instance.cursorGraphic == null)
-                Wire(CursorManager.Instance, "cursorGraphic", "cursorImage");
             var dialog = go.AddComponent<UIDialog>();
             dialog.settings = ScriptableObject.CreateInstance<DialogueSettings>();
-            Wire(dialog, "TitleRect", "TitleText", "ResponsePromptRect", "ResponsePromptText", "Overlay", "PortraitLeft", "PortraitLeft_Image", "PortraitRight",
+            Scenes.Wire(dialog, "TitleRect", "TitleText", "ResponsePromptRect", "ResponsePromptText", "Overlay", "PortraitLeft", "PortraitLeft_Image", "PortraitRight",
                 "PortraitRight_Image", "DissolveMask", "DissolveMaskContainer", "PortraitRightGoal", "PortraitLeftGoal", "DialogueBox", "SpellBook",
                 "ResponseTemplate", "DialogText", "ContinuePrompt");
             dialog.DissolveMask.AddComponent<Coffee.UIExtensions.UIDissolve>();
             dialog.ResponseTemplate.gameObject.AddComponent<CanvasGroup>();
-            Wire(dialog.ResponseTemplate, "Text", "Icon", "Highlighted");
+            Scenes.Wire(dialog.ResponseTemplate, "Text", "Icon", "Highlighted");
             go.SetActive(true);
             UIManager.Instance.DialogLayer = dialog;
             typeof(UIManager).GetMethod("InitUILayers", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(UIManager.Instance, null);
             return dialog;
-        }
-
-        static void Wire(Component owner, params string[] fields)
-        {
-            foreach (var name in fields)
-            {
-                var field = owner.GetType().GetField(name);
-                var go = new GameObject(name);
-                go.transform.SetParent(owner.transform);
-                var rect = go.AddComponent<RectTransform>();
-                field.SetValue(owner, field.FieldType == typeof(GameObject) ? go : field.FieldType == typeof(RectTransform) ? rect : go.AddComponent(field.FieldType));
-            }
         }
     }
 }
