@@ -35,10 +35,10 @@ namespace Wytchwood.Example
         }
 
         // Loads the first scene and runs frames until the Engine is initialised and the scene ready.
-        public static void Boot(string scene = WitchHouse, int maxFrames = 600)
+        public static void Boot(string scene = WitchHouse)
         {
             UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
-            for (int i = 0; i < maxFrames && !(Engine.Instance != null && Engine.Instance.IsInitialized && (scene == MainMenu || Engine.Instance.IsReady)); i++)
+            for (int i = 0; i < 600 && !(Engine.Instance != null && Engine.Instance.IsInitialized && (scene == MainMenu || Engine.Instance.IsReady)); i++)
                 UnityHost.RunFrame();
         }
 

@@ -10,13 +10,11 @@ namespace Wytchwood
         public Vector3 RelativeToTracker;
     }
 
-    // Each frame finds the colliders within Range (on the layer mask) that the subclass's filter accepts.
+    // Base of the nearby trackers: the Range and the keywords' layers to look in, and the subclass's filter of what it finds.
     public abstract class TrackNearbyBase : MonoBehaviour
     {
         public float Range = 5f;
-        public List<TrackNearbyResult> Results = new List<TrackNearbyResult>();
         protected LayerMask layerMask = -1;
-        private readonly Collider[] hits = new Collider[64];
 
         protected virtual void Awake()
         {
@@ -25,25 +23,6 @@ namespace Wytchwood
         public void SetLayerMask(List<KeyWord> keyWords)
         {
             layerMask = keyWords.ToLayerMask();
-        }
-
-        protected virtual void Update()
-        {
-            Results.Clear();
-            int count = Physics.OverlapSphereNonAlloc(transform.position, Range, hits, layerMask);
-            for (int i = 0; i < count; i++)
-            {
-                if (hits[i].gameObject == gameObject)
-                {
-                    continue;
-                }
-                Vector3 relative = hits[i].transform.position - transform.position;
-                TrackNearbyResult result = new TrackNearbyResult { Collider = hits[i], Distance = relative.magnitude, RelativeToTracker = relative };
-                if (PerformFiltering(result))
-                {
-                    Results.Add(result);
-                }
-            }
         }
 
         protected abstract bool PerformFiltering(TrackNearbyResult result);

@@ -65,7 +65,7 @@ namespace DG.Tweening
             => Make<Vector3, Vector3, VectorOptions>(getter, setter, endValue, duration, Vector3.LerpUnclamped);
 
         public static TweenerCore<Color, Color, ColorOptions> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-            => Make<Color, Color, ColorOptions>(getter, setter, endValue, duration, LerpColor);
+            => Make<Color, Color, ColorOptions>(getter, setter, endValue, duration, Color.LerpUnclamped);
 
         // Virtual form: tweens a value from startValue to endValue, handing each step to setter.
         public static Tweener To(DOSetter<float> setter, float startValue, float endValue, float duration)
@@ -96,9 +96,6 @@ namespace DG.Tweening
             foreach (var t in all) t.Kill(complete);
             return all.Length;
         }
-
-        internal static Color LerpColor(Color a, Color b, float f)
-            => new Color(a.r + (b.r - a.r) * f, a.g + (b.g - a.g) * f, a.b + (b.b - a.b) * f, a.a + (b.a - a.a) * f);
 
         // Punch: out along the punch vector and back, oscillating with shrinking swings, at rest again at the end.
         internal static Vector3 PunchOffset(Vector3 punch, float f, int vibrato, float elasticity)

@@ -62,15 +62,7 @@ namespace DG.Tweening
         // Fast: each euler axis turns the shortest way to its end angle.
         public static TweenerCore<Vector3, Vector3, VectorOptions> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
             => Vec3(target, () => target.eulerAngles, x => target.eulerAngles = x, endValue, duration)
-                .WithCalc((s, e, f) => s + new Vector3(DeltaAngle(s.x, e.x), DeltaAngle(s.y, e.y), DeltaAngle(s.z, e.z)) * f);
-
-        private static float DeltaAngle(float from, float to)
-        {
-            float d = (to - from) % 360f;
-            if (d > 180f) d -= 360f;
-            if (d < -180f) d += 360f;
-            return d;
-        }
+                .WithCalc((s, e, f) => s + new Vector3(Mathf.DeltaAngle(s.x, e.x), Mathf.DeltaAngle(s.y, e.y), Mathf.DeltaAngle(s.z, e.z)) * f);
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1)
             => Tag(DOTween.Punch(() => target.localScale, x => target.localScale = x, punch, duration, vibrato, elasticity), target);

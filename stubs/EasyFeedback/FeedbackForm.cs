@@ -18,12 +18,6 @@ namespace EasyFeedback
             OnFormOpened.Invoke();
         }
 
-        public void Hide()
-        {
-            IsOpen = false;
-            OnFormClosed.Invoke();
-        }
-
         /// <summary>Takes the screenshot sent with the report, at the end of the frame.</summary>
         public IEnumerator FeedbackScreenshot()
         {

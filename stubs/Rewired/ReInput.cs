@@ -9,8 +9,7 @@ namespace Rewired
     {
         Keyboard,
         Mouse,
-        Joystick,
-        Custom
+        Joystick
     }
 
     public class Controller
@@ -111,7 +110,6 @@ namespace Rewired
 
         public static PlayerHelper players { get; private set; } = new PlayerHelper();
         public static ControllerHelper controllers { get; private set; } = new ControllerHelper();
-        public static bool isReady { get { return true; } }
 
         public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
@@ -125,15 +123,6 @@ namespace Rewired
             players.GetPlayer(0).controllers.joysticks.Add(joystick);
             ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick));
             return joystick;
-        }
-
-        /// <summary>Stand-in only: unplugs a joystick and raises ControllerDisconnectedEvent.</summary>
-        public static void DisconnectJoystick(Joystick joystick)
-        {
-            controllers.joysticks.Remove(joystick);
-            controllers.controllers.Remove(joystick);
-            foreach (var player in players.players) player.controllers.joysticks.Remove(joystick);
-            ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick));
         }
 
         /// <summary>Stand-in only: forgets players, joysticks, input state and event listeners (between tests).</summary>

@@ -7,18 +7,8 @@ namespace Spine
     public class AnimationStateData
     {
         public readonly SkeletonData skeletonData;
-        public SkeletonData SkeletonData { get { return skeletonData; } }
-        public float DefaultMix;
-        readonly Dictionary<(string, string), float> mixes = new Dictionary<(string, string), float>();
 
         public AnimationStateData(SkeletonData skeletonData) { this.skeletonData = skeletonData; }
-
-        public void SetMix(string fromName, string toName, float duration) { mixes[(fromName, toName)] = duration; }
-
-        public float GetMix(Animation from, Animation to)
-        {
-            return from != null && to != null && mixes.TryGetValue((from.Name, to.Name), out float d) ? d : DefaultMix;
-        }
     }
 
     public class TrackEntry
@@ -28,28 +18,15 @@ namespace Spine
         public int TrackIndex { get; internal set; }
         public TrackEntry Next { get; internal set; }
         public bool Loop;
-        public float Delay, TrackTime, TrackEnd = float.MaxValue, AnimationStart, AnimationEnd, TimeScale = 1, Alpha = 1;
-        public float mixTime, MixDuration;
+        public float Delay, TrackTime, AnimationStart, AnimationEnd, TimeScale = 1;
+        public float mixTime;
         internal float lastTime = -1;
 
         public event AnimationState.TrackEntryDelegate Start, Interrupt, End, Complete;
         public event AnimationState.TrackEntryEventDelegate Event;
 
-        public float MixTime { get { return mixTime; } set { mixTime = value; } }
-
         /// <summary>True once the animation has played to its end at least once.</summary>
         public bool IsComplete { get { return TrackTime >= AnimationEnd - AnimationStart; } }
-
-        public float AnimationTime
-        {
-            get
-            {
-                float duration = AnimationEnd - AnimationStart;
-                if (Loop)
-                    return duration == 0 ? AnimationStart : AnimationStart + TrackTime % duration;
-                return Math.Min(TrackTime + AnimationStart, AnimationEnd);
-            }
-        }
 
         internal void OnStart() { Start?.Invoke(this); }
         internal void OnInterrupt() { Interrupt?.Invoke(this); }
@@ -64,8 +41,6 @@ namespace Spine
     {
         public delegate void TrackEntryDelegate(TrackEntry trackEntry);
         public delegate void TrackEntryEventDelegate(TrackEntry trackEntry, Event e);
-
-        static readonly Animation EmptyAnimation = new Animation("<empty>", 0);
 
         public AnimationStateData Data { get; }
         public float TimeScale = 1;
@@ -90,18 +65,9 @@ namespace Spine
 
         public TrackEntry SetAnimation(int trackIndex, Animation animation, bool loop)
         {
-            TrackEntry current = GetCurrent(trackIndex);
-            TrackEntry entry = NewEntry(trackIndex, animation, loop, current);
+            TrackEntry entry = NewEntry(trackIndex, animation, loop);
             SetCurrent(trackIndex, entry);
             return entry;
-        }
-
-        public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
-        {
-            Animation animation = Data.skeletonData.FindAnimation(animationName);
-            if (animation == null)
-                throw new ArgumentException("Animation not found: " + animationName, nameof(animationName));
-            return AddAnimation(trackIndex, animation, loop, delay);
         }
 
         /// <summary>Queues an animation after the track's last entry; delay &lt;= 0 starts it when the last one ends.</summary>
@@ -111,29 +77,15 @@ namespace Spine
             if (last == null)
                 return SetAnimation(trackIndex, animation, loop);
             while (last.Next != null) last = last.Next;
-            TrackEntry entry = NewEntry(trackIndex, animation, loop, last);
+            TrackEntry entry = NewEntry(trackIndex, animation, loop);
             if (delay <= 0)
             {
                 float duration = last.AnimationEnd - last.AnimationStart;
                 delay += duration == 0 ? 0 : last.Loop ? duration * (1 + (int)(last.TrackTime / duration)) : Math.Max(duration, last.TrackTime);
-                delay -= entry.MixDuration;
             }
             entry.Delay = Math.Max(0, delay);
             last.Next = entry;
             return entry;
-        }
-
-        public TrackEntry SetEmptyAnimation(int trackIndex, float mixDuration)
-        {
-            TrackEntry entry = SetAnimation(trackIndex, EmptyAnimation, false);
-            entry.MixDuration = mixDuration;
-            return entry;
-        }
-
-        public void SetEmptyAnimations(float mixDuration)
-        {
-            for (int i = 0; i < tracks.Count; i++)
-                if (tracks[i] != null) SetEmptyAnimation(i, mixDuration);
         }
 
         public void ClearTrack(int trackIndex)
@@ -142,11 +94,6 @@ namespace Spine
             if (current == null) return;
             tracks[trackIndex] = null;
             Fire(current, FireEnd);
-        }
-
-        public void ClearTracks()
-        {
-            for (int i = 0; i < tracks.Count; i++) ClearTrack(i);
         }
 
         /// <summary>Advances every track by delta (seconds) times the state's and each entry's TimeScale, firing timed
@@ -173,16 +120,9 @@ namespace Spine
             }
         }
 
-        TrackEntry NewEntry(int trackIndex, Animation animation, bool loop, TrackEntry last)
+        TrackEntry NewEntry(int trackIndex, Animation animation, bool loop)
         {
-            return new TrackEntry
-            {
-                TrackIndex = trackIndex,
-                animation = animation,
-                Loop = loop,
-                AnimationEnd = animation.Duration,
-                MixDuration = last == null ? 0 : Data.GetMix(last.Animation, animation)
-            };
+            return new TrackEntry { TrackIndex = trackIndex, animation = animation, Loop = loop, AnimationEnd = animation.Duration };
         }
 
         void SetCurrent(int index, TrackEntry entry)

@@ -22,10 +22,6 @@ namespace Spine
             SetToSetupPose();
         }
 
-        public float ScaleX { get { return scaleX; } set { scaleX = value; } }
-        public float ScaleY { get { return scaleY; } set { scaleY = value; } }
-        public float WorldX { get { return worldX; } }
-        public float WorldY { get { return worldY; } }
         public float WorldRotationX { get { return MathF.Atan2(c, a) * Mathf.Rad2Deg; } }
 
         public void SetToSetupPose()
@@ -97,11 +93,6 @@ namespace Spine
             if (skin == null)
                 throw new ArgumentException("Skin not found: " + skinName, nameof(skinName));
             Skin = skin;
-        }
-
-        public void SetToSetupPose()
-        {
-            foreach (var bone in Bones) bone.SetToSetupPose();
         }
 
         public void UpdateWorldTransform()

@@ -30,9 +30,7 @@ namespace Spine.Unity
         public bool valid { get { return _state != null; } }
 
         public Skeleton skeleton { get { Initialize(false); return _skeleton; } }
-        public Skeleton Skeleton { get { return skeleton; } }
         public AnimationState state { get { Initialize(false); return _state; } }
-        public AnimationState AnimationState { get { return state; } }
 
         /// <summary>The animation playing on track 0; setting it plays it (looping per `loop`), empty clears the track.</summary>
         public string AnimationName

@@ -8,7 +8,6 @@ namespace Spine
     public class ExposedList<T> : IEnumerable<T>
     {
         public T[] Items = new T[0];
-        public int Count { get { return Items.Length; } }
 
         public void Add(T item)
         {
@@ -122,14 +121,6 @@ namespace Spine
             var animation = new Animation(name, duration);
             Animations.Add(animation);
             return animation;
-        }
-
-        /// <summary>Adds a named skin. Stand-in-only builder.</summary>
-        public Skin AddSkin(string name)
-        {
-            var skin = new Skin(name);
-            Skins.Add(skin);
-            return skin;
         }
 
         public BoneData FindBone(string name) { return Array.Find(Bones.Items, b => b.Name == name); }

@@ -10,7 +10,6 @@ namespace TMPro
     public enum FontStyles
     {
         Normal = 0,
-        Bold = 1,
         Italic = 2,
         Strikethrough = 64
     }

@@ -72,13 +72,8 @@ namespace BehaviorFramework
             root?.Reset();
         }
 
-        public void CreateVariable(string name)
-        {
-            CreateVariable(name, null);
-        }
-
         /// <summary>Creates the variable with the value; an existing variable keeps its value.</summary>
-        public void CreateVariable(string name, object value)
+        public void CreateVariable(string name, object value = null)
         {
             variables.TryAdd(name, value);
         }

@@ -30,7 +30,7 @@ namespace BehaviorFramework
 
         public Behavior GetBehavior(string typeName)
         {
-            return Behaviors.Find(b => b.GetType().Name == typeName || b.GetType().FullName == typeName);
+            return Behaviors.Find(b => b.GetType().Name == typeName);
         }
 
         private void Awake()

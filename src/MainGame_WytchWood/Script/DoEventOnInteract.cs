@@ -44,16 +44,7 @@ namespace Wytchwood
     }
 
     // Events the inspector runs when this entity is inspected.
-    public class DoEventOnInspection : MonoBehaviour
+    public class DoEventOnInspection : DoEventOnInteractWithEntities
     {
-        public List<WytchEvent> TryEvents = new List<WytchEvent>();
-
-        public void DoEvents()
-        {
-            foreach (WytchEvent ev in TryEvents)
-            {
-                ev.DoEvent();
-            }
-        }
     }
 }

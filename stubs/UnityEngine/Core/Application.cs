@@ -21,13 +21,6 @@ namespace UnityEngine
         public static event Action quitting;
 
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isFocused { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static string version { get; set; } = "1.0";
-        public static int targetFrameRate { get; set; } = -1;
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
 
         // WYTCHWOOD_DATA if set, else a folder under the user's local app data; created on demand.
         public static string persistentDataPath
@@ -42,7 +35,6 @@ namespace UnityEngine
         }
 
         public static bool CanStreamedLevelBeLoaded(string levelName) { return SceneManagement.SceneUtility.GetBuildIndexByScenePath(levelName) >= 0; }
-        public static bool CanStreamedLevelBeLoaded(int levelIndex) { return levelIndex >= 0 && levelIndex < SceneManagement.SceneManager.sceneCountInBuildSettings; }
 
         public static void Quit()
         {
@@ -53,8 +45,6 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-
         internal static void RaiseLog(string message, string stack, LogType type) { logMessageReceived?.Invoke(message, stack, type); }
     }
 
@@ -63,14 +53,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static float dpi { get { return 96f; } }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-        }
     }
 
     public static class Cursor
@@ -122,17 +104,7 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        static void Set(string key, object value) { Values[key] = value; Save(); }
-
-        public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
-        public static void SetString(string key, string value) { Set(key, value ?? ""); }
-        public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
         {

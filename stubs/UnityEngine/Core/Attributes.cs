@@ -31,7 +31,6 @@ namespace UnityEngine
     {
         public readonly float height;
         public SpaceAttribute() { height = 8f; }
-        public SpaceAttribute(float height) { this.height = height; }
     }
 
     public class TextAreaAttribute : PropertyAttribute
@@ -46,8 +45,6 @@ namespace UnityEngine
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 
     public sealed class ExecuteInEditMode : Attribute { }
@@ -58,7 +55,6 @@ namespace UnityEngine
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
-        public int order { get; set; }
     }
 }
 

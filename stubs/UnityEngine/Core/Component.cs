@@ -12,32 +12,19 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go?.transform; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
         public override string name { get { return go != null ? go.name : base.name; } set { if (go != null) go.name = value; else base.name = value; } }
 
         public bool CompareTag(string tag) { return go.tag == tag; }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(string type) { return go.GetComponent(type); }
         public bool TryGetComponent<T>(out T component) { return go.TryGetComponent(out component); }
-        public bool TryGetComponent(Type type, out Component component) { return go.TryGetComponent(type, out component); }
-        public Component[] GetComponents(Type type) { return go.GetComponents(type); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public void GetComponents<T>(List<T> results) { go.GetComponents(results); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return go.GetComponentInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public void GetComponentsInChildren<T>(List<T> results) { go.GetComponentsInChildren(false, results); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { go.GetComponentsInChildren(includeInactive, results); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return go.GetComponentsInChildren(type, includeInactive); }
         public T GetComponentInParent<T>(bool includeInactive = false) { return go.GetComponentInParent<T>(includeInactive); }
-        public Component GetComponentInParent(Type type, bool includeInactive = false) { return go.GetComponentInParent(type, includeInactive); }
         public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
-        public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, parameter, options); }
 
         internal override void DestroyNow()
         {
@@ -184,15 +171,8 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(IEnumerator routine) { UnityHost.StopCoroutines(this, c => c.root == routine); }
-        public void StopCoroutine(string methodName) { UnityHost.StopCoroutines(this, c => c.methodName == methodName); }
-        public void StopAllCoroutines() { UnityHost.StopCoroutines(this, null); }
 
         public void Invoke(string methodName, float time) { UnityHost.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { UnityHost.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { UnityHost.CancelInvokes(this, null); }
-        public void CancelInvoke(string methodName) { UnityHost.CancelInvokes(this, methodName); }
-        public bool IsInvoking() { return UnityHost.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return UnityHost.IsInvoking(this, methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
 
         public GameObject() : this("New Game Object") { }
 
@@ -23,11 +22,6 @@ namespace UnityEngine
         {
             AdoptScene(null);
             UnityHost.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
         }
 
         internal GameObject(GameObject unused, string name)
@@ -38,7 +32,6 @@ namespace UnityEngine
 
         public Transform transform { get { return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
-        public Scene scene { get { return sceneRaw; } }
         public bool activeSelf { get { return activeSelfRaw; } }
 
         public bool activeInHierarchy
@@ -148,8 +141,6 @@ namespace UnityEngine
 
         internal void RemoveComponent(Component c) { components.Remove(c); }
 
-        public bool CompareTag(string tag) { return this.tag == tag; }
-
         public Component GetComponent(Type type)
         {
             foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
@@ -158,22 +149,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components) if (c.GetType().Name == type || c.GetType().FullName == type) return c;
-            return null;
-        }
-
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-
-        public bool TryGetComponent(Type type, out Component component) { component = GetComponent(type); return component != null; }
-
-        public Component[] GetComponents(Type type)
-        {
-            var r = new List<Component>();
-            foreach (var c in components) if (type.IsInstanceOfType(c)) r.Add(c);
-            return r.ToArray();
-        }
 
         public T[] GetComponents<T>() { var r = new List<T>(); GetComponents(r); return r.ToArray(); }
 
@@ -186,8 +162,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -205,8 +179,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) { var r = new List<T>(); GetComponentsInChildren(includeInactive, r); return r.ToArray(); }
-
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
@@ -260,14 +232,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (var t in transform.ChildrenCopy()) if (t.gameObject.activeInHierarchy) t.gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-        }
-
         public static GameObject Find(string name)
         {
             string path = name.TrimStart('/');
@@ -296,19 +260,10 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (var go in UnityHost.objects) if (!go.destroyed && go.tag == tag && go.activeInHierarchy) return go;
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var r = new List<GameObject>();
-            foreach (var go in UnityHost.objects) if (!go.destroyed && go.tag == tag && go.activeInHierarchy) r.Add(go);
-            return r.ToArray();
         }
     }
 

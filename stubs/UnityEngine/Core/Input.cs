@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine): Input (keyboard, mouse, axes), its state set by the host through Input's setters.
+// Stand-in for Unity (UnityEngine): Input (keyboard, mouse), its state set by the host through Input's setters.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,34 +17,16 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), heldLastFrame = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
 
-        // Host side: press or release a key / mouse button (0-6) from now on; GetKeyDown/Up report the change for one frame.
+        // Host side: press or release a key (mouse button n is KeyCode.Mouse0 + n) from now on; GetKeyDown reports the press for one frame.
         public static void SetKey(KeyCode key, bool down) { if (down) held.Add(key); else held.Remove(key); }
-        public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
-        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return held.Contains(key) && !heldLastFrame.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && heldLastFrame.Contains(key); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-        public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-        public static bool anyKey { get { return held.Count > 0; } }
-
-        public static bool anyKeyDown
-        {
-            get
-            {
-                foreach (var k in held) if (!heldLastFrame.Contains(k)) return true;
-                return false;
-            }
-        }
 
         internal static void EndFrame()
         {
@@ -56,7 +38,6 @@ namespace UnityEngine
         {
             held.Clear();
             heldLastFrame.Clear();
-            axes.Clear();
             mousePosition = default;
             mouseScrollDelta = default;
         }

@@ -15,9 +15,6 @@ namespace UnityEngine
         string objName = "";
 
         public virtual string name { get { return objName; } set { objName = value; } }
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() { return instanceId; }
 
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
@@ -35,18 +32,12 @@ namespace UnityEngine
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         // ---- Instantiate ----
-        public static Object Instantiate(Object original) { return Clone(original, null, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, false, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, false, position, rotation); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, false, position, rotation); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, position, rotation); }
 
-        static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -71,15 +62,12 @@ namespace UnityEngine
             Transform t = root.transform;
             if (parent != null)
             {
-                if (pos.HasValue || worldStays)
+                t.SetParentRaw(parent);
+                if (pos.HasValue)
                 {
-                    Vector3 p = pos ?? srcGo.transform.position;
-                    Quaternion r = rot ?? srcGo.transform.rotation;
-                    t.SetParentRaw(parent);
-                    t.position = p;
-                    t.rotation = r;
+                    t.position = pos.Value;
+                    t.rotation = rot.Value;
                 }
-                else t.SetParentRaw(parent);
             }
             else
             {
@@ -255,8 +243,6 @@ namespace UnityEngine
 
         // ---- Find ----
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T), false); }
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return (T)FindObjectOfType(typeof(T), includeInactive); }
-        public static Object FindObjectOfType(Type type) { return FindObjectOfType(type, false); }
 
         public static Object FindObjectOfType(Type type, bool includeInactive)
         {
@@ -294,7 +280,4 @@ namespace UnityEngine
             return r.ToArray();
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

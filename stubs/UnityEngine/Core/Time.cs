@@ -10,16 +10,10 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float fixedTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = FrameStep;
-        public static float fixedUnscaledDeltaTime { get { return FrameStep; } }
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-
-        static float levelLoadTime;
 
         internal static void Advance()
         {
@@ -32,11 +26,9 @@ namespace UnityEngine
             fixedTime = time;
         }
 
-        internal static void LevelLoaded() { levelLoadTime = time; }
-
         internal static void ResetAll()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = levelLoadTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0f;
             fixedDeltaTime = FrameStep;
             frameCount = 0;
             timeScale = 1f;

@@ -41,8 +41,6 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return parentRaw != null ? Mul(parentRaw.lossyScale, localScl) : localScl; } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 
         public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
         public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
@@ -56,33 +54,10 @@ namespace UnityEngine
             return parentRaw != null ? parentRaw.TransformPoint(r) : r;
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             if (parentRaw != null) p = parentRaw.InverseTransformPoint(p);
             return Div(Quaternion.Inverse(localRot) * (p - localPos), localScl);
-        }
-
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return rotation * Mul(lossyScale, v); }
-        public Vector3 InverseTransformVector(Vector3 v) { return Div(Quaternion.Inverse(rotation) * v, lossyScale); }
-
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation;
         }
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
@@ -90,31 +65,6 @@ namespace UnityEngine
             Quaternion q = Quaternion.Euler(eulers);
             if (relativeTo == Space.Self) localRotation = localRot * q;
             else rotation = q * rotation;
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis);
-            rotation = q * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.x != 0 || d.y != 0 || d.z != 0) rotation = Quaternion.LookRotation(d, worldUp);
         }
 
         // ---- hierarchy ----
@@ -196,11 +146,6 @@ namespace UnityEngine
             }
         }
 
-        public void DetachChildren()
-        {
-            foreach (var c in ChildrenCopy()) c.SetParent(null, true);
-        }
-
         public bool IsChildOf(Transform p)
         {
             for (Transform t = this; t != null; t = t.parentRaw) if (t == p) return true;
@@ -220,10 +165,6 @@ namespace UnityEngine
             return t;
         }
 
-        public Transform FindChild(string n) { return Find(n); }
-
-        public int GetSiblingIndex() { return parentRaw != null ? parentRaw.children.IndexOf(this) : 0; }
-
         public void SetSiblingIndex(int index)
         {
             if (parentRaw == null) return;
@@ -232,7 +173,6 @@ namespace UnityEngine
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
 
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
     }
 
@@ -276,12 +216,6 @@ namespace UnityEngine
         {
             get { Vector2 a = AnchorReference(); Vector3 l = localPosition; return new Vector2(l.x - a.x, l.y - a.y); }
             set { Vector2 a = AnchorReference(); localPosition = new Vector3(a.x + value.x, a.y + value.y, localPosition.z); }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
         }
 
         public void GetLocalCorners(Vector3[] corners)

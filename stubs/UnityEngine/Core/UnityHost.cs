@@ -144,12 +144,6 @@ namespace UnityEngine
             foreach (var i in invocations) if (i.owner == (object)owner && (method == null || i.method == method)) i.cancelled = true;
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (var i in invocations) if (!i.cancelled && i.owner == (object)owner && (method == null || i.method == method)) return true;
-            return false;
-        }
-
         // A scene named `name` (build index = registration order); LoadScene calls `build` to create its objects.
         public static void RegisterScene(string name, Action build) { SceneManager.Register(name, build); }
 

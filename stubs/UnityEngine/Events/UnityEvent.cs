@@ -23,19 +23,12 @@ namespace UnityEngine.Events
                 listeners.Add(d);
             }
         }
-
-        protected void Remove(Delegate d)
-        {
-            listeners.Remove(d);
-        }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -50,8 +43,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {

@@ -49,10 +49,6 @@ namespace UnityEngine
         [JsonIgnore]
         public int length => k.Count;
 
-        public Keyframe this[int index] => k[index];
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
         public int AddKey(Keyframe key)
         {
             if (k.Exists(x => x.time == key.time))
@@ -63,14 +59,6 @@ namespace UnityEngine
             while (i < k.Count && k[i].time < key.time) i++;
             k.Insert(i, key);
             return i;
-        }
-
-        public void RemoveKey(int index) => k.RemoveAt(index);
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            k.RemoveAt(index);
-            return AddKey(key);
         }
 
         public float Evaluate(float time)
@@ -110,14 +98,5 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
-        }
     }
 }

@@ -42,9 +42,6 @@ namespace UnityEngine
             Encapsulate(b.max);
         }
 
-        public void Expand(float amount) => m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-        public void Expand(Vector3 amount) => m_Extents += amount * 0.5f;
-
         public bool Intersects(Bounds b)
         {
             Vector3 a0 = min, a1 = max, b0 = b.min, b1 = b.max;
@@ -56,35 +53,6 @@ namespace UnityEngine
             Vector3 a = min, b = max;
             return new Vector3(Mathf.Clamp(p.x, a.x, b.x), Mathf.Clamp(p.y, a.y, b.y), Mathf.Clamp(p.z, a.z, b.z));
         }
-
-        public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
-
-        // Slab test; distance is 0 when the origin is inside.
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            float tmin = 0f, tmax = float.PositiveInfinity;
-            Vector3 a = min, b = max;
-            for (int i = 0; i < 3; i++)
-            {
-                float o = ray.origin[i], d = ray.direction[i];
-                if (Math.Abs(d) < 1e-8f)
-                {
-                    if (o < a[i] || o > b[i])
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (a[i] - o) / d, t2 = (b[i] - o) / d;
-                tmin = Math.Max(tmin, Math.Min(t1, t2));
-                tmax = Math.Min(tmax, Math.Max(t1, t2));
-            }
-            distance = tmin;
-            return tmin <= tmax;
-        }
-
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
 
         public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);
@@ -113,12 +81,7 @@ namespace UnityEngine
         {
         }
 
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-
-        public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
         public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
-        public Vector2 center { get => new Vector2(x + width / 2f, y + height / 2f); set { x = value.x - width / 2f; y = value.y - height / 2f; } }
         public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
         public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
         public float xMin { get => Math.Min(x, x + width); set { float m = xMax; x = value; width = m - x; } }
@@ -161,22 +124,8 @@ namespace UnityEngine
             distance = -Vector3.Dot(normal, inPoint);
         }
 
-        public Plane(Vector3 inNormal, float d)
-        {
-            normal = inNormal.normalized;
-            distance = d;
-        }
-
-        public Plane(Vector3 a, Vector3 b, Vector3 c) : this(Vector3.Cross(b - a, c - a), a)
-        {
-        }
-
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-
-        public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
-        public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
-        public Vector3 ClosestPointOnPlane(Vector3 p) => p - normal * GetDistanceToPoint(p);
 
         public bool Raycast(Ray ray, out float enter)
         {
@@ -281,15 +230,6 @@ namespace UnityEngine
 
         public Vector4 GetRow(int i) => new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector4 v = this * new Vector4(p.x, p.y, p.z, 1f);
-            return Math.Abs(v.w) > 1e-12f ? new Vector3(v.x / v.w, v.y / v.w, v.z / v.w) : new Vector3(v.x, v.y, v.z);
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 p) => this * new Vector4(p.x, p.y, p.z, 1f);
-        public Vector3 MultiplyVector(Vector3 p) => this * new Vector4(p.x, p.y, p.z, 0f);
-
         // Gauss-Jordan elimination; a singular matrix gives zero.
         public Matrix4x4 inverse
         {
@@ -331,15 +271,6 @@ namespace UnityEngine
                 for (int c = 0; c < 4; c++)
                     m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
             return m;
-        }
-
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-        {
-            return new Vector4(
-                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
         }
 
         public override string ToString() => $"{GetRow(0)}\n{GetRow(1)}\n{GetRow(2)}\n{GetRow(3)}";

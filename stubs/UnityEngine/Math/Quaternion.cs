@@ -29,9 +29,6 @@ namespace UnityEngine
             return m < 1e-6f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
 
-        public Quaternion normalized => N(this);
-        public void Normalize() => this = N(this);
-
         public Vector3 eulerAngles
         {
             get
@@ -126,22 +123,6 @@ namespace UnityEngine
             return N(q);
         }
 
-        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
-        {
-            Vector3 axis = Vector3.Cross(from, to);
-            float angle = Vector3.Angle(from, to);
-            if (axis.sqrMagnitude < 1e-12f)
-            {
-                if (Vector3.Dot(from, to) >= 0f)
-                {
-                    return identity;
-                }
-                axis = Vector3.Cross(from, Math.Abs(from.normalized.x) < 0.9f ? Vector3.right : Vector3.up);
-                angle = 180f;
-            }
-            return AngleAxis(angle, axis);
-        }
-
         public static Quaternion Inverse(Quaternion q)
         {
             q = N(q);
@@ -160,8 +141,6 @@ namespace UnityEngine
             float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
             return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
         }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
 
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {

@@ -16,8 +16,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public abstract class Collider : Component
@@ -48,8 +46,6 @@ namespace UnityEngine
 
         // The point of the solid shape nearest to p (p itself when inside).
         public abstract Vector3 ClosestPoint(Vector3 position);
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Physics.Cast(this, ray.origin, ray.direction, 0f, maxDistance, out hitInfo) && hitInfo.distance > 0f;
 
         internal Vector3 Scale => transform.lossyScale;
         internal Vector3 WorldPoint(Vector3 local) => transform.TransformPoint(local);

@@ -26,12 +26,6 @@ namespace UnityEngine.AI
     {
         public Vector3[] corners { get; internal set; } = new Vector3[0];
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-
-        public void ClearCorners()
-        {
-            corners = new Vector3[0];
-            status = NavMeshPathStatus.PathInvalid;
-        }
     }
 
     public static class NavMesh
@@ -166,13 +160,6 @@ namespace UnityEngine.AI
             }
             return false;
         }
-
-        // The open mesh has no obstacles: the ray reaches its end.
-        public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask)
-        {
-            hit = new NavMeshHit { position = targetPosition, distance = Vector3.Distance(sourcePosition, targetPosition), mask = 1 << AreaAt(targetPosition) };
-            return false;
-        }
     }
 
     public class NavMeshData : Object
@@ -204,25 +191,18 @@ namespace UnityEngine.AI
         public float stoppingDistance { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public float baseOffset { get; set; }
-        public bool autoBraking { get; set; } = true;
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
-        public int areaMask { get; set; } = NavMesh.AllAreas;
-        public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         public Vector3 velocity { get; set; }
         public Vector3 desiredVelocity { get; private set; }
         public bool pathPending => false;
         public bool isOnNavMesh => isActiveAndEnabled;
-        public Vector3 nextPosition { get => transform.position; set => transform.position = value; }
 
         private List<Vector3> corners = new List<Vector3>();
         private Vector3 dest;
 
         public bool hasPath => corners.Count > 0;
-        public Vector3 steeringTarget => hasPath ? corners[0] : transform.position;
-        public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
 
         public Vector3 destination
         {
@@ -243,23 +223,6 @@ namespace UnityEngine.AI
                 }
                 return d;
             }
-        }
-
-        public NavMeshPath path
-        {
-            get
-            {
-                NavMeshPath p = new NavMeshPath();
-                if (hasPath)
-                {
-                    List<Vector3> all = new List<Vector3> { transform.position };
-                    all.AddRange(corners);
-                    p.corners = all.ToArray();
-                    p.status = NavMeshPathStatus.PathComplete;
-                }
-                return p;
-            }
-            set => SetPath(value);
         }
 
         public bool SetDestination(Vector3 target)
@@ -298,8 +261,6 @@ namespace UnityEngine.AI
             velocity = Vector3.zero;
             return true;
         }
-
-        public void Move(Vector3 offset) => transform.position += offset;
 
         // One physics step: walk the path at speed (stopping within stoppingDistance; isStopped halts it), or coast on a set velocity.
         internal void Step(float dt)

@@ -13,22 +13,7 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers = true;
 
-        private static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
         private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
-        {
-            if (ignore)
-            {
-                ignored.Add((a, b));
-                ignored.Add((b, a));
-            }
-            else
-            {
-                ignored.Remove((a, b));
-                ignored.Remove((b, a));
-            }
-        }
 
         private static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction qti)
         {
@@ -58,11 +43,6 @@ namespace UnityEngine
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Fill(OverlapSphere(position, radius, layerMask, queryTriggerInteraction), results);
-        }
-
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return OverlapSphere(position, radius, layerMask, queryTriggerInteraction).Length > 0;
         }
 
         private static int Fill<T>(T[] found, T[] results)
@@ -120,11 +100,6 @@ namespace UnityEngine
             return CastAll(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction, false);
         }
 
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Fill(RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction), results);
@@ -137,29 +112,9 @@ namespace UnityEngine
             return all.Length > 0;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask, queryTriggerInteraction);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Linecast(start, end, out _, layerMask, queryTriggerInteraction);
         }
 
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -167,26 +122,9 @@ namespace UnityEngine
             return CastAll(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction, true);
         }
 
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return SphereCastAll(ray.origin, radius, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Fill(SphereCastAll(ray.origin, radius, ray.direction, maxDistance, layerMask, queryTriggerInteraction), results);
-        }
-
-        public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Fill(SphereCastAll(origin, radius, direction, maxDistance, layerMask, queryTriggerInteraction), results);
-        }
-
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit[] all = SphereCastAll(origin, radius, direction, maxDistance, layerMask, queryTriggerInteraction);
-            hitInfo = all.Length > 0 ? all[0] : default;
-            return all.Length > 0;
         }
 
         // Two convex solids overlap when alternating projections between them meet.
@@ -247,7 +185,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     Collider a = live[i], b = live[j];
-                    if (!(a.isTrigger || b.isTrigger) || ignored.Contains((a, b)))
+                    if (!(a.isTrigger || b.isTrigger))
                     {
                         continue;
                     }

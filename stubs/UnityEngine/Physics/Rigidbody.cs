@@ -36,21 +36,10 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public RigidbodyConstraints constraints { get; set; }
-        private Vector3 force, torque;
-        private bool sleeping;
-
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion q) => transform.rotation = q;
-        public void Sleep() => sleeping = true;
-        public void WakeUp() => sleeping = false;
-        public bool IsSleeping() => sleeping;
+        private Vector3 force;
 
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
         {
-            sleeping = false;
             switch (mode)
             {
                 case ForceMode.Force: force += f / mass; break;
@@ -60,27 +49,11 @@ namespace UnityEngine
             }
         }
 
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
-
-        public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
-        {
-            sleeping = false;
-            switch (mode)
-            {
-                case ForceMode.Force: torque += t / mass; break;
-                case ForceMode.Acceleration: torque += t; break;
-                case ForceMode.Impulse: angularVelocity += t / mass; break;
-                default: angularVelocity += t; break;
-            }
-        }
-
         internal void Integrate(float dt)
         {
             Vector3 acc = force;
             force = Vector3.zero;
-            Vector3 tq = torque;
-            torque = Vector3.zero;
-            if (isKinematic || sleeping)
+            if (isKinematic)
             {
                 return;
             }
@@ -91,7 +64,7 @@ namespace UnityEngine
             if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
             velocity = v;
             transform.position += v * dt;
-            Vector3 w = (angularVelocity + tq * dt) * Math.Max(0f, 1f - angularDrag * dt);
+            Vector3 w = angularVelocity * Math.Max(0f, 1f - angularDrag * dt);
             if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
             if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
             if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
@@ -109,7 +82,6 @@ namespace UnityEngine
         public Vector3 anchor { get; set; }
         public Vector3 connectedAnchor { get; set; }
         public bool autoConfigureConnectedAnchor { get; set; } = true;
-        public float breakForce { get; set; } = float.PositiveInfinity;
     }
 
     public class FixedJoint : Joint
@@ -119,7 +91,6 @@ namespace UnityEngine
     public class SpringJoint : Joint
     {
         public float spring { get; set; } = 10f;
-        public float damper { get; set; } = 0.2f;
         public float minDistance { get; set; }
         public float maxDistance { get; set; }
     }
@@ -127,8 +98,6 @@ namespace UnityEngine
     public struct SoftJointLimit
     {
         public float limit { get; set; }
-        public float bounciness { get; set; }
-        public float contactDistance { get; set; }
     }
 
     public class ConfigurableJoint : Joint

@@ -97,9 +97,11 @@ namespace UnityEngine
 
         public bool isStopped => !IsAlive(false);
 
+        private ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
+
         private void Each(bool withChildren, System.Action<ParticleSystem> act)
         {
-            foreach (ParticleSystem ps in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
+            foreach (ParticleSystem ps in Systems(withChildren))
             {
                 act(ps);
             }
@@ -128,7 +130,7 @@ namespace UnityEngine
         // Emitting, or holding particles emitted less than a lifetime ago and not cleared since.
         public bool IsAlive(bool withChildren = true)
         {
-            foreach (ParticleSystem ps in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
+            foreach (ParticleSystem ps in Systems(withChildren))
             {
                 float now = Time.time;
                 float end = ps.playing ? (ps.loop ? float.PositiveInfinity : ps.playStart + ps.duration) : ps.emitEnd;

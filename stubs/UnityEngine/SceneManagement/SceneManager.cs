@@ -14,13 +14,7 @@ namespace UnityEngine.SceneManagement
 
         SceneManager.SceneData Data { get { return SceneManager.DataOf(handleRaw); } }
 
-        public int handle { get { return handleRaw; } }
         public string name { get { return Data?.name; } }
-        public string path { get { var d = Data; return d == null ? null : d.buildIndex >= 0 ? SceneUtility.GetScenePathByBuildIndex(d.buildIndex) : d.name; } }
-        public int buildIndex { get { return Data?.buildIndex ?? -1; } }
-        public bool isLoaded { get { return Data?.loaded ?? false; } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-        public bool IsValid() { return Data != null; }
 
         public GameObject[] GetRootGameObjects()
         {
@@ -65,7 +59,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount { get { return loaded.Count; } }
         public static int sceneCountInBuildSettings { get { return registered.Count; } }
 
         internal static string NameOfBuildIndex(int i) { return i >= 0 && i < registered.Count ? registered[i].Key : null; }
@@ -114,45 +107,26 @@ namespace UnityEngine.SceneManagement
             return new Scene(active);
         }
 
-        public static bool SetActiveScene(Scene scene)
+        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
-            var d = DataOf(scene.handleRaw);
-            if (d == null || d == dontDestroy || !d.loaded) return false;
-            var old = GetActiveScene();
-            active = d.handle;
-            if (old != scene) activeSceneChanged?.Invoke(old, scene);
-            return true;
+            int index = InBuild(sceneName);
+            if (index >= 0) Load(index, mode);
         }
 
-        public static Scene GetSceneByName(string name)
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
-            foreach (var d in loaded) if (d.name == name) return new Scene(d.handle);
-            return default;
-        }
-
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            foreach (var d in loaded) if (d.buildIndex == buildIndex) return new Scene(d.handle);
-            return default;
-        }
-
-        public static Scene GetSceneAt(int index) { return new Scene(loaded[index].handle); }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Load(BuildIndexOf(sceneName), sceneName, mode); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Load(sceneBuildIndex, "#" + sceneBuildIndex, mode); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(BuildIndexOf(sceneName), sceneName, mode); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(sceneBuildIndex, "#" + sceneBuildIndex, mode); }
-
-        static AsyncOperation Queue(int index, string label, LoadSceneMode mode)
-        {
-            if (index < 0 || index >= registered.Count)
-            {
-                Debug.LogError("Scene '" + label + "' couldn't be loaded because it has not been added to the build settings");
-                return null;
-            }
+            int index = InBuild(sceneName);
+            if (index < 0) return null;
             var op = new AsyncOperation();
             pending.Add(new Pending { op = op, buildIndex = index, mode = mode });
             return op;
+        }
+
+        static int InBuild(string sceneName)
+        {
+            int index = BuildIndexOf(sceneName);
+            if (index < 0) Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+            return index;
         }
 
         // Called by the frame loop: finishes the queued asynchronous loads whose activation is allowed.
@@ -162,18 +136,13 @@ namespace UnityEngine.SceneManagement
             {
                 if (!p.op.allowSceneActivation) { p.op.progress = 0.9f; continue; }
                 pending.Remove(p);
-                Load(p.buildIndex, null, p.mode);
+                Load(p.buildIndex, p.mode);
                 p.op.Finish();
             }
         }
 
-        static void Load(int index, string label, LoadSceneMode mode)
+        static void Load(int index, LoadSceneMode mode)
         {
-            if (index < 0 || index >= registered.Count)
-            {
-                Debug.LogError("Scene '" + label + "' couldn't be loaded because it has not been added to the build settings");
-                return;
-            }
             if (mode == LoadSceneMode.Single)
                 foreach (var d in loaded.ToArray()) Unload(d);
             var data = new SceneData { handle = ++nextHandle, buildIndex = index, name = registered[index].Key, loaded = true };
@@ -184,7 +153,6 @@ namespace UnityEngine.SceneManagement
                 var old = new Scene(active);
                 active = data.handle;
                 activeSceneChanged?.Invoke(old, scene);
-                Time.LevelLoaded();
             }
             int before = loading;
             loading = data.handle;
@@ -201,20 +169,6 @@ namespace UnityEngine.SceneManagement
             loaded.Remove(d);
             sceneUnloaded?.Invoke(scene);
         }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            var d = DataOf(scene.handleRaw);
-            var op = new AsyncOperation();
-            if (d == null || d == dontDestroy) return null;
-            Unload(d);
-            if (active == d.handle) active = loaded.Count > 0 ? loaded[0].handle : -1;
-            op.Finish();
-            return op;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
 
         internal static void ResetAll()
         {
@@ -237,11 +191,6 @@ namespace UnityEngine.SceneManagement
             return n == null ? "" : "Assets/Scenes/" + n + ".unity";
         }
 
-        public static int GetBuildIndexByScenePath(string scenePath)
-        {
-            for (int i = 0; i < SceneManager.sceneCountInBuildSettings; i++)
-                if (GetScenePathByBuildIndex(i) == scenePath || SceneManager.NameOfBuildIndex(i) == scenePath) return i;
-            return -1;
-        }
+        public static int GetBuildIndexByScenePath(string scenePath) { return SceneManager.BuildIndexOf(scenePath); }
     }
 }

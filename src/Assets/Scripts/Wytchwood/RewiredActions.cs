@@ -4,6 +4,6 @@ namespace Wytchwood
     public static class RewiredActions
     {
         public const int INTERACT = 2;
-        public const int CANCEL = 40;
+        public const int CANCEL = Rewired.ActionID.UICancel;
     }
 }

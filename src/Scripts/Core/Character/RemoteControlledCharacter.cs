@@ -139,7 +139,7 @@ namespace Wytchwood
 				{
 					MonoBehaviourSingleton<ParticleEffectManager>.Instance.CreateEffectInWorld(
 						"moveping",
-						(NavMeshAgent.destination + Vector3.up * 0.05f)
+						position: (NavMeshAgent.destination + Vector3.up * 0.05f)
 						);
 				}
 

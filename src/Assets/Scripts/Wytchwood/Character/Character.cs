@@ -140,16 +140,9 @@ namespace Wytchwood
             if (current != wanted && wanted != null)
             {
                 AnimationController.SetRoot(wanted);
-                if (setToDie)
+                if (setToDie && AnimationController.CurrentRoot == "death")
                 {
-                    if (AnimationController.CurrentRoot == "death")
-                    {
-                        StopMovement();
-                    }
-                    else
-                    {
-                        Die();
-                    }
+                    StopMovement();
                 }
             }
             if (AnimationController.CurrentRoot == "walk" && NavMeshAgent != null)

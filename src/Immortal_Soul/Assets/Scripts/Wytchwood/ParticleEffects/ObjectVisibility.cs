@@ -3,14 +3,12 @@ using UnityEngine;
 
 namespace Wytchwood
 {
-    // Tells whether a box in the world is on screen of the view camera (the main camera unless one is set).
+    // Tells whether a box in the world is on screen of the main camera.
     public class ObjectVisibility : MonoBehaviourSingleton<ObjectVisibility>
     {
-        public Camera ViewCamera;
-
         public bool IsBoundsVisible(Bounds bounds)
         {
-            Camera cam = ViewCamera != null ? ViewCamera : Camera.main;
+            Camera cam = Camera.main;
             if (cam == null)
             {
                 return true;
