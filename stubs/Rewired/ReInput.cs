@@ -1,7 +1,6 @@
 // Stand-in for Rewired (Rewired): ReInput, controllers (keyboard, mouse, joysticks with vibration) and connection events.
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace Rewired
 {
@@ -34,28 +33,17 @@ namespace Rewired
     {
         public bool supportsVibration = true;
         public int vibrationMotorCount = 2;
-        readonly float[] levels = new float[2], stopTimes = new float[2];
 
         public Joystick(int id, string name, Guid hardwareTypeGuid) : base(id, name, ControllerType.Joystick, hardwareTypeGuid) { }
 
-        /// <summary>Runs a motor at level (0-1) for duration seconds of unscaled time.</summary>
         public void SetVibration(int motorIndex, float motorLevel, float duration)
         {
-            if (!supportsVibration || motorIndex < 0 || motorIndex >= levels.Length) return;
-            levels[motorIndex] = Mathf.Clamp01(motorLevel);
-            stopTimes[motorIndex] = Time.realtimeSinceStartup + duration;
         }
 
         public void SetVibration(float leftMotorLevel, float rightMotorLevel, float leftMotorDuration, float rightMotorDuration)
         {
             SetVibration(0, leftMotorLevel, leftMotorDuration);
             SetVibration(1, rightMotorLevel, rightMotorDuration);
-        }
-
-        /// <summary>The motor's current level (0 once its duration ran out).</summary>
-        public float GetVibration(int motorIndex)
-        {
-            return Time.realtimeSinceStartup < stopTimes[motorIndex] ? levels[motorIndex] : 0;
         }
     }
 

@@ -70,24 +70,6 @@ namespace Spine
             return entry;
         }
 
-        /// <summary>Queues an animation after the track's last entry; delay &lt;= 0 starts it when the last one ends.</summary>
-        public TrackEntry AddAnimation(int trackIndex, Animation animation, bool loop, float delay)
-        {
-            TrackEntry last = GetCurrent(trackIndex);
-            if (last == null)
-                return SetAnimation(trackIndex, animation, loop);
-            while (last.Next != null) last = last.Next;
-            TrackEntry entry = NewEntry(trackIndex, animation, loop);
-            if (delay <= 0)
-            {
-                float duration = last.AnimationEnd - last.AnimationStart;
-                delay += duration == 0 ? 0 : last.Loop ? duration * (1 + (int)(last.TrackTime / duration)) : Math.Max(duration, last.TrackTime);
-            }
-            entry.Delay = Math.Max(0, delay);
-            last.Next = entry;
-            return entry;
-        }
-
         public void ClearTrack(int trackIndex)
         {
             TrackEntry current = GetCurrent(trackIndex);

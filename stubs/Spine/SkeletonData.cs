@@ -125,6 +125,14 @@ namespace Spine
 
         public BoneData FindBone(string name) { return Array.Find(Bones.Items, b => b.Name == name); }
         public Animation FindAnimation(string name) { return Array.Find(Animations.Items, a => a.Name == name); }
+        // The skins are art: the host adds the ones the game sets (Skeleton.SetSkin).
+        public Skin AddSkin(string name)
+        {
+            var skin = new Skin(name);
+            Skins.Add(skin);
+            return skin;
+        }
+
         public Skin FindSkin(string name) { return Array.Find(Skins.Items, s => s.Name == name); }
     }
 }

@@ -82,11 +82,6 @@ namespace UnityEngine
             return ViewportToScreenPoint(WorldToViewportPoint(position));
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
-        }
-
         public Vector3 ViewportToScreenPoint(Vector3 position)
         {
             return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         private static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
-        private static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
 
         // Stable id per property name, the same for the whole run.
         public static int PropertyToID(string name)
@@ -32,17 +31,21 @@ namespace UnityEngine
             return s;
         }
 
-        public static void SetGlobalFloat(string name, float value) => globals[PropertyToID(name)] = value;
+        public static void SetGlobalFloat(string name, float value)
+        {
+        }
 
-        public static void SetGlobalVector(string name, Vector4 value) => globals[PropertyToID(name)] = value;
+        public static void SetGlobalVector(string name, Vector4 value)
+        {
+        }
 
-        public static void SetGlobalTexture(string name, Texture value) => globals[PropertyToID(name)] = value;
+        public static void SetGlobalTexture(string name, Texture value)
+        {
+        }
 
-        public static void SetGlobalMatrix(string name, Matrix4x4 value) => globals[PropertyToID(name)] = value;
-
-        public static float GetGlobalFloat(string name) => globals.TryGetValue(PropertyToID(name), out object v) ? (float)v : 0f;
-
-        public static Vector4 GetGlobalVector(string name) => globals.TryGetValue(PropertyToID(name), out object v) ? (Vector4)v : default;
+        public static void SetGlobalMatrix(string name, Matrix4x4 value)
+        {
+        }
     }
 
     // Property values by id; also the store behind each Material.
@@ -63,10 +66,6 @@ namespace UnityEngine
         public bool HasProperty(string name) => values.ContainsKey(Shader.PropertyToID(name));
 
         public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
-
-        public void SetFloat(int id, float value) => values[id] = value;
-
-        public float GetFloat(string name) => Get(Shader.PropertyToID(name), 0f);
 
         public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
 
@@ -136,29 +135,13 @@ namespace UnityEngine
             set => properties.SetVector("_MainTex_ST", new Vector4(mainTextureScale.x, mainTextureScale.y, value.x, value.y));
         }
 
-        public bool HasProperty(string name) => properties.HasProperty(name);
-
         public void SetFloat(string name, float value) => properties.SetFloat(name, value);
 
-        public void SetFloat(int id, float value) => properties.SetFloat(id, value);
-
-        public float GetFloat(string name) => properties.GetFloat(name);
-
-        public void SetColor(string name, Color value) => properties.SetColor(name, value);
-
         public void SetColor(int id, Color value) => properties.SetColor(id, value);
-
-        public Color GetColor(string name) => properties.GetColor(name);
-
-        public void SetVector(string name, Vector4 value) => properties.SetVector(name, value);
-
-        public Vector4 GetVector(string name) => properties.GetVector(name);
 
         public void SetTexture(string name, Texture value) => properties.SetTexture(name, value);
 
         public void SetTexture(int id, Texture value) => properties.SetTexture(id, value);
-
-        public Texture GetTexture(string name) => properties.GetTexture(name);
 
         public bool SetPass(int pass) => true;
     }
@@ -237,8 +220,6 @@ namespace UnityEngine
 
         public float pixelsPerUnit { get; private set; } = 100f;
 
-        public Bounds bounds => new Bounds(new Vector3((rect.width * 0.5f - pivot.x) / pixelsPerUnit, (rect.height * 0.5f - pivot.y) / pixelsPerUnit), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit));
-
         // pivot is given relative to the rect (0..1) and held in pixels, as Unity does.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
@@ -265,7 +246,6 @@ namespace UnityEngine
     public sealed class ComputeShader : Object
     {
         private readonly List<string> kernels = new List<string>();
-        private readonly MaterialPropertyBlock values = new MaterialPropertyBlock();
         private readonly Dictionary<string, object> bound = new Dictionary<string, object>();
 
         public int FindKernel(string name)
@@ -281,9 +261,9 @@ namespace UnityEngine
 
         public void SetBuffer(int kernelIndex, string name, ComputeBuffer buffer) => bound[kernelIndex + "/" + name] = buffer;
 
-        public void SetFloat(string name, float value) => values.SetFloat(name, value);
-
-        public float GetFloat(string name) => values.GetFloat(name);
+        public void SetFloat(string name, float value)
+        {
+        }
 
         public void Dispatch(int kernelIndex, int threadGroupsX, int threadGroupsY, int threadGroupsZ)
         {

@@ -7,7 +7,6 @@ namespace UnityEngine
         private float duration = 5f;
         private float startLifetime = 5f;
         private MinMaxCurve rateOverTime = new MinMaxCurve(10f);
-        private bool emissionEnabled = true;
         private bool playing;
         private float playStart = float.NegativeInfinity;
         private float emitEnd = float.NegativeInfinity;
@@ -24,18 +23,6 @@ namespace UnityEngine
             public float constantMin { get; set; }
 
             public float constantMax { get; set; }
-
-            public float constant
-            {
-                get => constantMax;
-                set
-                {
-                    constantMin = value;
-                    constantMax = value;
-                }
-            }
-
-            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
         public struct MainModule
@@ -52,18 +39,6 @@ namespace UnityEngine
                 get => system.loop;
                 set => system.loop = value;
             }
-
-            public float duration
-            {
-                get => system.duration;
-                set => system.duration = value;
-            }
-
-            public float startLifetime
-            {
-                get => system.startLifetime;
-                set => system.startLifetime = value;
-            }
         }
 
         public struct EmissionModule
@@ -73,12 +48,6 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem system)
             {
                 this.system = system;
-            }
-
-            public bool enabled
-            {
-                get => system.emissionEnabled;
-                set => system.emissionEnabled = value;
             }
 
             public MinMaxCurve rateOverTime
@@ -94,8 +63,6 @@ namespace UnityEngine
 
         // Emitting since Play, until Stop or (not looping) the end of its duration.
         public bool isPlaying => playing && (loop || Time.time < playStart + duration);
-
-        public bool isStopped => !IsAlive(false);
 
         private ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 

@@ -69,18 +69,14 @@ namespace UnityEngine
 
     public sealed class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
-
         public Color color { get; set; } = Color.white;
     }
 
     public sealed class LineRenderer : Renderer
     {
-        private readonly Vector3[] points = new Vector3[2];
-
-        public void SetPosition(int index, Vector3 position) => points[index] = position;
-
-        public Vector3 GetPosition(int index) => points[index];
+        public void SetPosition(int index, Vector3 position)
+        {
+        }
     }
 
     public sealed class MeshFilter : Component
@@ -111,36 +107,9 @@ namespace UnityEngine
 
     public sealed class Mesh : Object
     {
-        private Vector3[] verts = new Vector3[0];
-
-        public Vector3[] vertices
-        {
-            get => (Vector3[])verts.Clone();
-            set
-            {
-                verts = (Vector3[])value.Clone();
-                RecalculateBounds();
-            }
-        }
-
         public Vector2[] uv { get; set; } = new Vector2[0];
 
         public Bounds bounds { get; set; }
-
-        public void RecalculateBounds()
-        {
-            if (verts.Length == 0)
-            {
-                bounds = default;
-                return;
-            }
-            Bounds b = new Bounds(verts[0], Vector3.zero);
-            foreach (Vector3 v in verts)
-            {
-                b.Encapsulate(v);
-            }
-            bounds = b;
-        }
     }
 
     public enum LightType
@@ -231,8 +200,6 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static Color ambientLight { get; set; }
-
-        public static bool fog { get; set; }
 
         public static Color fogColor { get; set; }
 

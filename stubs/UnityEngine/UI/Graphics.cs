@@ -30,8 +30,6 @@ namespace UnityEngine.UI
 
         public Sprite sprite { get; set; }
 
-        public Type type { get; set; }
-
         public float fillAmount { get; set; } = 1f;
 
         public bool preserveAspect { get; set; }
