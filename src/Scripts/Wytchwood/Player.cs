@@ -456,7 +456,7 @@ namespace Wytchwood
 		private void InteractWithTargetedObject()
 		{
 			GameObject target = InspectorInteractionData.target;
-			float interactDistance = InspectorInteractionData.type == InspectorInteractionData.InteractionType.THROW
+			float interactDistance = InspectorInteractionData.type == InspectorInteractionType.THROW
 				? character.CharacterProperties.MaxInteractThrowDistance
 				: character.CharacterProperties.MaxInteractDistance;
 			if (Vector3.Distance(transform.position, target.transform.position) < interactDistance)

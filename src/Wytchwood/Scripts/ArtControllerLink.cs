@@ -2,8 +2,8 @@ using UnityEngine;
 
 namespace Wytchwood
 {
-    public class ArtControllerLink : MonoBehaviour
-    {
-        public ArtController ArtController;
-    }
+	public class ArtControllerLink : MonoBehaviour
+	{
+		public ArtController ArtController;
+	}
 }
