@@ -19,17 +19,18 @@ namespace Wytchwood.Example
     // they reference, built in code. Tests call these too.
     public static class Scenes
     {
-        public const string MainMenu = "MainMenu", WitchHouse = "witchhouse_house";
+        public const string Disclaimer = "Disclaimer", MainMenu = "MainMenu", WitchHouse = "witchhouse_house";
 
         static GameObject enginePrefab;
 
-        // Registers the scenes (MainMenu, witchhouse_house) and the resources the game loads by path.
+        // Registers the scenes (Disclaimer, MainMenu, witchhouse_house) and the resources the game loads by path.
         public static void Register()
         {
             var rewired = UnityHost.CreatePrefab("Rewired Input Manager");
             rewired.AddComponent<InputManager>();
             UnityHost.RegisterResource("Rewired Input Manager", rewired);
             enginePrefab = BuildEnginePrefab();
+            UnityHost.RegisterScene(Disclaimer, BuildDisclaimer);
             UnityHost.RegisterScene(MainMenu, BuildMainMenu);
             UnityHost.RegisterScene(WitchHouse, BuildWitchHouse);
         }
@@ -38,7 +39,7 @@ namespace Wytchwood.Example
         public static void Boot(string scene = WitchHouse)
         {
             UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
-            for (int i = 0; i < 600 && !(Engine.Instance != null && Engine.Instance.IsInitialized && (scene == MainMenu || Engine.Instance.IsReady)); i++)
+            for (int i = 0; i < 600 && !(Engine.Instance != null && Engine.Instance.IsInitialized && (scene != WitchHouse || Engine.Instance.IsReady)); i++)
                 UnityHost.RunFrame();
         }
 
@@ -91,6 +92,19 @@ namespace Wytchwood.Example
             go.SetActive(true);
             var texture = new Texture2D(1024, 1024);
             Set(new GameObject("MapUpdate").AddComponent<MapUpdate>(), "MapSprite", Sprite.Create(texture, new Rect(0f, 0f, 1024f, 1024f), new Vector2(0.5f, 0.5f)));
+        }
+
+        // The game's first scene: its messages fade in and out, then the main menu loads.
+        static void BuildDisclaimer()
+        {
+            AddGameEngine();
+            var go = new GameObject("Disclaimer");
+            go.SetActive(false);
+            go.AddComponent<RectTransform>();
+            var disclaimer = go.AddComponent<global::Disclaimer>();
+            disclaimer.mainMenuScene = MainMenu;
+            disclaimer.messageSections = new List<CanvasGroup> { UI<CanvasGroup>(go, "Message1"), UI<CanvasGroup>(go, "Message2") };
+            go.SetActive(true);
         }
 
         // The main menu canvas: engagement screen, menu buttons, save slot selector and settings pages.

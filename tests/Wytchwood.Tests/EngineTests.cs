@@ -436,20 +436,10 @@ namespace Wytchwood.Tests
         [Fact]
         public void Disclaimer_FadesMessagesThenLoadsMainMenu()
         {
-            Scenes.Register();
-            UnityHost.RegisterScene("Disclaimer", () =>
-            {
-                var go = new GameObject("Disclaimer");
-                go.SetActive(false);
-                var disclaimer = go.AddComponent<Disclaimer>();
-                disclaimer.mainMenuScene = Scenes.MainMenu;
-                disclaimer.messageSections = new List<CanvasGroup> { new GameObject("m1").AddComponent<CanvasGroup>(), new GameObject("m2").AddComponent<CanvasGroup>() };
-                go.SetActive(true);
-            });
-            SceneManager.LoadScene("Disclaimer");
+            Boot(Scenes.Disclaimer);
 
             UnityHost.RunFrames(120);
-            Assert.Equal("Disclaimer", SceneManager.GetActiveScene().name);
+            Assert.Equal(Scenes.Disclaimer, SceneManager.GetActiveScene().name);
             UnityHost.RunFrames(240);
             Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
         }
