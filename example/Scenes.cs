@@ -183,8 +183,14 @@ namespace Wytchwood.Example
             Child(go, "RenderEvents").AddComponent<RenderEvents>();
             Child(go, "AreaManager").AddComponent<AreaManager>();
             var cursor = Child(go, "Cursor");
-            cursor.AddComponent<PlayerMouse>();
-            Wire(cursor.AddComponent<CursorManager>(), "cursor", "cursorGraphic", "cursorImage");
+            cursor.AddComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+            cursor.AddComponent<Canvas>();
+            var mouse = cursor.AddComponent<PlayerMouse>();
+            var cursorManager = cursor.AddComponent<CursorManager>();
+            Wire(cursorManager, "cursor", "cursorGraphic", "cursorImage");
+            cursorManager.CursorCanvas = (RectTransform)cursor.transform;
+            var mouseCall = cursor.AddComponent<MouseMovedCall>();
+            (mouseCall.Mouse, mouseCall.Target, mouseCall.Method) = (mouse, cursorManager, nameof(CursorManager.OnScreenPositionChanged));
             var audio = Child(go, "WytchAudio").AddComponent<WytchAudio>();
             foreach (var group in new[] { "MasterGroup", "MusicGroup", "EffectsGroup", "GameGroup", "UIGroup", "AmbientGroup" })
                 Set(audio, group, new AudioMixerGroup { name = group });
@@ -193,6 +199,19 @@ namespace Wytchwood.Example
             AddItem(engine, "item_tool_fireflyLamp", "Firefly Lantern", false, "c2e4a6b8-1d3f-4a5c-8e7b-6d9f0a2c4e35");
             ((SpecialItems)Get<ScriptableObject>(engine, "SpecialItemsPrefab")).FireflyLantern = engine.SpawnablePrefabs[2].GetComponent<InventoryItem>();
             return go;
+        }
+
+        // The player mouse's inspector-set On Screen Position Changed call, stored as Unity stores it (target and method name).
+        public class MouseMovedCall : MonoBehaviour
+        {
+            public PlayerMouse Mouse;
+            public MonoBehaviour Target;
+            public string Method;
+
+            void Awake()
+            {
+                Mouse.onScreenPositionChanged.AddListener((UnityEngine.Events.UnityAction<Vector2>)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<Vector2>), Target, Method));
+            }
         }
 
         static void AddQuest(Engine engine, string name, string displayName, string guid, params WytchQuestObjective[] objectives)

@@ -1,4 +1,4 @@
-// Stand-in for Easy Feedback (EasyFeedback): the in-game feedback form, opened and closed with its events.
+// Stand-in for Easy Feedback (EasyFeedback): the in-game feedback form: Show raises OnFormOpened; there is no form UI, so nothing closes it or raises OnFormClosed.
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
@@ -9,20 +9,16 @@ namespace EasyFeedback
     {
         public UnityEvent OnFormOpened = new UnityEvent();
         public UnityEvent OnFormClosed = new UnityEvent();
-        public bool IsOpen { get; private set; }
-        public bool ScreenshotTaken { get; private set; }
 
         public void Show()
         {
-            IsOpen = true;
             OnFormOpened.Invoke();
         }
 
-        /// <summary>Takes the screenshot sent with the report, at the end of the frame.</summary>
+        /// <summary>Waits the frame in which the screenshot sent with the report would be taken (rendering holds values only).</summary>
         public IEnumerator FeedbackScreenshot()
         {
             yield return null;
-            ScreenshotTaken = true;
         }
     }
 }

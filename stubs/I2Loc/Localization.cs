@@ -6,7 +6,7 @@ namespace I2.Loc
 {
     public class LanguageData
     {
-        public string Name, Code;
+        public string Name;
     }
 
     public class TermData
@@ -24,7 +24,7 @@ namespace I2.Loc
         public void AddLanguage(string languageName, string languageCode)
         {
             if (GetLanguageIndex(languageName) >= 0) return;
-            mLanguages.Add(new LanguageData { Name = languageName, Code = languageCode });
+            mLanguages.Add(new LanguageData { Name = languageName });
             foreach (var term in mTerms)
                 Array.Resize(ref term.Languages, mLanguages.Count);
         }

@@ -1,5 +1,6 @@
 // Stand-in for Rewired (Rewired.UI.ControlMapper, Rewired.Components, Rewired): the control-remapping screen, the player-mouse component and the input manager object.
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace Rewired.UI.ControlMapper
 {
@@ -22,8 +23,21 @@ namespace Rewired.UI.ControlMapper
 
 namespace Rewired.Components
 {
+    // The pointer moved by the host's mouse: raises onScreenPositionChanged (wired in the inspector) when Input.mousePosition changes.
     public class PlayerMouse : MonoBehaviour
     {
+        public UnityEvent<Vector2> onScreenPositionChanged = new UnityEvent<Vector2>();
+        private Vector2 screenPosition;
+
+        void Update()
+        {
+            Vector2 position = Input.mousePosition;
+            if (position != screenPosition)
+            {
+                screenPosition = position;
+                onScreenPositionChanged.Invoke(position);
+            }
+        }
     }
 }
 

@@ -47,14 +47,8 @@ namespace Rewired
         public static float ShortPressTime = 0.25f;
         const float ButtonThreshold = 0.5f;
 
-        public int id { get; }
         public ControllerHelper controllers { get; } = new ControllerHelper();
         readonly Dictionary<int, ActionState> actions = new Dictionary<int, ActionState>();
-
-        public Player(int id)
-        {
-            this.id = id;
-        }
 
         /// <summary>Stand-in only: presses or releases the action's button (from the given controller, default keyboard).
         /// GetButtonDown/Up are true during the next frame only.</summary>

@@ -72,7 +72,7 @@ namespace Rewired
             /// <summary>The player with that id, created on first use (the game configures player 0).</summary>
             public Player GetPlayer(int playerId)
             {
-                while (players.Count <= playerId) players.Add(new Player(players.Count));
+                while (players.Count <= playerId) players.Add(new Player());
                 return players[playerId];
             }
         }

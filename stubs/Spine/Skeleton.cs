@@ -67,7 +67,6 @@ namespace Spine
     {
         public SkeletonData Data { get; }
         public ExposedList<Bone> Bones { get; } = new ExposedList<Bone>();
-        public Skin Skin { get; private set; }
         public bool FlipX;
         public float ScaleX = 1, ScaleY = 1, X, Y;
 
@@ -81,18 +80,15 @@ namespace Spine
                 parent?.Children.Add(bone);
                 Bones.Add(bone);
             }
-            Skin = data.DefaultSkin;
             UpdateWorldTransform();
         }
 
         public Bone FindBone(string boneName) { return Array.Find(Bones.Items, b => b.Data.Name == boneName); }
 
+        // The host's skeleton data holds no skins, so every name is one Spine does not find.
         public void SetSkin(string skinName)
         {
-            Skin skin = Data.FindSkin(skinName);
-            if (skin == null)
-                throw new ArgumentException("Skin not found: " + skinName, nameof(skinName));
-            Skin = skin;
+            throw new ArgumentException("Skin not found: " + skinName, nameof(skinName));
         }
 
         public void UpdateWorldTransform()

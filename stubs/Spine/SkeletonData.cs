@@ -1,4 +1,4 @@
-// Stand-in for the Spine runtime (Spine): skeleton data (bones, skins, animations with timed events) built in code by the host.
+// Stand-in for the Spine runtime (Spine): skeleton data (bones, animations with timed events) built in code by the host (no skins: they are art).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,8 +23,6 @@ namespace Spine
     {
         public readonly string name;
         public string Name { get { return name; } }
-        public int Int;
-        public float Float;
         public string String;
 
         public EventData(string name) { this.name = name; }
@@ -35,16 +33,12 @@ namespace Spine
     {
         public EventData Data { get; }
         public float Time { get; }
-        public int Int;
-        public float Float;
         public string String;
 
         public Event(float time, EventData data)
         {
             Time = time;
             Data = data;
-            Int = data.Int;
-            Float = data.Float;
             String = data.String;
         }
 
@@ -92,20 +86,11 @@ namespace Spine
         public override string ToString() { return Name; }
     }
 
-    public class Skin
-    {
-        public string Name { get; }
-        public Skin(string name) { Name = name; }
-        public override string ToString() { return Name; }
-    }
-
     public class SkeletonData
     {
         public string Name;
         public ExposedList<BoneData> Bones { get; } = new ExposedList<BoneData>();
         public ExposedList<Animation> Animations { get; } = new ExposedList<Animation>();
-        public ExposedList<Skin> Skins { get; } = new ExposedList<Skin>();
-        public Skin DefaultSkin;
 
         /// <summary>Adds a bone under the named parent (null: a root bone). Stand-in-only builder.</summary>
         public BoneData AddBone(string name, string parentName = null)
@@ -125,14 +110,5 @@ namespace Spine
 
         public BoneData FindBone(string name) { return Array.Find(Bones.Items, b => b.Name == name); }
         public Animation FindAnimation(string name) { return Array.Find(Animations.Items, a => a.Name == name); }
-        // The skins are art: the host adds the ones the game sets (Skeleton.SetSkin).
-        public Skin AddSkin(string name)
-        {
-            var skin = new Skin(name);
-            Skins.Add(skin);
-            return skin;
-        }
-
-        public Skin FindSkin(string name) { return Array.Find(Skins.Items, s => s.Name == name); }
     }
 }

@@ -14,8 +14,9 @@ namespace Wytchwood.Tests
     public class CreatureTests : GameTest
     {
         [Fact]
-        public void Wander_CreatureWalksToAPointInRangeThenIdles()
+        public void Wander_CreatureWalksToAPointInRangeThenIdlesAndStaysPutOffTheNavMesh()
         {
+            Boot();
             Random.InitState(7);
             var start = new Vector3(10f, 0f, 10f);
             var squirrel = Creature<Squirrel>(start, "[{'$type':'Wytchwood.Behaviors.WanderBehavior','MinWanderDistance':3,'MaxWanderDistance':4,'MovePauseTimeMin':1,'MovePauseTimeMax':1}]");
@@ -29,6 +30,11 @@ namespace Wytchwood.Tests
             UnityHost.RunFrames(2);
             Assert.InRange(Vector3.Distance(target, squirrel.transform.position), 0f, 0.21f);
             Assert.Equal("idle", squirrel.AnimationController.CurrentRoot);
+
+            Vector3 stuck = squirrel.transform.position;
+            NavMesh.SetArea(new Bounds(stuck, Vector3.one), NavMesh.GetAreaFromName("Not Walkable"));
+            UnityHost.RunFrames(300);
+            Assert.Equal(stuck, squirrel.transform.position);
         }
 
         [Fact]

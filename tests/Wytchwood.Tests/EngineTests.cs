@@ -416,7 +416,7 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
-        public void Cursor_HiddenWhenAGamepadIsUsedAndShownAgainForKeyboardAndMouse()
+        public void Cursor_HiddenWhenAGamepadIsUsedAndShownAgainForKeyboardAndMouseWhichMovesIt()
         {
             Boot(wakeUp: true);
             var cursor = CursorManager.Instance.cursor.gameObject;
@@ -431,6 +431,11 @@ namespace Wytchwood.Tests
             Input0.SetAxis(15, 1f);
             UnityHost.RunFrames(2);
             Assert.True(cursor.activeSelf);
+
+            Input.mousePosition = new Vector3(1440f, 810f, 0f);
+            UnityHost.RunFrame();
+            Assert.Equal(new Vector2(480f, 270f), CursorManager.Instance.cursor.anchoredPosition);
+            Assert.Equal(new Vector2(1440f, 810f), CursorManager.GetCursorPosition());
         }
 
         [Fact]

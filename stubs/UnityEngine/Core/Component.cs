@@ -149,7 +149,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return UnityHost.StartCoroutine(this, routine, null);
+            return UnityHost.StartCoroutine(this, routine);
         }
 
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -159,12 +159,7 @@ namespace UnityEngine
             for (Type t = GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (m.Name == methodName && m.GetParameters().Length == (value == null ? 0 : 1) && typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
-                    {
-                        var e = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
-                        var c = StartCoroutine(e);
-                        if (c != null) c.methodName = methodName;
-                        return c;
-                    }
+                        return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
             Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
             return null;
         }

@@ -46,13 +46,11 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 
         internal void Finish()
         {
-            progress = 1f;
             isDone = true;
             completed?.Invoke(this);
         }
@@ -63,10 +61,8 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal string methodName;
         internal bool done, endOfFrame;
         internal Func<bool> waiting;
-        internal int yieldFrame;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -95,7 +91,6 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                yieldFrame = Time.frameCount;
                 endOfFrame = false;
                 switch (y)
                 {

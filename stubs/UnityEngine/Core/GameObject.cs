@@ -10,7 +10,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfRaw = true;
         internal bool isAsset;
-        internal bool awakened;
         internal Scene sceneRaw;
 
         public string tag { get; set; } = "Untagged";
@@ -102,7 +101,6 @@ namespace UnityEngine
         internal void ActivateTree()
         {
             if (!activeInHierarchy) return;
-            awakened = true;
             foreach (var c in components.ToArray())
                 if (c is MonoBehaviour mb && !mb.destroyed) mb.Activate();
             foreach (var t in transform.ChildrenCopy()) t.gameObject.ActivateTree();

@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine): Input (keyboard, mouse), its state set by the host through Input's setters.
+// Stand-in for Unity (UnityEngine): Input (keyboard, mouse): the host sets the mouse position; it presses no keys or mouse buttons (the game's input goes through Rewired).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,10 +19,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), heldLastFrame = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
-
-        // Host side: press or release a key (mouse button n is KeyCode.Mouse0 + n) from now on; GetKeyDown reports the press for one frame.
-        public static void SetKey(KeyCode key, bool down) { if (down) held.Add(key); else held.Remove(key); }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return held.Contains(key) && !heldLastFrame.Contains(key); }
@@ -39,7 +35,6 @@ namespace UnityEngine
             held.Clear();
             heldLastFrame.Clear();
             mousePosition = default;
-            mouseScrollDelta = default;
         }
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float fixedTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = FrameStep;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
@@ -23,12 +22,11 @@ namespace UnityEngine
             realtimeSinceStartup += FrameStep;
             deltaTime = FrameStep * timeScale;
             time += deltaTime;
-            fixedTime = time;
         }
 
         internal static void ResetAll()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
             fixedDeltaTime = FrameStep;
             frameCount = 0;
             timeScale = 1f;

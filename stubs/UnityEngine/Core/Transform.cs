@@ -17,11 +17,9 @@ namespace UnityEngine
 
         internal Transform() { }
 
-        public bool hasChanged { get; set; }
-
-        public Vector3 localPosition { get { return localPos; } set { localPos = value; hasChanged = true; } }
-        public Quaternion localRotation { get { return localRot; } set { localRot = value; hasChanged = true; } }
-        public Vector3 localScale { get { return localScl; } set { localScl = value; hasChanged = true; } }
+        public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
+        public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
+        public Vector3 localScale { get { return localScl; } set { localScl = value; } }
 
         public Vector3 position
         {
@@ -122,7 +120,6 @@ namespace UnityEngine
             parentRaw?.children.Remove(this);
             parentRaw = p;
             p?.children.Add(this);
-            hasChanged = true;
         }
 
         internal void CopyLocal(Transform src)
@@ -236,7 +233,6 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 }

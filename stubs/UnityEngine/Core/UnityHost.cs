@@ -121,9 +121,9 @@ namespace UnityEngine
             Debug.LogException(e);
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, System.Collections.IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, System.Collections.IEnumerator routine)
         {
-            var c = new Coroutine(owner, routine) { methodName = methodName };
+            var c = new Coroutine(owner, routine);
             coroutines.Add(c);
             c.Step();
             return c;

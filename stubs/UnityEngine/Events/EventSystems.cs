@@ -80,7 +80,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public int index;
 
         public bool isValid => gameObject != null;
     }

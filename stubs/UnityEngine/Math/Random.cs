@@ -1,11 +1,11 @@
-// Stand-in for Unity (UnityEngine): the seedable global random generator (one System.Random so runs repeat).
+// Stand-in for Unity (UnityEngine): the global random generator (one System.Random), seeded from the clock at start as Unity's is; InitState fixes the seed.
 using System;
 
 namespace UnityEngine
 {
     public static class Random
     {
-        private static System.Random rng = new System.Random(0);
+        private static System.Random rng = new System.Random(Environment.TickCount);
 
         public static void InitState(int seed) => rng = new System.Random(seed);
 

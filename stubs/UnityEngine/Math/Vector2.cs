@@ -84,7 +84,6 @@ namespace UnityEngine
 
         public static Vector4 one => new Vector4(1f, 1f, 1f, 1f);
 
-        public static float Dot(Vector4 a, Vector4 b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
         {
             t = Mathf.Clamp01(t);
@@ -94,8 +93,6 @@ namespace UnityEngine
         public static Vector4 operator +(Vector4 a, Vector4 b) => new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
         public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
         public static Vector4 operator *(Vector4 a, float d) => new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
-        public static bool operator ==(Vector4 a, Vector4 b) => Dot(a - b, a - b) < 9.99999944E-11f;
-        public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
         public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0f);
         public static implicit operator Vector2(Vector4 v) => new Vector2(v.x, v.y);
 

@@ -13,7 +13,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
     }
@@ -162,13 +161,10 @@ namespace UnityEngine
 
     public class CharacterController : CapsuleCollider
     {
-        public Vector3 velocity { get; private set; }
-
         // Moves by the offset (no sweeping against other colliders).
         public CollisionFlags Move(Vector3 motion)
         {
             transform.position += motion;
-            velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
             return CollisionFlags.None;
         }
     }

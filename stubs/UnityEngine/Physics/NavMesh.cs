@@ -9,7 +9,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public int mask { get; set; }
         public bool hit { get; set; }
@@ -59,7 +58,7 @@ namespace UnityEngine.AI
             return all;
         }
 
-        private static int AreaAt(Vector3 p, List<(Bounds region, int area)> all = null)
+        internal static int AreaAt(Vector3 p, List<(Bounds region, int area)> all = null)
         {
             all ??= Regions();
             for (int i = all.Count - 1; i >= 0; i--)
@@ -72,7 +71,7 @@ namespace UnityEngine.AI
             return 0;
         }
 
-        private static bool Allowed(int area, int areaMask) => area != 1 && (areaMask & (1 << area)) != 0;
+        internal static bool Allowed(int area, int areaMask) => area != 1 && (areaMask & (1 << area)) != 0;
 
         // The point itself when its area is in the mask, else the nearest allowed point within maxDistance.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
@@ -109,7 +108,7 @@ namespace UnityEngine.AI
                 int area = AreaAt(p, all);
                 if (dist <= maxDistance && dist < hit.distance && Allowed(area, areaMask))
                 {
-                    hit = new NavMeshHit { position = p, distance = dist, mask = 1 << area, hit = true, normal = Vector3.up };
+                    hit = new NavMeshHit { position = p, distance = dist, mask = 1 << area, hit = true };
                 }
             }
             if (!hit.hit)
@@ -150,10 +149,9 @@ namespace UnityEngine.AI
                     float gap = e[i] - Math.Abs(d[i]);
                     if (gap < hit.distance)
                     {
-                        Vector3 p = sourcePosition, n = Vector3.zero;
+                        Vector3 p = sourcePosition;
                         p[i] = region.center[i] + Math.Sign(d[i] == 0f ? 1f : d[i]) * e[i];
-                        n[i] = d[i] >= 0f ? -1f : 1f;
-                        hit = new NavMeshHit { position = p, normal = n, distance = gap, mask = 1 << area, hit = true };
+                        hit = new NavMeshHit { position = p, distance = gap, mask = 1 << area, hit = true };
                     }
                 }
                 return true;
@@ -174,15 +172,6 @@ namespace UnityEngine.AI
         public int defaultArea;
     }
 
-    public enum ObstacleAvoidanceType
-    {
-        NoObstacleAvoidance,
-        LowQualityObstacleAvoidance,
-        MedQualityObstacleAvoidance,
-        GoodQualityObstacleAvoidance,
-        HighQualityObstacleAvoidance
-    }
-
     public class NavMeshAgent : Behaviour
     {
         public float speed { get; set; } = 3.5f;
@@ -195,9 +184,8 @@ namespace UnityEngine.AI
         public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
         public Vector3 velocity { get; set; }
-        public Vector3 desiredVelocity { get; private set; }
         public bool pathPending => false;
-        public bool isOnNavMesh => isActiveAndEnabled;
+        public bool isOnNavMesh => isActiveAndEnabled && NavMesh.Allowed(NavMesh.AreaAt(transform.position), NavMesh.AllAreas);
 
         private List<Vector3> corners = new List<Vector3>();
         private Vector3 dest;
@@ -225,9 +213,10 @@ namespace UnityEngine.AI
             }
         }
 
+        // Fails, as CalculatePath does, when the agent or the target stands outside the agent's areas (all areas but Not Walkable).
         public bool SetDestination(Vector3 target)
         {
-            if (!isOnNavMesh)
+            if (!isOnNavMesh || !NavMesh.CalculatePath(transform.position, target, NavMesh.AllAreas, new NavMeshPath()))
             {
                 return false;
             }
@@ -269,7 +258,6 @@ namespace UnityEngine.AI
             {
                 return;
             }
-            desiredVelocity = Vector3.zero;
             Vector3 pos = transform.position, move;
             if (hasPath)
             {
@@ -285,7 +273,6 @@ namespace UnityEngine.AI
                     velocity = Vector3.zero;
                     return;
                 }
-                desiredVelocity = toCorner.normalized * speed;
                 if (isStopped || remaining <= stoppingDistance)
                 {
                     velocity = Vector3.zero;

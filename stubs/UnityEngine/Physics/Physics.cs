@@ -68,8 +68,7 @@ namespace UnityEngine
                 float gap = (p - q).magnitude - radius;
                 if (gap <= 1e-4f)
                 {
-                    Vector3 n = (p - q).normalized;
-                    hit = new RaycastHit { collider = c, distance = t, point = t == 0f ? (radius > 0f ? Vector3.zero : origin) : q, normal = t == 0f || n == Vector3.zero ? -direction : n };
+                    hit = new RaycastHit { collider = c, distance = t, point = t == 0f ? (radius > 0f ? Vector3.zero : origin) : q };
                     return true;
                 }
                 t += gap;

@@ -216,37 +216,31 @@ namespace UnityEngine
 
         public Rect rect { get; private set; }
 
-        public Vector2 pivot { get; private set; }
-
-        public float pixelsPerUnit { get; private set; } = 100f;
-
-        // pivot is given relative to the rect (0..1) and held in pixels, as Unity does.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+            return new Sprite { texture = texture, rect = rect };
         }
     }
 
+    // Values-only rendering: the data goes to no GPU.
     public sealed class ComputeBuffer
     {
         public ComputeBuffer(int count, int stride)
         {
-            this.count = count;
         }
 
-        public int count { get; }
+        public void SetData(Array data)
+        {
+        }
 
-        public Array data { get; private set; }
-
-        public void SetData(Array data) => this.data = (Array)data.Clone();
-
-        public void Release() => data = null;
+        public void Release()
+        {
+        }
     }
 
     public sealed class ComputeShader : Object
     {
         private readonly List<string> kernels = new List<string>();
-        private readonly Dictionary<string, object> bound = new Dictionary<string, object>();
 
         public int FindKernel(string name)
         {
@@ -257,9 +251,13 @@ namespace UnityEngine
             return kernels.IndexOf(name);
         }
 
-        public void SetTexture(int kernelIndex, string name, Texture texture) => bound[kernelIndex + "/" + name] = texture;
+        public void SetTexture(int kernelIndex, string name, Texture texture)
+        {
+        }
 
-        public void SetBuffer(int kernelIndex, string name, ComputeBuffer buffer) => bound[kernelIndex + "/" + name] = buffer;
+        public void SetBuffer(int kernelIndex, string name, ComputeBuffer buffer)
+        {
+        }
 
         public void SetFloat(string name, float value)
         {

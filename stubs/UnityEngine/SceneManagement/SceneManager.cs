@@ -24,8 +24,6 @@ namespace UnityEngine.SceneManagement
             return r.ToArray();
         }
 
-        public static bool operator ==(Scene a, Scene b) { return a.handleRaw == b.handleRaw; }
-        public static bool operator !=(Scene a, Scene b) { return a.handleRaw != b.handleRaw; }
         public bool Equals(Scene other) { return handleRaw == other.handleRaw; }
         public override bool Equals(object obj) { return obj is Scene s && s.handleRaw == handleRaw; }
         public override int GetHashCode() { return handleRaw; }
@@ -134,7 +132,7 @@ namespace UnityEngine.SceneManagement
         {
             foreach (var p in pending.ToArray())
             {
-                if (!p.op.allowSceneActivation) { p.op.progress = 0.9f; continue; }
+                if (!p.op.allowSceneActivation) continue;
                 pending.Remove(p);
                 Load(p.buildIndex, p.mode);
                 p.op.Finish();

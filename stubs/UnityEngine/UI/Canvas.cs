@@ -98,7 +98,7 @@ namespace UnityEngine.UI
                 if (g.raycastTarget && g.isActiveAndEnabled && g.rectTransform != null && !Array.Exists(g.GetComponentsInParent<CanvasGroup>(), cg => !cg.blocksRaycasts)
                     && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position, cam))
                 {
-                    resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, index = resultAppendList.Count });
+                    resultAppendList.Add(new RaycastResult { gameObject = g.gameObject });
                 }
             }
         }

@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine.UI): graphics drawn on a canvas (Graphic, Image, RawImage, Text, Mask).
+// Stand-in for Unity (UnityEngine.UI): graphics drawn on a canvas (Graphic, Image, RawImage, Text).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -20,14 +20,6 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         public Sprite sprite { get; set; }
 
         public float fillAmount { get; set; } = 1f;
@@ -43,9 +35,5 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public string text { get; set; } = "";
-    }
-
-    public class Mask : UIBehaviour
-    {
     }
 }

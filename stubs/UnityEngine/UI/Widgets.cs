@@ -10,7 +10,7 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -18,14 +18,6 @@ namespace UnityEngine.UI
         }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (interactable && isActiveAndEnabled)
-            {
-                onClick.Invoke();
-            }
-        }
     }
 
     public class Toggle : Selectable
