@@ -32,12 +32,24 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
-        public void SetToDie_PlaysDeathRootThenDiesOnceRunningOnDeath()
+        public void EatThenSetToDie_EatenFoodGoesWithItsParticlesThenDeathRootPlaysAndDiesOnce()
         {
+            Boot();
+            var crumbs = UnityHost.CreatePrefab("pfx_crumbs");
+            Engine.ParticleEffects[crumbs.name] = crumbs.AddComponent<ParticleEffectSettings>();
             var squirrel = Creature<Squirrel>(Vector3.zero);
+            squirrel.AnimationController.SkeletonAnimation.skeletonDataAsset.skeletonData.FindAnimation("eat").AddEvent(0.2f, "eat");
+            var food = Object.Instantiate(Engine.Items["item_ing_mushroom"]).gameObject.AddComponent<Food>();
+            food.transform.position = new Vector3(0.5f, 0f, 0f);
+            food.onEatenParticles = crumbs.name;
             int deaths = 0;
             squirrel.Event_OnDeath.AddListener(() => deaths++);
             UnityHost.RunFrames(2);
+            // The eat action with the food's entity as the AI hands it: the eat event takes the food, with its particles.
+            squirrel.SetAction("eat", food.Entity);
+            UnityHost.RunFrames(30);
+            Assert.True(food == null);
+            Assert.Equal(new Vector3(0.5f, 0f, 0f), Assert.Single(Object.FindObjectsOfType<ParticleEffectSettings>(), p => p.prefab == crumbs).transform.position);
             squirrel.SetToDie();
             squirrel.SetToDie();
             UnityHost.RunFrames(2);

@@ -175,6 +175,7 @@ namespace Wytchwood.Tests
             Assert.True(Player.Instance.gameObject.activeInHierarchy);
             Assert.Equal(new Vector3(2f, 0f, 3f), Player.Instance.transform.position);
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
+            Assert.DoesNotContain(lines, l => l.Contains("FAILED"));
         }
 
         [Fact]
@@ -244,6 +245,12 @@ namespace Wytchwood.Tests
             Assert.Equal(Focus.MENU, UIManager.Instance.Focus);
             Assert.Equal(0f, Time.timeScale);
             UnityHost.RunFrames(30);
+            // Settings closed in a fresh data folder keep the preferences.
+            Select(menu.menuButtonGroup, () => menu.currentSelectionIndex, menu.settingsButton);
+            Press(ActionID.UIConfirm);
+            Press(ActionID.UICancel);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, SaveManager.DirectoryName, PreferencesManager.FileName)));
+            Select(menu.menuButtonGroup, () => menu.currentSelectionIndex, menu.resumeButton);
             Press(ActionID.UIConfirm);
             UnityHost.RunFrames(30);
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);

@@ -207,8 +207,9 @@ namespace Wytchwood.Tests
             var rabbit = Creature<Character>(Wytch.transform.position + Vector3.right);
             UnityHost.RunFrames(2);
             PlayerAnimation("spellcast_front", "spellcast");
+            Assert.Same(rabbit.Entity, Player.Instance.TargetEntity);
 
-            Wytch.AnimationController.SetAction("spellcast_front", slot, rabbit.gameObject);
+            Wytch.AnimationController.SetAction("spellcast_front", slot, Player.Instance.TargetEntity.gameObject);
             UnityHost.RunFrames(30);
             Assert.NotNull(rabbit.GetComponent<SleepEffect>());
             Assert.True(rabbit.IsSleeping);
@@ -242,8 +243,21 @@ namespace Wytchwood.Tests
 
             rabbit.SetSleep(true);
             Assert.True(LootManager.Instance.Drop(rabbit.transform.position, loot, rabbit.gameObject));
-            Assert.Single(InWorld(Mushroom).Except(scene));
+            var dropped = Assert.Single(InWorld(Mushroom).Except(scene)).GetComponent<Throwable>();
             Assert.Empty(InWorld(Lantern));
+            for (int i = 0; i < 1200 && dropped.IsInAir; i++)
+                UnityHost.RunFrame();
+            Assert.False(dropped.IsInAir);
+            Assert.InRange(dropped.transform.position.y, 0f, dropped.GroundYDist);
+
+            // A dropped item is laid as far as the drop's speed carries it.
+            foreach (float speed in new[] { 10f, 30f })
+            {
+                Random.InitState(1);
+                LootManager.Instance.Drop(rabbit.transform.position, Engine.Items[Lantern].gameObject, speed: speed);
+            }
+            var away = InWorld(Lantern).Select(l => Vector3.Distance(l.transform.position, rabbit.transform.position)).OrderBy(d => d).ToList();
+            Assert.Equal(3f * away[0], away[1], 3);
         }
 
         [Fact]

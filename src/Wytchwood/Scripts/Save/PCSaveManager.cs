@@ -52,6 +52,7 @@ namespace Wytchwood
             bool result = true;
             try
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                 File.WriteAllText(filePath, jsonData);
             }
             catch (Exception e)
@@ -67,14 +68,13 @@ namespace Wytchwood
 
         public override void DeleteFileData(string filePath, OnDeleteCompleteCallback cb = null)
         {
-            bool result = File.Exists(filePath);
-            if (result)
+            if (File.Exists(filePath))
             {
                 File.Delete(filePath);
             }
             if (cb != null)
             {
-                cb(result, filePath);
+                cb(true, filePath);
             }
         }
     }

@@ -294,7 +294,7 @@ namespace Wytchwood
 
         public override bool CanInteract(GameObject otherGameObject)
         {
-            return false;
+            return base.CanInteract(otherGameObject) && !IsDying;
         }
 
         public virtual bool CanInteractWith(GameObject obj)
@@ -337,7 +337,17 @@ namespace Wytchwood
 
         public virtual void OnEat()
         {
+            // The eaten food is the action's target: it goes, with its particles.
             IsEating = false;
+            GameObject food = GetActionTarget();
+            if (food != null)
+            {
+                if (food.TryGetComponent(out Food eaten) && !string.IsNullOrEmpty(eaten.onEatenParticles))
+                {
+                    ParticleEffectManager.Instance.CreateEffectInWorld(eaten.onEatenParticles, food.transform.position);
+                }
+                Destroy(food);
+            }
         }
 
         bool CastItem(InventorySlot slot, GameObject target)
