@@ -171,6 +171,8 @@ namespace Wytchwood
                 specialMoonUntil = 0;
             }
 
+            Time = 0f;
+            firedMidDayEvent = firedDayConcludingEvent = firedEndDayAudioEvent = firedDayConcludedEvent = dayEnded = false;
             SetTodaysMoonPhase();
         }
 

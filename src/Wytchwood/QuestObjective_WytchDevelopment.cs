@@ -192,6 +192,7 @@ namespace Wytchwood
 		public void AddToCounter()
         {
 			GameSet_Counter++;
+			UIGame.Instance.questInfoUpdate.UpdateProgressionObjectives();
 			if (GameSet_Counter >= CounterTotal)
             {
 				SetComplete();

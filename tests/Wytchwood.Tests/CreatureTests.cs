@@ -265,10 +265,13 @@ namespace Wytchwood.Tests
             Assert.Equal(new[] { "mid:7", "concluding:13", "ended" }, fired);
             Assert.Equal(2, time.Day);
             Assert.True(time.DayEnded);
-            UnityHost.RunFrames(600);
-            Assert.Equal("started", fired[^1]);
+            for (int i = 0; i < 600 && fired[^1] != "started"; i++)
+                UnityHost.RunFrame();
             Assert.Equal(MoonPhase.WaxingCrescent, time.CurrentMoonPhase);
-            Assert.Single(fired, f => f.StartsWith("mid"));
+            Assert.False(time.DayEnded);
+            UnityHost.RunFrames(19);
+            Assert.Equal(new[] { "mid:7", "concluding:13", "ended", "started", "mid:7", "concluding:13", "ended" }, fired);
+            Assert.Equal(3, time.Day);
         }
         // A threat the creatures' keyword searches find.
         static GameObject Threat(Vector3 at)

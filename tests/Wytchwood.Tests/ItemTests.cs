@@ -86,7 +86,12 @@ namespace Wytchwood.Tests
 
             InventoryManager.Instance.AddItem(chest, Lantern, 2);
             Assert.Equal(new[] { 2, 1 }, chest.Slots.Select(s => s.Quantity));
-            Assert.Single(InWorld(Lantern));
+            Assert.Equal(2, InWorld(Lantern).Count);
+
+            var removed = new List<InventoryItem>();
+            InventoryManager.Event_ItemRemoved.AddListener((item, inventory, quantity) => removed.Add(item));
+            InventoryManager.Instance.RemoveQuantityFromSlot(chest.Slots[1], 1);
+            Assert.Equal(new[] { Engine.Items[Lantern] }, removed);
         }
 
         [Fact]
@@ -244,6 +249,8 @@ namespace Wytchwood.Tests
             Assert.True(LootManager.Instance.Drop(rabbit.transform.position, loot, rabbit.gameObject));
             Assert.Single(InWorld(Mushroom).Except(scene));
             Assert.Empty(InWorld(Lantern));
+            LootManager.Instance.Drop(rabbit.transform.position, Engine.Items[Mushroom].gameObject, 3);
+            Assert.Equal(4, InWorld(Mushroom).Except(scene).Count());
         }
 
         [Fact]

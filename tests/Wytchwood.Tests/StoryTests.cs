@@ -69,6 +69,7 @@ namespace Wytchwood.Tests
             var feed = Scenes.Asset<WytchQuestObjective>("Obj_Feed", "Feed it");
             var quest = AddQuest("QuestRaven", find, feed);
             quest.DisplayName = "The Raven";
+            find.CounterTotal = 3;
 
             Event(e => e.AddQuest = quest).DoEvent();
             UnityHost.RunFrames(90);
@@ -78,6 +79,9 @@ namespace Wytchwood.Tests
             Assert.False(hud.newQuestPanel.gameObject.activeSelf);
             Assert.Equal("The Raven", hud.questName.text);
             Assert.Equal("Find the raven", hud.mainObjective.objectiveText.text);
+            Assert.Equal("(0/3)", hud.mainObjective.progressionValue.text);
+            Engine.Instance.QuestSpecialEvents.AddToObjectiveCounter(find);
+            Assert.Equal("(1/3)", hud.mainObjective.progressionValue.text);
 
             Event(e => e.CompleteObjective = find).DoEvent();
             UnityHost.RunFrames(90);
@@ -226,6 +230,9 @@ namespace Wytchwood.Tests
             Assert.Equal(new[] { "Found a mushroom" }, ShownMessages(console));
             UnityHost.RunFrames(330);
             Assert.Empty(ShownMessages(console));
+            UIGame.AddConsoleMessage("Inventory full!");
+            UnityHost.RunFrame();
+            Assert.Equal(new[] { "Inventory full!" }, ShownMessages(console));
         }
 
         [Fact]

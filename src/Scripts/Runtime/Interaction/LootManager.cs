@@ -139,7 +139,7 @@ namespace Wytchwood
 
             for (int i = 0; i < amount; i++)
             {
-                DropObject(newItem, position, speed);
+                DropObject(i > 0 && !ObjectIsInstance ? GameObject.Instantiate(dropObject) : newItem, position, speed);
             }
             return anyDropped;
         }

@@ -855,7 +855,7 @@ namespace Wytchwood
             {
                 //no more spots were found so drop item
                 UIGame.AddConsoleMessage("Inventory full!", "");
-                LootManager.Instance.Drop(inventory.gameObject.transform.position, item.gameObject, 1, false);
+                LootManager.Instance.Drop(inventory.gameObject.transform.position, item.gameObject, quantity, false);
                 addedItem = true;
             }
 
@@ -899,6 +899,7 @@ namespace Wytchwood
         {
             //this needs to be called before we decrement to zero
             string itemName = slot.ItemName;
+            InventoryItem item = slot.Item;
             Inventory inv = slot.Inventory;
             
             if (slot.Quantity - quantity < 0)
@@ -909,7 +910,7 @@ namespace Wytchwood
 
             slot.Quantity -= quantity;
 
-            Event_ItemRemoved.Run(slot.Item, inv, quantity);
+            Event_ItemRemoved.Run(item, inv, quantity);
             UIGame.Instance.ItemBar.UpdateSelectionImages();
 
             if (inv.gameObject == Player.Instance.gameObject)

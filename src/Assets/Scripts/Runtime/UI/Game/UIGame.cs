@@ -508,6 +508,10 @@ namespace Wytchwood
             var message = toLocalize = toLocalize + add;
 			var msg = Instance.CreateConsoleMessage(message);
 			Instance.consoleQueue.Add(msg);
+			if (Instance.IsCurrentlyInFocus())
+			{
+				Instance.AddAllMessagesInQueue();
+			}
 		}
 
         public static GameObject AddConsoleMessageGetObj(string message,
