@@ -86,7 +86,12 @@ namespace Wytchwood.Tests
 
             InventoryManager.Instance.AddItem(chest, Lantern, 2);
             Assert.Equal(new[] { 2, 1 }, chest.Slots.Select(s => s.Quantity));
-            Assert.Single(InWorld(Lantern));
+            Assert.Equal(2, InWorld(Lantern).Count);
+
+            var removed = new List<InventoryItem>();
+            InventoryManager.Event_ItemRemoved.AddListener((item, inventory, quantity) => removed.Add(item));
+            InventoryManager.Instance.RemoveQuantityFromSlot(chest.Slots[1], 1);
+            Assert.Equal(new[] { Engine.Items[Lantern] }, removed);
         }
 
         [Fact]
@@ -258,6 +263,9 @@ namespace Wytchwood.Tests
             }
             var away = InWorld(Lantern).Select(l => Vector3.Distance(l.transform.position, rabbit.transform.position)).OrderBy(d => d).ToList();
             Assert.Equal(3f * away[0], away[1], 3);
+
+            LootManager.Instance.Drop(rabbit.transform.position, Engine.Items[Mushroom].gameObject, 3);
+            Assert.Equal(4, InWorld(Mushroom).Except(scene).Count());
         }
 
         [Fact]
