@@ -74,6 +74,18 @@ namespace Wytchwood.Example
             chicken.AddComponent<Chicken>();
             AddSkeleton(chicken, AnimationSideCount.FourSided, new[] { "front", "back" }, "idle", "walk", "run", "eat", "peck", "sleep", "death");
             chicken.SetActive(true);
+            // A storage chest holding the firefly lantern and two protection spells, saved with what it holds.
+            var chest = new GameObject("StorageChest");
+            chest.SetActive(false);
+            chest.transform.position = new Vector3(-4f, 0f, 4f);
+            chest.AddComponent<Entity>().DisplayName = "Chest";
+            chest.AddComponent<BoxCollider>();
+            chest.AddComponent<Inventory>().Slots = new List<InventorySlot> { new InventorySlot(null, Prefab("item_tool_fireflyLamp"), 0), new InventorySlot(null, Prefab("item_spell_protection"), 1, 2) };
+            var container = chest.AddComponent<ItemContainer>();
+            (container.UINumColumns, container.UINumRows) = (3, 2);
+            var chestSave = chest.AddComponent<SaveDataTag>();
+            (chestSave.UID, chestSave.SaveDataType) = ("StorageChest_witchhouse", SaveDataType.ItemContainerData);
+            chest.SetActive(true);
             AddMap();
         }
 
@@ -144,11 +156,17 @@ namespace Wytchwood.Example
             return settings;
         }
 
-        static GameObject Instantiate(string item, Vector3 at)
+        // An item placed in the scene, with the fixed save id the scene holds for it.
+        static void Instantiate(string item, Vector3 at)
         {
-            var go = UnityEngine.Object.Instantiate(enginePrefab.GetComponent<Engine>().SpawnablePrefabs.Find(p => p.name == item));
+            var go = UnityEngine.Object.Instantiate(Prefab(item));
             go.transform.position = at;
-            return go;
+            go.GetComponent<SaveDataTag>().UID = item + "_" + at;
+        }
+
+        static InventoryItem Prefab(string item)
+        {
+            return enginePrefab.GetComponent<Engine>().SpawnablePrefabs.Find(p => p.name == item).GetComponent<InventoryItem>();
         }
 
         static GameObject BuildEnginePrefab()
@@ -166,10 +184,12 @@ namespace Wytchwood.Example
             var findGoat = Asset<WytchQuestObjective>("Obj_FindGoat", "Find the goat");
             var visitForest = Asset<WytchQuestObjective>("Obj_VisitForest", "Visit the forest");
             AddQuest(engine, "QuestGoat", "The Goat", "5d0c8a3e-7b21-4f6a-9c4e-2a8b1f3d6e70", findGoat, visitForest);
-            var castReady = UnityHost.CreatePrefab("castready");
-            var castReadySettings = castReady.AddComponent<ParticleEffectSettings>();
-            castReadySettings.ParticleSystem = castReady.AddComponent<ParticleSystem>();
-            engine.ParticleEffectSettingsPrefabs.Add(castReadySettings);
+            foreach (var effect in new[] { "castready", "itemsparkle" })
+            {
+                var pfx = UnityHost.CreatePrefab(effect).AddComponent<ParticleEffectSettings>();
+                pfx.ParticleSystem = pfx.gameObject.AddComponent<ParticleSystem>();
+                engine.ParticleEffectSettingsPrefabs.Add(pfx);
+            }
             BuildUI(go, (QuestInfoTrackerSettings)Get<ScriptableObject>(engine, "QuestInfoTrackerSettingsPrefab"));
             go.GetComponentInChildren<UIGame>(true).Obj_FindGoat = findGoat;
             go.GetComponentInChildren<UIGame>(true).Obj_VisitForest = visitForest;
@@ -179,6 +199,7 @@ namespace Wytchwood.Example
             camera.tag = "MainCamera";
             camera.AddComponent<ObjectVisibility>();
             camera.AddComponent<WytchCamera>().CameraComponent = camera.AddComponent<Camera>();
+            camera.AddComponent<Wytchwood.Render.RenderHighlight>().highlightMaterial = new Material((Shader)null);
             Child(go, "ParticleEffectManager").AddComponent<ParticleEffectManager>();
             Child(go, "RenderEvents").AddComponent<RenderEvents>();
             Child(go, "AreaManager").AddComponent<AreaManager>();
@@ -190,8 +211,13 @@ namespace Wytchwood.Example
                 Set(audio, group, new AudioMixerGroup { name = group });
             AddItem(engine, "item_ing_twig", "Twig", true, "8b1d6f5e-2a44-4c1e-9d1b-0a3c5e7f9b21");
             AddItem(engine, "item_ing_mushroom", "Mushroom", true, "3f6a2c4d-5b7e-4d8f-a1c2-9e0b4d6f8a13");
-            AddItem(engine, "item_tool_fireflyLamp", "Firefly Lantern", false, "c2e4a6b8-1d3f-4a5c-8e7b-6d9f0a2c4e35");
+            AddItem(engine, "item_tool_fireflyLamp", "Firefly Lantern", false, "c2e4a6b8-1d3f-4a5c-8e7b-6d9f0a2c4e35").AddComponent<LightItem>().lightColor = new Color(1f, 0.85f, 0.5f);
             ((SpecialItems)Get<ScriptableObject>(engine, "SpecialItemsPrefab")).FireflyLantern = engine.SpawnablePrefabs[2].GetComponent<InventoryItem>();
+            var protection = AddItem(engine, "item_spell_protection", "Protection Spell", false, "e7a1c3f5-9b2d-4e6f-8a0c-1d3e5f7a9b46").AddComponent<Spell>();
+            // A spell cast on the witch herself; its blank animation name loads as "" (the default spellcast plays).
+            (protection.CanUseOnSelf, protection.animationName) = (true, "");
+            var properties = protection.gameObject.AddComponent<SpellAction>().spellEffectProperty = Asset<SpellEffectProperties>("ProtectionProperties");
+            (properties.spellProperties.effectToApply, properties.spellProperties.duration) = (SpellEffects.ProtectionEffect, 30f);
             return go;
         }
 
@@ -229,7 +255,8 @@ namespace Wytchwood.Example
             }
         }
 
-        static void AddItem(Engine engine, string name, string displayName, bool ingredient, string guid)
+        // An item prefab: entity, item, collider, the mesh the highlight outlines and the save tag that keeps it when it lies on the ground.
+        static GameObject AddItem(Engine engine, string name, string displayName, bool ingredient, string guid)
         {
             var go = UnityHost.CreatePrefab(name);
             go.AddComponent<Entity>().DisplayName = displayName;
@@ -237,8 +264,13 @@ namespace Wytchwood.Example
             item.IsIngredient = ingredient;
             item.MaxStack = 99;
             go.AddComponent<SphereCollider>().radius = 0.5f;
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * 0.5f) };
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+            var save = go.AddComponent<SaveDataTag>();
+            (save.SaveDataType, save.PrefabGuid) = (SaveDataType.GroundItemData, guid);
             engine.SpawnablePrefabs.Add(go);
             Get<List<string>>(engine, "SpawnablePrefabGuids").Add(guid);
+            return go;
         }
 
         static GameObject BuildPlayerPrefab()
@@ -256,14 +288,22 @@ namespace Wytchwood.Example
             go.AddComponent<Health>();
             go.AddComponent<Player>().targetLayerMask = LayerMask.GetMask("Default", "Entity");
             var skeleton = AddSkeleton(go, AnimationSideCount.SixSided, new[] { "front", "halffront", "halfback", "back" },
-                "idle", "walk", "run", "death", "sleep", "cast", "pickup", "interact", "place", "throw", "flinch", "attack");
+                "idle", "walk", "run", "death", "sleep", "craft_front", "flinch", "attack");
             skeleton.AddBone("back_foot1", "back");
             skeleton.AddAnimation("wakeup_halffront2", 3f).AddEvent(2.9f, "wakeup_end");
+            skeleton.AddAnimation("defeated", 2f).AddEvent(1.9f, "defeated_end");
+            // The witch's actions, each with the spine event her code acts on.
+            foreach (var (action, spineEvent) in new[] { ("pickup_front", "pickup_grab"), ("interact", "interact"), ("spellcast", "spellcast"),
+                ("spellcast_front", "spellcast"), ("place_front", "place"), ("throw", "throw") })
+                skeleton.AddAnimation(action, 0.5f).AddEvent(0.2f, spineEvent);
             go.AddComponent<CapsuleCollider>();
             go.AddComponent<Rigidbody>().isKinematic = true;
             var lamp = Child(go, "Lamp");
             lamp.AddComponent<Light>().intensity = 0f;
             lamp.AddComponent<PlayerLightController>();
+            var itemGet = go.GetComponent<Player>().itemGetPFX = Child(go, "ItemGetPFX").AddComponent<ParticleSystem>();
+            var main = itemGet.main;
+            main.loop = false;
             return go;
         }
 
@@ -312,7 +352,7 @@ namespace Wytchwood.Example
             manager.GameLayer.ItemBar.gameObject.AddComponent<CanvasGroup>();
             manager.GameLayer.ItemBar.LayoutGroup = UI<HorizontalLayoutGroup>(manager.GameLayer.ItemBar.gameObject, "LayoutGroup");
             manager.GameLayer.ItemBar.SlotPrefab = SlotPrefab();
-            Wire(manager.GameLayer.ItemBar, "indicator", "Indicator");
+            Wire(manager.GameLayer.ItemBar, "indicator", "Indicator", "InspectorCardPoint");
             Wire(manager.GameLayer.ItemBar.indicator, "PrimaryAction", "primaryActionText", "primaryActionImage");
             UI<Text>(manager.GameLayer.ItemBar.indicator.gameObject, "itemname");
             Wire(manager.GameLayer.itemNotificationDisplay, "canvasGroup", "notificationTemplate");

@@ -215,6 +215,9 @@ namespace Wytchwood.Tests
             Assert.Equal(Engine.Instance.PlayerSettings.PlayerLightIntensity, player.PlayerLight.intensity, 3);
             Assert.False(player.FreezeLight);
             Assert.True(player.lightController.LightActive);
+
+            player.UseSelectedItem();
+            Assert.False(player.lightController.LightActive);
         }
 
         [Fact]
@@ -372,7 +375,7 @@ namespace Wytchwood.Tests
         [Fact]
         public void Puppet_PlacedPuppetIsSteeredWhilePlayerStandsThenRecalledAsItem()
         {
-            Boot();
+            Boot(wakeUp: true);
             var puppet = NewItem("item_puppet").gameObject.AddComponent<Spell>();
             puppet.CastStyle = CastStyle.PLACE;
             puppet.gameObject.AddComponent<NavMeshAgent>();
@@ -382,8 +385,8 @@ namespace Wytchwood.Tests
             UnityHost.RunFrame();
             Vector3 home = Player.Instance.transform.position;
 
-            Wytch.OnPlace(InventoryManager.Instance.GetFirstSlotByName(bag, "item_puppet"));
-            UnityHost.RunFrames(2);
+            Wytch.StartPlace();
+            UnityHost.RunFrames(30);
             var controlled = Assert.Single(Object.FindObjectsOfType<RemoteControlledCharacter>());
             Assert.Equal(0, Count(bag, "item_puppet"));
             Assert.True(UIGame.Instance.puppetRecallPrompt.activeSelf);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using MBEvents;
 using Rewired;
 using UnityEngine;
@@ -153,6 +154,12 @@ namespace Wytchwood.Tests
             RunUntilReady();
         }
 
+        // The places of the twigs lying in the scene, in order.
+        static List<Vector3> Twigs()
+        {
+            return UnityEngine.Object.FindObjectsOfType<InventoryItem>().Where(i => i.name == "item_ing_twig").Select(i => i.transform.position).OrderBy(p => p.x).ToList();
+        }
+
         static string SlotPath(int slot)
         {
             return Path.Combine(Application.persistentDataPath, SaveManager.DirectoryName, SaveManager.SaveFileName + slot + ".sav");
@@ -186,6 +193,9 @@ namespace Wytchwood.Tests
             Engine.Objectives["Obj_FindGoat"].SetComplete();
             TimeManager.Instance.Day = 4;
             TimeManager.Instance.Time = 120f;
+            LootManager.Instance.Drop(new Vector3(0f, 0f, 5f), Engine.Items["item_ing_twig"].gameObject);
+            UnityHost.RunFrames(60);
+            var twigs = Twigs();
             MBConsole.ExecuteLine("console_Save");
             Assert.True(File.Exists(SlotPath(PreferencesManager.Data.GameSlot)));
 
@@ -197,6 +207,7 @@ namespace Wytchwood.Tests
 
             Assert.True(Scenes.WitchHouse == SceneManager.GetActiveScene().name, string.Join("|", errors));
             Assert.Equal(3, Count(Wytch.Inventory, "item_ing_mushroom"));
+            Assert.Equal(twigs, Twigs());
             Assert.True(Engine.Quests["QuestGoat"].GameSet_Added);
             Assert.True(Engine.Objectives["Obj_FindGoat"].GameSet_Completed);
             Assert.Same(Engine.Quests["QuestGoat"], Engine.Instance.CurrentQuest);

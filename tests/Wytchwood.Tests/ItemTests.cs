@@ -9,12 +9,11 @@ namespace Wytchwood.Tests
     // Jobs 10-15, 17, 21, 37: targeting, pickup, inventories, containers, crafting, spells, loot, damage, generators.
     public class ItemTests : GameTest
     {
-        const string Twig = "item_ing_twig", Mushroom = "item_ing_mushroom", Lantern = "item_tool_lamp";
+        const string Twig = "item_ing_twig", Mushroom = "item_ing_mushroom", Lantern = "item_tool_fireflyLamp", Protection = "item_spell_protection";
 
         public ItemTests()
         {
             Boot(wakeUp: true);
-            NewItem(Lantern);
         }
 
         static List<InventoryItem> InWorld(string item) =>
@@ -35,20 +34,15 @@ namespace Wytchwood.Tests
             return inventory;
         }
 
-        // The player's action animation carrying the spine event the game's code waits for.
-        static void PlayerAnimation(string name, string spineEvent)
-        {
-            var data = Wytch.AnimationController.SkeletonAnimation.skeletonDataAsset.skeletonData;
-            if (data.FindAnimation(name) == null)
-                data.AddAnimation(name, 0.5f).AddEvent(0.2f, spineEvent);
-        }
-
         [Fact]
         public void Target_NearestInteractableIsTargetedAndFarOneWalkedTo()
         {
             var twigs = InWorld(Twig).OrderBy(t => Vector3.Distance(t.transform.position, Wytch.transform.position)).ToList();
             UnityHost.RunFrames(5);
             Assert.Equal(twigs[0].Entity, Player.Instance.TargetEntity);
+            var highlight = Camera.main.GetComponent<Wytchwood.Render.RenderHighlight>();
+            var outlined = (List<MeshFilter>)highlight.GetType().GetField("highlightMeshes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(highlight);
+            Assert.Same(twigs[0].GetComponent<MeshFilter>(), Assert.Single(outlined));
 
             Wytch.NavMeshAgent.Warp(twigs[0].transform.position + new Vector3(0f, 0f, 8f));
             UnityHost.RunFrames(2);
@@ -59,13 +53,12 @@ namespace Wytchwood.Tests
         [Fact]
         public void PickUp_IngredientGoesToHiddenInventoryToolToToolInventory()
         {
-            var twig = InWorld(Twig)[0];
+            var twig = Player.Instance.TargetEntity;
             int before = Count(Wytch.HiddenPlayerInventory, Twig);
-            PlayerAnimation("pickup_front", "pickup_grab");
-            Wytch.StartPickup(twig.gameObject);
-            UnityHost.RunFrames(120);
+            Press(RewiredActions.INTERACT, 120);
             Assert.Equal(before + 1, Count(Wytch.HiddenPlayerInventory, Twig));
             Assert.True(twig == null);
+            Assert.True(Player.Instance.itemGetPFX.isPlaying);
 
             var lantern = Object.Instantiate(Engine.Items[Lantern]);
             Assert.True(InteractionManager.Instance.Interact(Wytch.gameObject, lantern.gameObject, false));
@@ -122,10 +115,10 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
-        public void StoragePanel_OpenedChestGivesIngredientToSackAndToolToItemBar()
+        public void StoragePanel_OpenedChestGivesToolToItemBarAndIngredientToSackThenClosedLeavesItemBarItsButtons()
         {
-            var chest = Chest(2, Mushroom, 3);
-            InventoryManager.Instance.AddItem(chest, Lantern, 1);
+            var chest = Object.FindObjectOfType<ItemContainer>().Inventory;
+            InventoryManager.Instance.AddItem(chest, Mushroom, 3);
             int mushrooms = Count(Wytch.HiddenPlayerInventory, Mushroom);
             Assert.True(InteractionManager.Instance.Interact(Wytch.gameObject, chest.gameObject));
             UnityHost.RunFrames(2);
@@ -133,15 +126,17 @@ namespace Wytchwood.Tests
             Assert.Same(chest, UIContainer.Instance.StoragePanel.Inventory);
 
             UIManager.Instance.Event_InputConfirm.Run();
-            Assert.Equal(mushrooms + 3, Count(Wytch.HiddenPlayerInventory, Mushroom));
-            UIManager.Instance.Event_InputSelectRight.Run();
-            UIManager.Instance.Event_InputConfirm.Run();
             UnityHost.RunFrames(60);
             Assert.Equal(1, Count(Wytch.Inventory, Lantern));
-            Assert.All(chest.Slots, s => Assert.True(s.IsEmpty));
+            UIManager.Instance.Event_InputSelectRight.Run();
+            UIManager.Instance.Event_InputSelectRight.Run();
+            UIManager.Instance.Event_InputConfirm.Run();
+            Assert.Equal(mushrooms + 3, Count(Wytch.HiddenPlayerInventory, Mushroom));
 
-            UIManager.Instance.Event_InputCancel.Run();
+            Press(Rewired.ActionID.UICancel);
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
+            Press(115);
+            Assert.Equal(1, ItemBar.Instance.SelectedSlotIndex);
         }
 
         [Fact]
@@ -199,14 +194,18 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
-        public void CastSpell_PutsEffectOnCreatureForDurationAndConsumesItem()
+        public void CastSpell_ItemBarSpellCastByPrimaryButtonAndSpellCastAtCreaturePutsEffectOnItForDuration()
         {
+            InventoryManager.Instance.AddItem(Wytch.Inventory, Protection, 2, 0);
+            Press(6, 90);
+            Assert.NotNull(Wytch.GetComponent<ProtectionEffect>());
+            Assert.Equal(1, Count(Wytch.Inventory, Protection));
+
             SpellItem("item_spell_sleep", SpellEffects.SleepEffect, 2f).GetComponent<Spell>().CastStyle = CastStyle.CAST;
             InventoryManager.Instance.AddItem(Wytch.PlayerToolInventory, "item_spell_sleep", 2);
             var slot = InventoryManager.Instance.GetFirstSlotByName(Wytch.PlayerToolInventory, "item_spell_sleep");
             var rabbit = Creature<Character>(Wytch.transform.position + Vector3.right);
             UnityHost.RunFrames(2);
-            PlayerAnimation("spellcast_front", "spellcast");
 
             Wytch.AnimationController.SetAction("spellcast_front", slot, rabbit.gameObject);
             UnityHost.RunFrames(30);
