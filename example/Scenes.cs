@@ -115,7 +115,7 @@ namespace Wytchwood.Example
             confirm.parent = files;
             Wire(confirm, "mainPanel", "mainPanelCanvasGroup", "overlay", "mainMessage", "subMessage", "confirmButton", "denyButton", "selectionIndicator", "displaySave");
             foreach (var slot in new[] { files.slot1, files.slot2, files.slot3, confirm.displaySave })
-                Wire(slot, "label", "dateGUI", "questTitleGUI", "questIcon");
+                Wire(slot, "dateGUI", "questTitleGUI", "questIcon");
             confirm.gameObject.SetActive(false);
             files.gameObject.SetActive(false);
             menu.MainMenuSettings = Settings(menu);
@@ -166,6 +166,13 @@ namespace Wytchwood.Example
             var findGoat = Asset<WytchQuestObjective>("Obj_FindGoat", "Find the goat");
             var visitForest = Asset<WytchQuestObjective>("Obj_VisitForest", "Visit the forest");
             AddQuest(engine, "QuestGoat", "The Goat", "5d0c8a3e-7b21-4f6a-9c4e-2a8b1f3d6e70", findGoat, visitForest);
+            // The keywords the game's code and the creatures' AI name; their entities are on the Default or Entity layer.
+            foreach (var name in new[] { "Player", "Flying", "Predator", "FishBait" })
+            {
+                var keyword = Asset<KeyWord>(name);
+                keyword.LayerMask = LayerMask.GetMask("Default", "Entity");
+                Get<List<KeyWord>>(engine, "KeywordObjects").Add(keyword);
+            }
             var castReady = UnityHost.CreatePrefab("castready");
             var castReadySettings = castReady.AddComponent<ParticleEffectSettings>();
             castReadySettings.ParticleSystem = castReady.AddComponent<ParticleSystem>();
@@ -192,6 +199,12 @@ namespace Wytchwood.Example
             AddItem(engine, "item_ing_mushroom", "Mushroom", true, "3f6a2c4d-5b7e-4d8f-a1c2-9e0b4d6f8a13");
             AddItem(engine, "item_tool_fireflyLamp", "Firefly Lantern", false, "c2e4a6b8-1d3f-4a5c-8e7b-6d9f0a2c4e35");
             ((SpecialItems)Get<ScriptableObject>(engine, "SpecialItemsPrefab")).FireflyLantern = engine.SpawnablePrefabs[2].GetComponent<InventoryItem>();
+            // The lantern is crafted from two twigs and a mushroom; the crafting book lists the items' recipes, reagents apart.
+            engine.SpawnablePrefabs[2].AddComponent<Recipe>().RequiredIngredients.AddRange(new[] { engine.SpawnablePrefabs[0], engine.SpawnablePrefabs[0], engine.SpawnablePrefabs[1] });
+            var crafting = (CraftingMenuSettings)Get<ScriptableObject>(engine, "CraftingMenuSettingsPrefab");
+            foreach (var item in engine.SpawnablePrefabs)
+                if (item.GetComponent<Recipe>() is Recipe recipe)
+                    (recipe.InventoryItem.IsIngredient ? crafting.Reagents : crafting.Spells).Add(recipe);
             return go;
         }
 
@@ -199,6 +212,7 @@ namespace Wytchwood.Example
         {
             var quest = Asset<WytchQuest>(name, displayName);
             quest.ObjectiveSequence.AddRange(objectives);
+            quest.QuestCompletionSequence.AddRange(objectives);
             engine.WytchQuests.Add(quest);
             Get<List<string>>(engine, "WytchQuestGuids").Add(guid);
         }
@@ -305,11 +319,16 @@ namespace Wytchwood.Example
             manager.UICanvasGroup = root.AddComponent<CanvasGroup>();
             Wire(manager, "IngameCanvasGroup", "LoadingScreen", "DisplayFPS");
             manager.LoadingScreen.gameObject.AddComponent<CanvasGroup>();
+            Wire(manager.DisplayFPS, "display_Text");
             manager.GameLayer = UI<UIGame>(root, "Game");
             Wire(manager.GameLayer, "ItemBar", "ClosedBetaDisplay", "GrimoirePrompt", "GrimoireIcon", "GrimoireNotification", "InventoryPrompt",
                 "InventoryIcon", "InspectorPrompt", "puppetRecallPrompt", "DayTimer", "DayTracker", "MoonPhaseImage", "GameConsole", "HealthBar",
                 "QuestInfo", "NPCBarks", "itemNotificationDisplay");
             manager.GameLayer.ItemBar.gameObject.AddComponent<CanvasGroup>();
+            // Each controller's button sprites; the HUD's inventory prompt shows its button.
+            foreach (var sprites in new[] { manager.Prompts.xboxone_sprites, manager.Prompts.xbox360_sprites, manager.Prompts.ps4_sprites, manager.Prompts.nintendoSwitch_sprites, manager.Prompts.pc_sprites })
+                sprites.Add(Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f)));
+            manager.GameLayer.InventoryPrompt.gameObject.AddComponent<InputPrompt>().promptImage = UI<Image>(manager.GameLayer.InventoryPrompt.gameObject, "Button");
             manager.GameLayer.ItemBar.LayoutGroup = UI<HorizontalLayoutGroup>(manager.GameLayer.ItemBar.gameObject, "LayoutGroup");
             manager.GameLayer.ItemBar.SlotPrefab = SlotPrefab();
             Wire(manager.GameLayer.ItemBar, "indicator", "Indicator");
@@ -344,11 +363,13 @@ namespace Wytchwood.Example
             BuildBook(root, manager);
             BuildMap(root, manager);
             BuildSack(root, manager);
+            BuildCrafting(root, manager);
             var storybook = manager.StorybookLayer = UI<UIStorybook>(root, "Storybook");
             storybook.charCount = new List<int>();
             Wire(storybook, "BackgroundFade", "ForegroundFade", "Storybook", "displayText", "displayImage", "TextCover");
             storybook.displayImage.gameObject.AddComponent<Coffee.UIExtensions.UIDissolve>();
             storybook.TextCover.gameObject.AddComponent<Coffee.UIExtensions.UIDissolve>();
+            BuildDialog(root, manager);
             var console = manager.GameLayer.GameConsole.ConsoleMessageTemplate = UI<TextMeshProUGUI>(manager.GameLayer.GameConsole.gameObject, "ConsoleMessage");
             console.gameObject.SetActive(false);
             manager.GameLayer.NPCBarks.BarkTemplate = UnityHost.CreatePrefab("Bark");
@@ -406,29 +427,103 @@ namespace Wytchwood.Example
             sack.cursorItem = SackIcon(Child(sack.gameObject, "cursorItem")).GetComponent<SackItemIconDisplay>();
             sack.cursorInventory = sack.cursorItem.gameObject.AddComponent<Inventory>();
             sack.cursorInventory.Slots = new List<InventorySlot> { new InventorySlot() };
-            var equipmentCall = sack.gameObject.AddComponent<ToggleOnCall>();
-            (equipmentCall.Toggle, equipmentCall.Target, equipmentCall.Method) = (sack.equipmentToggle, sack, nameof(UISack.SwitchToEquipment));
-            var ingredientsCall = sack.gameObject.AddComponent<ToggleOnCall>();
-            (ingredientsCall.Toggle, ingredientsCall.Target, ingredientsCall.Method) = (sack.ingredientsToggle, sack, nameof(UISack.SwitchToIngredients));
+            OnToggle(sack.equipmentToggle, sack, nameof(UISack.SwitchToEquipment));
+            OnToggle(sack.ingredientsToggle, sack, nameof(UISack.SwitchToIngredients));
             foreach (Transform child in sack.transform)
                 child.gameObject.SetActive(false);
         }
 
-        // A toggle's inspector-set On Value Changed call, stored as Unity stores it (target and method name): runs the method when it turns on.
+        // The book's crafting page: a row of spell and of reagent slots, the recipe card (item, ingredient slots and their locations), the craft button.
+        static void BuildCrafting(GameObject root, UIManager manager)
+        {
+            var crafting = manager.CraftingNewLayer = UI<UICraftingNew>(root, "Crafting");
+            crafting.UIBook = manager.BookLayer;
+            Wire(crafting, "CraftingSound", "GridPanel", "CardPanel", "animationOverlay", "animationPoint", "movingIconParent");
+            for (int i = 0; i < 6; i++)
+                crafting.spellElements.Add(CraftingIcon<CraftingItemIconDisplay>(crafting.GridPanel.gameObject, "Spell" + i));
+            for (int i = 0; i < 5; i++)
+                crafting.reagentElements.Add(CraftingIcon<CraftingItemIconDisplay>(crafting.GridPanel.gameObject, "Reagent" + i));
+            Wire(crafting.CardPanel, crafting, "CardInfoPanel", "craftButton");
+            foreach (var panel in new[] { crafting.GridPanel, crafting.CardPanel, crafting.CardInfoPanel })
+                panel.gameObject.AddComponent<CanvasGroup>();
+            Wire(crafting.CardInfoPanel, crafting, "InspectorPanel", "iconBackFill", "ingredientsPanelCG", "namePanel", "locationCG");
+            Wire(crafting.InspectorPanel, "displayText", "displayLore", "displayIcon");
+            for (int i = 0; i < 4; i++)
+                crafting.ingredientsSlots.Add(CraftingIcon<CraftingIngredientIconDisplay>(crafting.ingredientsPanelCG.gameObject, "Ingredient" + i));
+            Wire(crafting.namePanel, crafting, "ingredientName", "ingredientSelectButton");
+            for (int i = 0; i < 3; i++)
+            {
+                var location = UI<IconDisplay>(crafting.locationCG.gameObject, "Location" + i);
+                Wire(location, "displayText", "displayIcon");
+                crafting.locations.Add(location);
+            }
+            crafting.craftMBButton = crafting.craftButton.gameObject.AddComponent<MBButton>();
+            crafting.craftButtonCanvasGroup = crafting.craftButton.gameObject.AddComponent<CanvasGroup>();
+            Wire(crafting.craftButton, crafting, "craftButtonPrompt", "craftButtonFill");
+            Wire(crafting.movingIconParent, crafting, "movingIcon");
+            Wire(crafting.movingIcon, crafting, "movingIconImage");
+            crafting.movingIcon.gameObject.SetActive(false);
+            foreach (Transform child in crafting.transform)
+                child.gameObject.SetActive(false);
+        }
+
+        // A crafting book slot: border image and button, highlight border, the item icon and its amount; a recipe slot also has its craft fill and new-recipe ping.
+        static T CraftingIcon<T>(GameObject parent, string name) where T : IconDisplay
+        {
+            var icon = UI<T>(parent, name);
+            icon.borderImage = icon.gameObject.AddComponent<Image>();
+            icon.mbButton = icon.gameObject.AddComponent<MBButton>();
+            Wire(icon, "highlightBorder", "displayIcon", "displayAmount");
+            icon.highlightBorderImage = icon.highlightBorder.gameObject.AddComponent<Image>();
+            icon.iconRectTransform = icon.displayIcon.rectTransform;
+            icon.displayAmountRect = icon.displayAmount.rectTransform;
+            if (icon is CraftingItemIconDisplay recipe)
+            {
+                Wire(recipe, "borderFill", "notification");
+                recipe.notification.gameObject.SetActive(false);
+            }
+            return icon;
+        }
+
+        // The dialog layer: speaker title, line text, response prompt and template, the two portraits and the dissolve mask.
+        static void BuildDialog(GameObject root, UIManager manager)
+        {
+            var dialog = manager.DialogLayer = UI<UIDialog>(root, "Dialog");
+            dialog.settings = (DialogueSettings)LoadSettings(typeof(DialogueSettings));
+            Wire(dialog, "TitleRect", "TitleText", "ResponsePromptRect", "ResponsePromptText", "Overlay", "PortraitLeft", "PortraitLeft_Image", "PortraitRight",
+                "PortraitRight_Image", "DissolveMask", "DissolveMaskContainer", "PortraitRightGoal", "PortraitLeftGoal", "DialogueBox", "SpellBook",
+                "ResponseTemplate", "DialogText", "ContinuePrompt");
+            dialog.DissolveMask.AddComponent<Coffee.UIExtensions.UIDissolve>();
+            dialog.ResponseTemplate.gameObject.AddComponent<CanvasGroup>();
+            Wire(dialog.ResponseTemplate, "Text", "Icon", "Highlighted");
+            foreach (Transform child in dialog.transform)
+                child.gameObject.SetActive(false);
+        }
+
+        // A toggle's inspector-set On Value Changed call, stored as Unity stores it (target, method name and its int arguments, if any): runs the method when it turns on.
         public class ToggleOnCall : MonoBehaviour
         {
             public Toggle Toggle;
             public MonoBehaviour Target;
             public string Method;
+            public int[] Arguments;
 
             void Awake()
             {
+                var method = Target.GetType().GetMethod(Method, Array.ConvertAll(Arguments, a => typeof(int)));
                 Toggle.onValueChanged.AddListener(on =>
                 {
                     if (on)
-                        Target.GetType().GetMethod(Method).Invoke(Target, null);
+                        method.Invoke(Target, Array.ConvertAll(Arguments, a => (object)a));
                 });
             }
+        }
+
+        // The call is kept on the target's object, awake from the start, as the toggle's own serialised call would be.
+        static void OnToggle(Toggle toggle, MonoBehaviour target, string method, params int[] arguments)
+        {
+            var call = target.gameObject.AddComponent<ToggleOnCall>();
+            (call.Toggle, call.Target, call.Method, call.Arguments) = (toggle, target, method, arguments);
         }
 
         // A sack slot view: border image and button, the item icon and its amount.
@@ -502,6 +597,13 @@ namespace Wytchwood.Example
         {
             var book = manager.BookLayer = UI<UIBook>(root, "Book");
             Wire(book, "CraftingToggle", "InventoryToggle", "MapToggle", "JournalToggle", "closeButton", "BookCoverGO", "BookContent");
+            var tabs = book.gameObject.AddComponent<ToggleGroup>();
+            var toggles = new[] { book.CraftingToggle, book.InventoryToggle, book.MapToggle, book.JournalToggle };
+            for (int i = 0; i < toggles.Length; i++)
+            {
+                toggles[i].group = tabs;
+                OnToggle(toggles[i], book, nameof(UIBook.SelectTab), i);
+            }
             var journal = manager.JournalLayer = UI<UIJournal>(root, "Journal");
             journal.UIBook = book;
             journal.emptyJournalSlots = new List<JournalObjective>();
@@ -517,7 +619,7 @@ namespace Wytchwood.Example
             var entry = journal.QuestEntryTemplate.gameObject.AddComponent<JournalQuestEntry>();
             entry.gameObject.AddComponent<CanvasGroup>();
             Wire(entry, "questIcon", "questName", "box", "trackedText", "prompt", "underline", "mbButton", "mbButtonPrompt");
-            UI<TextMeshProUGUI>(entry.trackedText.gameObject, "Text");
+            entry.trackedText.promptText = UI<TextMeshProUGUI>(entry.trackedText.gameObject, "Text");
             journal.QuestInfoObjectiveTemplate.gameObject.AddComponent<MBButton>();
             var objective = journal.QuestInfoObjectiveTemplate.gameObject.AddComponent<JournalObjective>();
             objective.addedInfo = new List<ObjectiveInfo>();
@@ -561,7 +663,7 @@ namespace Wytchwood.Example
         }
 
         // Fills each named reference of a component with a new UI child holding the field's type, as the prefab's inspector would.
-        public static void Wire(Component owner, params string[] fields)
+        static void Wire(Component owner, params string[] fields)
         {
             Wire(owner, owner, fields);
         }
@@ -578,6 +680,8 @@ namespace Wytchwood.Example
                 {
                     button.rectTransform = (RectTransform)go.transform;
                     button.canvasGroup = go.AddComponent<CanvasGroup>();
+                    if (button is UIButtonMenu menuButton)
+                        menuButton.label = UI<TextMeshProUGUI>(go, "label");
                 }
                 field.SetValue(owner, value);
             }

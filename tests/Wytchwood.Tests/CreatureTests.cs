@@ -49,15 +49,6 @@ namespace Wytchwood.Tests
             Assert.True(squirrel == null);
         }
 
-        static KeyWord Keyword(string name)
-        {
-            var keyword = ScriptableObject.CreateInstance<KeyWord>();
-            keyword.name = name;
-            keyword.LayerMask = 1;
-            Engine.Keywords[name] = keyword;
-            return keyword;
-        }
-
         [Fact]
         public void CastHook_RunsSpellActionPuttingCreatureToSleepForItsDuration()
         {
@@ -85,7 +76,6 @@ namespace Wytchwood.Tests
         {
             Boot();
             Random.InitState(3);
-            Keyword("Player");
             var wolf = Threat(new Vector3(30f, 0f, 0f));
             var squirrel = Creature<Squirrel>(Vector3.zero, "[{'$type':'Wytchwood.Behaviors.WanderBehavior','MinWanderDistance':1,'MaxWanderDistance':2}," +
                 "{'$type':'Wytchwood.Behaviors.FleeBehavior','EntityKeywords':['Predator'],'RetreatMinRange':5,'RetreatMaxRange':6," +
@@ -275,7 +265,7 @@ namespace Wytchwood.Tests
         {
             var wolf = new GameObject("Wolf");
             wolf.transform.position = at;
-            wolf.AddComponent<Entity>().Keywords.Add(Keyword("Predator"));
+            wolf.AddComponent<Entity>().Keywords.Add(Engine.Keywords["Predator"]);
             wolf.AddComponent<SphereCollider>().radius = 0.5f;
             return wolf;
         }
@@ -359,7 +349,7 @@ namespace Wytchwood.Tests
             Cast(squirrel.gameObject, SpellEffects.ShapeShiftEffect, p =>
             {
                 p.targetEntity = wolf.gameObject;
-                p.keywordsToAssume.Add(Keyword("Predator"));
+                p.keywordsToAssume.Add(Engine.Keywords["Predator"]);
             });
             Assert.Same(wolf.GetComponentInChildren<SkeletonAnimation>().skeletonDataAsset, squirrel.GetComponentInChildren<SkeletonAnimation>().skeletonDataAsset);
             Assert.Equal("Predator", Assert.Single(squirrel.Entity.Keywords).name);
@@ -485,7 +475,7 @@ namespace Wytchwood.Tests
             fishBait.UnderwaterEyeObj = Body("Eye", bait.transform, water);
             fishBait.EyeBody = fishBait.UnderwaterEyeObj.GetComponent<Rigidbody>();
             fishBait.UnderwaterHookObj = Body("Hook", bait.transform, water);
-            fishBait.UnderwaterHookObj.AddComponent<Entity>().Keywords.Add(Keyword("FishBait"));
+            fishBait.UnderwaterHookObj.AddComponent<Entity>().Keywords.Add(Engine.Keywords["FishBait"]);
             fishBait.UnderwaterHookObj.AddComponent<SphereCollider>().radius = 0.2f;
             fishBait.LineRenderer = bait.AddComponent<LineRenderer>();
             bait.SetActive(true);

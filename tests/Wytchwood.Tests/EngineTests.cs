@@ -56,6 +56,7 @@ namespace Wytchwood.Tests
             Assert.True(Engine.ItemsDisplayName.ContainsKey("FireflyLantern"));
             Assert.True(Engine.Quests.ContainsKey("QuestGoat"));
             Assert.True(Engine.Objectives.ContainsKey("Obj_FindGoat"));
+            Assert.True(Engine.Keywords.ContainsKey("Player") && Engine.Keywords.ContainsKey("Flying"));
             Assert.True(Player.Instance.gameObject.activeInHierarchy);
             Assert.Equal(new Vector3(2f, 0f, 3f), Player.Instance.transform.position);
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
@@ -82,6 +83,13 @@ namespace Wytchwood.Tests
             Assert.Contains("console_SetFarCam: 'maybe' is not a Boolean (toggle)", lines);
             Assert.Contains("Usage: console_SpawnItem <String item>", lines);
             Assert.Contains("Unknown command: nosuch", lines);
+
+            MBConsole.ExecuteLine("console_ToggleFPS");
+            UnityHost.RunFrame();
+            Assert.EndsWith(" FPS", UIManager.Instance.DisplayFPS.display_Text.text);
+            MBConsole.ExecuteLine("console_ToggleFPS");
+            MBConsole.ExecuteLine("console_HidePrompts true");
+            Assert.False(UIGame.Instance.InventoryPrompt.GetComponent<InputPrompt>().promptImage.enabled);
         }
 
         class Listener : MonoBehaviour
@@ -272,6 +280,7 @@ namespace Wytchwood.Tests
             Press(ActionID.UIConfirm);
             Select(settings.settingsButtonGroup, () => menu.currentSelectionIndex, settings.dialogSpeedButton);
             Press(ActionID.UISelectRight);
+            Assert.Equal("Dialog Speed: 150%", settings.dialogSpeedButton.label.text);
             Press(ActionID.UICancel);
             Assert.True(menu.menuButtonGroup.isActive);
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MBEvents;
+using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +10,7 @@ namespace Wytchwood.Tests
     // Jobs 10-15, 17, 21, 37: targeting, pickup, inventories, containers, crafting, spells, loot, damage, generators.
     public class ItemTests : GameTest
     {
-        const string Twig = "item_ing_twig", Mushroom = "item_ing_mushroom", Lantern = "item_tool_lamp";
+        const string Twig = "item_ing_twig", Mushroom = "item_ing_mushroom", Lantern = "item_tool_lamp", FireflyLantern = "item_tool_fireflyLamp";
 
         public ItemTests()
         {
@@ -163,25 +164,33 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
-        public void Craft_RemovesIngredientsAddsItemAndRefusesWhenShort()
+        public void Craft_BookCraftsTheRecipeHeldRefusesWhenShortAndCancelGivesBackTheWalk()
         {
-            var broom = NewItem("item_tool_broom");
-            var recipe = broom.gameObject.AddComponent<Recipe>();
-            recipe.RequiredIngredients.Add(Engine.Items[Twig].gameObject);
-            recipe.RequiredIngredients.Add(Engine.Items[Twig].gameObject);
-            recipe.RequiredIngredients.Add(Engine.Items[Mushroom].gameObject);
-            InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Twig, 3);
+            InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Twig, 1);
             InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Mushroom, 1);
             int twigs = Count(Wytch.HiddenPlayerInventory, Twig);
+            Wytch.DiscoveredRecipes.Add(FireflyLantern);
 
-            Assert.True(Player.Instance.Character.OnCraft(recipe));
+            Press(3, 30);
+            Assert.Equal(Focus.NEWCRAFTING, UIManager.Instance.Focus);
+            Input0.SetButton(ActionID.UIConfirm, true); // held until the craft completes
+            UnityHost.RunFrames(90);
+            Input0.SetButton(ActionID.UIConfirm, false);
+            UnityHost.RunFrames(90);
             Assert.Equal(twigs - 2, Count(Wytch.HiddenPlayerInventory, Twig));
             Assert.Equal(0, Count(Wytch.HiddenPlayerInventory, Mushroom));
-            Assert.Equal(1, Count(Wytch.Inventory, "item_tool_broom"));
+            Assert.Equal(1, Count(Wytch.Inventory, FireflyLantern));
 
-            Assert.False(Player.Instance.Character.OnCraft(recipe));
+            Press(ActionID.UIConfirm, 90);
             Assert.Equal(twigs - 2, Count(Wytch.HiddenPlayerInventory, Twig));
-            Assert.Equal(1, Count(Wytch.Inventory, "item_tool_broom"));
+            Assert.Equal(1, Count(Wytch.Inventory, FireflyLantern));
+
+            Press(ActionID.UICancel, 30);
+            Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
+            var at = Wytch.transform.position;
+            Input0.SetAxis(0, 1f);
+            UnityHost.RunFrames(30);
+            Assert.True(Wytch.transform.position.x > at.x + 0.5f);
         }
 
         [Fact]

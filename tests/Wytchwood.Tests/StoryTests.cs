@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using I2.Loc;
 using Rewired;
 using TMPro;
@@ -61,6 +60,26 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
+        public void Quest_ObjectiveActivatorRunsItsEventsWhenItsObjectiveCompletes()
+        {
+            Boot();
+            var find = Engine.Objectives["Obj_FindGoat"];
+            int fired = 0;
+            var activator = new GameObject("OnGoatFound").AddComponent<DoEventsOnObjectiveComplete>();
+            activator.Objective = find;
+            activator.TryEvents.Add(Event(e => e.CallMethod.AddListener(() => fired++)));
+            UnityEngine.Object.DontDestroyOnLoad(activator.gameObject); // still there when the scene starts again
+            MBEvents.MBConsole.ExecuteLine("console_ChangeScene " + Scenes.WitchHouse);
+            UnityHost.RunFrames(10);
+            for (int i = 0; i < 600 && (Engine.IsTransitioningScene || !Engine.Instance.IsReady); i++)
+                UnityHost.RunFrame();
+
+            Event(e => e.AddQuest = Engine.Quests["QuestGoat"]).DoEvent();
+            Event(e => e.CompleteObjective = find).DoEvent();
+            Assert.Equal(1, fired);
+        }
+
+        [Fact]
         public void QuestHud_ShowsNewQuestThenTracksItsObjectiveAndTicksItOff()
         {
             Boot();
@@ -116,6 +135,12 @@ namespace Wytchwood.Tests
 
             Press(ActionID.UICancel, 30);
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
+            Press(102, 30);
+            Assert.Equal(2, journal.InProgressQuestEntryListRect.GetComponentsInChildren<JournalQuestEntry>().Length);
+            Press(62, 30); // tab left
+            Assert.Equal(Focus.MAP, UIManager.Instance.Focus);
+            Press(63, 30); // tab right
+            Assert.Equal(Focus.JOURNAL, UIManager.Instance.Focus);
         }
 
         [Fact]
@@ -285,7 +310,7 @@ namespace Wytchwood.Tests
         public void Dialog_PlayedToItsEndWithAResponseThatTakesAnItem()
         {
             Boot();
-            var dialogUI = DialogLayer();
+            var dialogUI = UIDialog.Instance;
             InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, "item_ing_twig", 2);
             int twigs = Count(Wytch.HiddenPlayerInventory, "item_ing_twig");
             int after = 0;
@@ -452,27 +477,6 @@ namespace Wytchwood.Tests
             Scenes.Deserialized(e);
             set(e);
             return e;
-        }
-
-        // The dialog layer of the UI prefab, wired as its inspector would, and registered with the UIManager.
-        static UIDialog DialogLayer()
-        {
-            var go = new GameObject("Dialog");
-            go.SetActive(false);
-            go.transform.SetParent(UIManager.Instance.transform);
-            go.AddComponent<RectTransform>();
-            var dialog = go.AddComponent<UIDialog>();
-            dialog.settings = ScriptableObject.CreateInstance<DialogueSettings>();
-            Scenes.Wire(dialog, "TitleRect", "TitleText", "ResponsePromptRect", "ResponsePromptText", "Overlay", "PortraitLeft", "PortraitLeft_Image", "PortraitRight",
-                "PortraitRight_Image", "DissolveMask", "DissolveMaskContainer", "PortraitRightGoal", "PortraitLeftGoal", "DialogueBox", "SpellBook",
-                "ResponseTemplate", "DialogText", "ContinuePrompt");
-            dialog.DissolveMask.AddComponent<Coffee.UIExtensions.UIDissolve>();
-            dialog.ResponseTemplate.gameObject.AddComponent<CanvasGroup>();
-            Scenes.Wire(dialog.ResponseTemplate, "Text", "Icon", "Highlighted");
-            go.SetActive(true);
-            UIManager.Instance.DialogLayer = dialog;
-            typeof(UIManager).GetMethod("InitUILayers", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(UIManager.Instance, null);
-            return dialog;
         }
     }
 }
