@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MBEvents;
+using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -163,25 +164,33 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
-        public void Craft_RemovesIngredientsAddsItemAndRefusesWhenShort()
+        public void Craft_BookCraftsTheRecipeHeldRefusesWhenShortAndCancelGivesBackTheWalk()
         {
-            var broom = NewItem("item_tool_broom");
-            var recipe = broom.gameObject.AddComponent<Recipe>();
-            recipe.RequiredIngredients.Add(Engine.Items[Twig].gameObject);
-            recipe.RequiredIngredients.Add(Engine.Items[Twig].gameObject);
-            recipe.RequiredIngredients.Add(Engine.Items[Mushroom].gameObject);
-            InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Twig, 3);
+            InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Twig, 1);
             InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Mushroom, 1);
             int twigs = Count(Wytch.HiddenPlayerInventory, Twig);
+            Wytch.DiscoveredRecipes.Add(Lantern);
 
-            Assert.True(Player.Instance.Character.OnCraft(recipe));
+            Press(3, 30);
+            Assert.Equal(Focus.NEWCRAFTING, UIManager.Instance.Focus);
+            Input0.SetButton(ActionID.UIConfirm, true); // held until the craft completes
+            UnityHost.RunFrames(90);
+            Input0.SetButton(ActionID.UIConfirm, false);
+            UnityHost.RunFrames(90);
             Assert.Equal(twigs - 2, Count(Wytch.HiddenPlayerInventory, Twig));
             Assert.Equal(0, Count(Wytch.HiddenPlayerInventory, Mushroom));
-            Assert.Equal(1, Count(Wytch.Inventory, "item_tool_broom"));
+            Assert.Equal(1, Count(Wytch.Inventory, Lantern));
 
-            Assert.False(Player.Instance.Character.OnCraft(recipe));
+            Press(ActionID.UIConfirm, 90);
             Assert.Equal(twigs - 2, Count(Wytch.HiddenPlayerInventory, Twig));
-            Assert.Equal(1, Count(Wytch.Inventory, "item_tool_broom"));
+            Assert.Equal(1, Count(Wytch.Inventory, Lantern));
+
+            Press(ActionID.UICancel, 30);
+            Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
+            var at = Wytch.transform.position;
+            Input0.SetAxis(0, 1f);
+            UnityHost.RunFrames(30);
+            Assert.True(Wytch.transform.position.x > at.x + 0.5f);
         }
 
         [Fact]
