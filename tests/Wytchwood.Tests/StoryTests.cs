@@ -364,6 +364,9 @@ namespace Wytchwood.Tests
             }
             var cauldron = new GameObject("Cauldron");
             var other = new GameObject("Other");
+            var menu = new GameObject("Menu");
+            WytchAudio.PostEvent("Play_sfx_ui_confirm", menu);
+            Assert.True(menu.GetComponent<AudioSource>().isPlaying);
 
             WytchAudio.PostEvent("play_AMB_cauldron", cauldron);
             WytchAudio.PostEvent("Play_amb_cauldron", other);
