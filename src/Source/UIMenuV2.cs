@@ -332,10 +332,18 @@ namespace Wytchwood
 
 		void UIEvent_SelectLeft()
 		{
+			if(ActiveButtonGroup != null && currentSelectionIndex != -1 && ActiveButtonGroup.Buttons[currentSelectionIndex].OnInputLeft != null)
+			{
+				ActiveButtonGroup.Buttons[currentSelectionIndex].OnInputLeft();
+			}
 		}
 
 		void UIEvent_SelectRight()
 		{
+			if(ActiveButtonGroup != null && currentSelectionIndex != -1 && ActiveButtonGroup.Buttons[currentSelectionIndex].OnInputRight != null)
+			{
+				ActiveButtonGroup.Buttons[currentSelectionIndex].OnInputRight();
+			}
 		}
 
 		void UIEvent_Confirm()

@@ -264,11 +264,13 @@ namespace Wytchwood.Tests
             Assert.Equal(Focus.MENU, UIManager.Instance.Focus);
             Assert.Equal(0f, Time.timeScale);
             UnityHost.RunFrames(30);
-            // Settings closed in a fresh data folder keep the preferences.
+            // Settings changed in play and closed in a fresh data folder keep the preferences.
             Select(menu.menuButtonGroup, () => menu.currentSelectionIndex, menu.settingsButton);
             Press(ActionID.UIConfirm);
+            Select(menu.MainMenuSettings.settingsButtonGroup, () => menu.currentSelectionIndex, menu.MainMenuSettings.dialogSpeedButton);
+            Press(ActionID.UISelectRight);
             Press(ActionID.UICancel);
-            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, SaveManager.DirectoryName, PreferencesManager.FileName)));
+            Assert.Contains("\"TextSpeed\": 1.5", File.ReadAllText(Path.Combine(Application.persistentDataPath, SaveManager.DirectoryName, PreferencesManager.FileName)));
             Select(menu.menuButtonGroup, () => menu.currentSelectionIndex, menu.resumeButton);
             Press(ActionID.UIConfirm);
             UnityHost.RunFrames(30);
