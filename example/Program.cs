@@ -53,7 +53,7 @@ namespace Wytchwood.Example
                 {
                     sceneLoaded = false;
                     string scene = SceneManager.GetActiveScene().name;
-                    for (int i = 0; i < 600 && scene != Scenes.MainMenu && scene != Scenes.Disclaimer && (Engine.IsTransitioningScene || !engine.IsReady); i++)
+                    for (int i = 0; i < 600 && scene == Scenes.WitchHouse && (Engine.IsTransitioningScene || !engine.IsReady); i++)
                         UnityHost.RunFrame();
                     Console.WriteLine($"Scene {scene} loaded, player at {Player.Instance.transform.position}");
                 }

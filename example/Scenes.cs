@@ -75,7 +75,8 @@ namespace Wytchwood.Example
             chicken.AddComponent<Chicken>();
             // It wanders the house, and its place is saved with the scene.
             chicken.AddComponent<BehaviorFramework.UtilityTreeController>().SerializedBehaviors = "[{'$type':'Wytchwood.Behaviors.WanderBehavior','MinWanderDistance':1,'MaxWanderDistance':3}]";
-            (chicken.AddComponent<SaveDataTag>().UID, chicken.GetComponent<SaveDataTag>().SaveDataType) = ("Chicken", SaveDataType.CharacterPositionData);
+            var chickenSave = chicken.AddComponent<SaveDataTag>();
+            (chickenSave.UID, chickenSave.SaveDataType) = ("Chicken", SaveDataType.CharacterPositionData);
             AddSkeleton(chicken, AnimationSideCount.FourSided, new[] { "front", "back" }, "idle", "walk", "run", "eat", "peck", "sleep", "death");
             chicken.SetActive(true);
             // A storage chest holding the firefly lantern and two protection spells, saved with what it holds.
