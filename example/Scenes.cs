@@ -262,6 +262,11 @@ namespace Wytchwood.Example
             (protection.CanUseOnSelf, protection.animationName) = (true, "");
             var properties = protection.gameObject.AddComponent<SpellAction>().spellEffectProperty = Asset<SpellEffectProperties>("ProtectionProperties");
             (properties.spellProperties.effectToApply, properties.spellProperties.duration) = (SpellEffects.ProtectionEffect, 30f);
+            // A puppet placed on the ground and steered in the witch's place until the primary action recalls it to the bag.
+            var puppet = AddItem(engine, "item_spell_puppet", "Puppet", false, "4b9d2f71-6c3e-4a85-b0d7-8e1f3a5c7d92").AddComponent<Spell>();
+            (puppet.CastStyle, puppet.animationName) = (CastStyle.PLACE, "");
+            puppet.gameObject.AddComponent<NavMeshAgent>();
+            puppet.gameObject.AddComponent<PuppetAction>();
             // The lantern is crafted from two twigs and a mushroom; the crafting book lists the items' recipes, reagents apart.
             engine.SpawnablePrefabs[2].AddComponent<Recipe>().RequiredIngredients.AddRange(new[] { engine.SpawnablePrefabs[0], engine.SpawnablePrefabs[0], engine.SpawnablePrefabs[1] });
             var crafting = (CraftingMenuSettings)Get<ScriptableObject>(engine, "CraftingMenuSettingsPrefab");

@@ -387,34 +387,29 @@ namespace Wytchwood.Tests
         public void Puppet_PlacedPuppetIsSteeredWhilePlayerStandsThenRecalledAsItem()
         {
             Boot(wakeUp: true);
-            var puppet = NewItem("item_puppet").gameObject.AddComponent<Spell>();
-            puppet.CastStyle = CastStyle.PLACE;
-            puppet.gameObject.AddComponent<NavMeshAgent>();
-            puppet.gameObject.AddComponent<PuppetAction>();
             Inventory bag = Wytch.Inventory;
-            InventoryManager.Instance.AddItem(bag, "item_puppet");
-            UnityHost.RunFrame();
-            Vector3 home = Player.Instance.transform.position;
-
-            Wytch.StartPlace();
-            UnityHost.RunFrames(30);
+            InventoryManager.Instance.AddItem(bag, "item_spell_puppet", 1, 0);
+            Press(6, 120);
             var controlled = Assert.Single(Object.FindObjectsOfType<RemoteControlledCharacter>());
-            Assert.Equal(0, Count(bag, "item_puppet"));
+            Assert.Equal(0, Count(bag, "item_spell_puppet"));
             Assert.True(UIGame.Instance.puppetRecallPrompt.activeSelf);
             Assert.Same(controlled.transform, WytchCamera.Instance.characterToFollow);
+            Vector3 home = Player.Instance.transform.position;
             Input0.SetAxis(0, 1f);
             UnityHost.RunFrames(60);
             Input0.SetAxis(0, 0f);
             Assert.True(controlled.transform.position.x > home.x + 1f);
             Assert.Equal(home, Player.Instance.transform.position);
 
-            Input0.SetButton(6, true);
-            UnityHost.RunFrames(2);
-            Input0.SetButton(6, false);
+            // The press that recalls it does not also place it again: a second later it is still in the bag and the witch walks.
+            Press(6, 60);
             Assert.True(controlled == null);
-            Assert.Equal(1, Count(bag, "item_puppet"));
+            Assert.Empty(Object.FindObjectsOfType<RemoteControlledCharacter>());
+            Assert.Equal(1, Count(bag, "item_spell_puppet"));
             Assert.False(UIGame.Instance.puppetRecallPrompt.activeSelf);
-            Assert.False(Wytch.noMovement);
+            Input0.SetAxis(0, 1f);
+            UnityHost.RunFrames(30);
+            Assert.True(Player.Instance.transform.position.x > home.x + 0.5f);
         }
 
         [Fact]

@@ -62,12 +62,13 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        // Newest first (the game relies on it: a thrown FishBait updates before the scene's FishingManager).
+        // Newest first (the game relies on it: a thrown FishBait updates before the scene's FishingManager), only the
+        // behaviours started and enabled when the pass begins: one enabled during it is first updated in the next frame.
         static void Each(string message)
         {
-            var all = behaviours.ToArray();
-            for (int i = all.Length - 1; i >= 0; i--)
-                if (all[i].started && all[i].isActiveAndEnabled) all[i].Message(message);
+            var all = behaviours.FindAll(b => b.started && b.isActiveAndEnabled);
+            for (int i = all.Count - 1; i >= 0; i--)
+                if (all[i].isActiveAndEnabled) all[i].Message(message);
         }
 
         static void RunInvokes()
