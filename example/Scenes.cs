@@ -77,7 +77,7 @@ namespace Wytchwood.Example
             chicken.AddComponent<BehaviorFramework.UtilityTreeController>().SerializedBehaviors = "[{'$type':'Wytchwood.Behaviors.WanderBehavior','MinWanderDistance':1,'MaxWanderDistance':3}]";
             var chickenSave = chicken.AddComponent<SaveDataTag>();
             (chickenSave.UID, chickenSave.SaveDataType) = ("Chicken", SaveDataType.CharacterPositionData);
-            AddSkeleton(chicken, AnimationSideCount.FourSided, new[] { "front", "back" }, "idle", "walk", "run", "eat", "peck", "sleep", "death");
+            AddSkeleton(chicken, AnimationSideCount.FourSided, new[] { "front", "back" }, "idle", "walk", "run", "eat", "peck", "sleep", "death", "fall asleep", "wake up");
             chicken.SetActive(true);
             // A storage chest holding the firefly lantern and two protection spells, saved with what it holds.
             var chest = new GameObject("StorageChest");

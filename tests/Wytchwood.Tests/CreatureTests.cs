@@ -90,6 +90,24 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
+        public void Chicken_FallsAsleepThenWokenPlaysWakeUpAndStandsAgain()
+        {
+            Boot();
+            var chicken = Object.FindObjectOfType<Chicken>();
+            chicken.SetSleep(true);
+            UnityHost.RunFrame();
+            Assert.Equal("fall asleep", chicken.AnimationController.CurrentAction);
+            UnityHost.RunFrames(60);
+            Assert.Equal("sleep", chicken.AnimationController.CurrentRoot);
+
+            chicken.SetSleep(false);
+            UnityHost.RunFrame();
+            Assert.Equal("wake up", chicken.AnimationController.CurrentAction);
+            UnityHost.RunFrames(60);
+            Assert.Contains(chicken.AnimationController.CurrentRoot, new[] { "eat", "walk" });
+        }
+
+        [Fact]
         public void Flee_TakesOverFromWanderWhenThreatComesInRangeAndRunsAway()
         {
             Boot();

@@ -194,7 +194,7 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
-        public void SaveAndLoad_ContinueRestoresItemsQuestAndTimeInAFreshRun()
+        public void SaveAndLoad_ContinueRestoresItemsQuestTimeAndTheChickensPlaceInAFreshRun()
         {
             NewGame();
             InventoryManager.Instance.AddItem(Wytch.Inventory, "item_ing_mushroom", 3);
@@ -205,6 +205,7 @@ namespace Wytchwood.Tests
             LootManager.Instance.Drop(new Vector3(0f, 0f, 5f), Engine.Items["item_ing_twig"].gameObject);
             UnityHost.RunFrames(60);
             var twigs = Twigs();
+            UnityEngine.Object.FindObjectOfType<Chicken>().NavMeshAgent.Warp(new Vector3(1f, 0f, -4f));
             MBConsole.ExecuteLine("console_Save");
             Assert.True(File.Exists(SlotPath(PreferencesManager.Data.GameSlot)));
 
@@ -217,6 +218,7 @@ namespace Wytchwood.Tests
             Assert.True(Scenes.WitchHouse == SceneManager.GetActiveScene().name, string.Join("|", errors));
             Assert.Equal(3, Count(Wytch.Inventory, "item_ing_mushroom"));
             Assert.Equal(twigs, Twigs());
+            Assert.InRange(Vector3.Distance(new Vector3(1f, 0f, -4f), UnityEngine.Object.FindObjectOfType<Chicken>().transform.position), 0f, 0.1f);
             Assert.True(Engine.Quests["QuestGoat"].GameSet_Added);
             Assert.True(Engine.Objectives["Obj_FindGoat"].GameSet_Completed);
             Assert.Same(Engine.Quests["QuestGoat"], Engine.Instance.CurrentQuest);

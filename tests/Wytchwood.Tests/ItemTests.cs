@@ -326,6 +326,38 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
+        public void WaterSpout_GivesWaterOnceADayStopsDrippingAndKeepsItsDayInTheSave()
+        {
+            var water = NewItem("item_water");
+            var go = new GameObject("WaterSpout");
+            go.SetActive(false);
+            go.transform.position = Wytch.transform.position + Vector3.right;
+            go.AddComponent<Entity>().DisplayName = "Water Spout";
+            go.AddComponent<InventoryItem>();
+            var pickup = go.AddComponent<AlternatePickup>();
+            (pickup.ItemToPickup, pickup.DestroyOnPickup) = (water.gameObject, false);
+            var spout = go.AddComponent<WaterSpout>();
+            spout.DripParticleSystem = go.AddComponent<ParticleSystem>();
+            var tag = go.AddComponent<SaveDataTag>();
+            (tag.UID, tag.SaveDataType) = ("WaterSpout", SaveDataType.WaterSpoutData);
+            go.SetActive(true);
+            UnityHost.RunFrames(2);
+
+            Assert.True(InteractionManager.Instance.Interact(Wytch.gameObject, go, false));
+            UnityHost.RunFrames(60);
+            Assert.Equal(1, Count(Wytch.Inventory, "item_water"));
+            Assert.Equal(TimeManager.Instance.Day + 1, spout.UsableOnDay);
+            Assert.False(InteractionManager.Instance.CanInteract(Wytch.gameObject, go));
+            Assert.Equal(0f, spout.DripParticleSystem.emission.rateOverTime.constantMax);
+            MBConsole.ExecuteLine("console_Save");
+            Assert.Equal(spout.UsableOnDay, SaveManager.Instance.GetData<WaterSpoutData>("WaterSpout").UsableOnDay);
+
+            TimeManager.Instance.Day++;
+            UnityHost.RunFrame();
+            Assert.Equal(10f, spout.DripParticleSystem.emission.rateOverTime.constantMax);
+        }
+
+        [Fact]
         public void Generator_SpawnsOnCallAndRefillsOnlyPickedUpItems()
         {
             var areaGo = new GameObject("twig_area");

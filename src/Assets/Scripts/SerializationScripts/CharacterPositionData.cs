@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using UnityEngine;
+using UnityEngine.AI;
 
 namespace Wytchwood
 {
@@ -15,6 +16,21 @@ namespace Wytchwood
         {
             sceneData.CharacterPositionData.Add(this);
             base.InitDataFromObject(sceneData, gameObject, prefabPath, prefabGuid, hasTransform);
+        }
+
+        // Puts the character back at its saved place before the base reads its transform
+        public override bool InitObjectFromData(GameObject gameObject)
+        {
+            if (Transform != null)
+            {
+                gameObject.transform.localPosition = Transform.LocalPosition;
+                NavMeshAgent agent = gameObject.GetComponent<NavMeshAgent>();
+                if (agent != null)
+                {
+                    agent.Warp(gameObject.transform.position);
+                }
+            }
+            return base.InitObjectFromData(gameObject);
         }
     }
 }

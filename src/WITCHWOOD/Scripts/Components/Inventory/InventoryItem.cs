@@ -102,6 +102,7 @@ namespace Wytchwood
 
             if (alternatePickup != null && (alternatePickup.ItemToPickup != null))
             {
+                Engine.Instance.Event_ItemPickedUp.Run(this);
                 GameObject newPickup = Instantiate(alternatePickup.ItemToPickup);
                 InventoryItem newItem = newPickup.GetComponent<InventoryItem>();
                 newPickup.transform.position = transform.position;

@@ -33,7 +33,8 @@ namespace Wytchwood
             }
             else if (!IsSleeping && currentRoot == "sleep")
             {
-                SetAction("wake up");
+                if (SetAction("wake up"))
+                    AnimationController.SetRoot(velocity > 0.001f ? "walk" : "eat", false);
             }
             else if (IsRecovering)
             {
