@@ -1,6 +1,9 @@
-// Stand-in for I2 Localization (I2.Loc): language sources holding terms and their translations, and the LocalizationManager.
+// Stand-in for I2 Localization (I2.Loc): language sources holding terms and their translations, and the LocalizationManager,
+// which loads the game's global source from the data file src/Assets/Settings/I2Languages.json.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 
 namespace I2.Loc
 {
@@ -21,14 +24,6 @@ namespace I2.Loc
         public List<LanguageData> mLanguages = new List<LanguageData>();
         public List<TermData> mTerms = new List<TermData>();
 
-        public void AddLanguage(string languageName, string languageCode)
-        {
-            if (GetLanguageIndex(languageName) >= 0) return;
-            mLanguages.Add(new LanguageData { Name = languageName });
-            foreach (var term in mTerms)
-                Array.Resize(ref term.Languages, mLanguages.Count);
-        }
-
         public int GetLanguageIndex(string languageName)
         {
             return mLanguages.FindIndex(l => l.Name == languageName);
@@ -42,22 +37,6 @@ namespace I2.Loc
         public TermData GetTermData(string term)
         {
             return mTerms.Find(t => t.Term == term);
-        }
-
-        /// <summary>Returns the term, adding it (with no translations) when missing.</summary>
-        public TermData AddTerm(string term)
-        {
-            TermData data = GetTermData(term);
-            if (data == null)
-                mTerms.Add(data = new TermData { Term = term, Languages = new string[mLanguages.Count] });
-            return data;
-        }
-
-        /// <summary>Stand-in only: sets a term's text in one language (both added when missing).</summary>
-        public void SetTranslation(string term, string languageName, string text)
-        {
-            AddLanguage(languageName, null);
-            AddTerm(term).Languages[GetLanguageIndex(languageName)] = text;
         }
 
         /// <summary>The term's text in the current language; false when the term or its text there is missing.</summary>
@@ -97,12 +76,13 @@ namespace I2.Loc
             }
         }
 
-        /// <summary>Makes sure there is a source to hold terms: the game's global one, English only, when none was added.</summary>
+        /// <summary>Makes sure there is a source to hold terms: the game's global one, loaded as I2 loads it from the game's
+        /// resources, here from Settings/I2Languages.json beside the program, when none was added.</summary>
         public static void UpdateSources()
         {
             if (Sources.Count > 0) return;
             var source = new LanguageSourceData();
-            source.AddLanguage("English", "en");
+            JsonConvert.PopulateObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Settings", "I2Languages.json")), source);
             Sources.Add(source);
         }
 

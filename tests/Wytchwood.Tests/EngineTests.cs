@@ -131,13 +131,6 @@ namespace Wytchwood.Tests
             Assert.Equal(new[] { "two.First", "one.A", "two.A", "two.First", "one.A" }, log);
         }
 
-        // The MainMenu scene's menu, once revealed.
-        static MainMenuV2 MainMenu()
-        {
-            UnityHost.RunFrames(300);
-            return UnityEngine.Object.FindObjectOfType<MainMenuV2>();
-        }
-
         static void RunUntilReady()
         {
             for (int i = 0; i < 600 && !(Engine.Instance.IsReady && !Engine.IsTransitioningScene); i++)
@@ -247,13 +240,6 @@ namespace Wytchwood.Tests
             Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
         }
 
-        static void Select(UIButtonGroup group, Func<int> index, UIButton button)
-        {
-            for (int i = 0; i < 20 && group.Buttons[index()] != button; i++)
-                Press(ActionID.UISelectDown);
-            Assert.Same(button, group.Buttons[index()]);
-        }
-
         [Fact]
         public void Pause_PauseButtonStopsTimeResumeReturnsToGameExitSavesAndQuitsToMenu()
         {
@@ -291,10 +277,7 @@ namespace Wytchwood.Tests
         [Fact]
         public void Settings_SwayAndTextSpeedChangedInMenuAreKeptAcrossRuns()
         {
-            Boot(Scenes.MainMenu);
-            var menu = MainMenu();
-            Select(menu.menuButtonGroup, () => menu.currentSelectionIndex, menu.settingsButton);
-            Press(ActionID.UIConfirm);
+            var menu = OpenSettings();
             var settings = menu.MainMenuSettings;
             Select(settings.settingsButtonGroup, () => menu.currentSelectionIndex, settings.cameraSwayButton);
             Press(ActionID.UIConfirm);

@@ -51,6 +51,31 @@ namespace Wytchwood.Tests
             UnityHost.RunFrames(frames);
         }
 
+        // The MainMenu scene's menu, once revealed.
+        protected static MainMenuV2 MainMenu()
+        {
+            UnityHost.RunFrames(300);
+            return UnityEngine.Object.FindObjectOfType<MainMenuV2>();
+        }
+
+        // Presses menu down until the group's selection is the button.
+        protected static void Select(UIButtonGroup group, Func<int> index, UIButton button)
+        {
+            for (int i = 0; i < 20 && group.Buttons[index()] != button; i++)
+                Press(Rewired.ActionID.UISelectDown);
+            Assert.Same(button, group.Buttons[index()]);
+        }
+
+        // The MainMenu scene booted, its menu revealed and its Settings chosen.
+        protected static MainMenuV2 OpenSettings()
+        {
+            Boot(Scenes.MainMenu);
+            var menu = MainMenu();
+            Select(menu.menuButtonGroup, () => menu.currentSelectionIndex, menu.settingsButton);
+            Press(Rewired.ActionID.UIConfirm);
+            return menu;
+        }
+
         protected static int Count(Inventory inventory, string item) => InventoryManager.Instance.GetItemCountByName(inventory, item);
 
         // An item prefab registered with the engine as the boot registers items.

@@ -400,25 +400,29 @@ namespace Wytchwood.Tests
         }
 
         [Fact]
-        public void Localise_TranslatesTermsAndCyclesLanguagesBothWays()
+        public void Localise_SettingsLanguageButtonCyclesBothWaysAndFrenchIsKeptAcrossRuns()
         {
-            var source = WytchLocalize.LanguageSourceData;
-            source.AddLanguage("French", "fr");
-            source.SetTranslation("Useable/Use", "French", "Utiliser");
-            int changed = 0;
-            WytchLocalize.Event_LanguageChanged.AddListener(() => changed++);
-
-            Assert.Equal("Use", "Use".TranslateAndAddToTerms("Useable"));
-            WytchLocalize.NextLanguage(1);
-            Assert.Equal("French", LocalizationManager.CurrentLanguage);
-            Assert.Equal("French", PreferencesManager.Data.Language);
-            Assert.Equal(1, changed);
-            Assert.Equal("Utiliser", "Use".TranslateAndAddToTerms("Useable"));
-            Assert.Equal("Cast", "Cast".TranslateAndAddToTerms("Useable"));
-            WytchLocalize.NextLanguage(1);
+            var menu = OpenSettings();
+            var settings = menu.MainMenuSettings;
+            Select(settings.settingsButtonGroup, () => menu.currentSelectionIndex, settings.languageSettingsButton);
+            Assert.Equal("Language: English", settings.languageSettingsButton.label.text);
+            Press(ActionID.UISelectRight);
+            Assert.Equal("Language: French", settings.languageSettingsButton.label.text);
+            Assert.Equal("Camera Sway: Activé", settings.cameraSwayButton.label.text);
+            Assert.Equal("No Rumble: Désactivé", settings.noControllerRumble.label.text);
+            Assert.Equal("Brindille", Engine.Items["item_ing_twig"].Entity.GetDisplayNameLocalized());
+            Press(ActionID.UISelectRight);
             Assert.Equal("English", LocalizationManager.CurrentLanguage);
-            WytchLocalize.NextLanguage(-1);
+            Press(ActionID.UISelectLeft);
             Assert.Equal("French", LocalizationManager.CurrentLanguage);
+            Press(ActionID.UICancel);
+
+            ResetHost(); // the next run, from the first scene, on the same data folder
+            Boot(Scenes.Disclaimer);
+            UnityHost.RunFrames(360);
+            menu = MainMenu();
+            Assert.Equal("French", LocalizationManager.CurrentLanguage);
+            Assert.Equal("Paramètres", menu.settingsButton.label.text);
         }
 
         // An entity with a map icon, its icon placed from the map's lower left corner.
