@@ -130,6 +130,7 @@ namespace Wytchwood.Tests
             UnityHost.RunFrames(2);
             Assert.Equal(Focus.CONTAINER, UIManager.Instance.Focus);
             Assert.Same(chest, UIContainer.Instance.StoragePanel.Inventory);
+            Assert.Equal("OpenContainer", UIContainer.Instance.GetComponent<AudioSource>().clip.name);
 
             UIManager.Instance.Event_InputConfirm.Run();
             UnityHost.RunFrames(60);
