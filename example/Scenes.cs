@@ -238,6 +238,7 @@ namespace Wytchwood.Example
             camera.tag = "MainCamera";
             camera.AddComponent<ObjectVisibility>();
             camera.AddComponent<WytchCamera>().CameraComponent = camera.AddComponent<Camera>();
+            camera.GetComponent<Camera>().fieldOfView = ((CameraSettings)Get<ScriptableObject>(engine, "CameraSettingsPrefab")).DefaultCameraFOV;
             camera.AddComponent<Wytchwood.Render.RenderHighlight>().highlightMaterial = new Material((Shader)null);
             Child(go, "ParticleEffectManager").AddComponent<ParticleEffectManager>();
             Child(go, "RenderEvents").AddComponent<RenderEvents>();

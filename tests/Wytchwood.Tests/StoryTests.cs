@@ -203,8 +203,12 @@ namespace Wytchwood.Tests
             entity.Lore = "A clever bird.";
             entity.tieredWeaknesses.Add(Weakness("item_food_seeds", "Seeds"));
             entity.tieredWeaknesses.Add(Weakness("item_potion_sleep", "Sleep Potion", Scenes.Asset<WytchQuestObjective>("Obj_Secret")));
+            var camera = WytchCamera.Instance.CameraComponent;
+            Assert.Equal(Engine.Instance.CameraSettings.DefaultCameraFOV, camera.fieldOfView);
 
-            Press(31, 30);
+            Press(31, 5); // the opening tween runs from the default toward the inspector's field of view
+            Assert.InRange(camera.fieldOfView, Engine.Instance.CameraSettings.DefaultCameraFOV, Engine.Instance.CameraSettings.InspectorCameraFOV);
+            UnityHost.RunFrames(25);
             Assert.Equal(Focus.INSPECTOR, UIManager.Instance.Focus);
             Input.mousePosition = WytchCamera.Instance.CameraComponent.WorldToScreenPoint(raven.transform.position);
             UnityHost.RunFrames(30);
