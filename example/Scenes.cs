@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -215,17 +216,17 @@ namespace Wytchwood.Example
                 pfx.ParticleSystem = pfx.gameObject.AddComponent<ParticleSystem>();
                 engine.ParticleEffectSettingsPrefabs.Add(pfx);
             }
-            // The sound events the game's code posts, each with a blank clip in place of its recording; each is named as it is
-            // posted, Play_ and the name, but UIContainer's OpenContainer, posted bare.
+            // The sound events the game's code posts, named as posted (Play_ and the name; UIContainer's OpenContainer bare), each
+            // with a blank clip in place of its recording.
             foreach (var sound in new[] {
-                "Bush_Rustle", "Dog_bark", "Farmer_Eat", "goat_bleat", "Harvest_Body", "OpenContainer", "particle_effects_item_get", "Pickup", "Pig_Eat",
+                "Bush_Rustle", "Dog_bark", "Farmer_Eat", "goat_bleat", "Harvest_Body", "particle_effects_item_get", "Pickup", "Pig_Eat",
                 "Player_Hurt", "sfx_3d_creature_attack", "sfx_3d_human_warn", "sfx_player_attack", "sfx_player_craft_potion", "sfx_player_die",
                 "sfx_player_eat", "sfx_player_interact", "sfx_player_laugh_short", "sfx_player_throw", "sfx_player_use_spell", "sfx_poop",
                 "sfx_trap", "sfx_ui_cancel", "sfx_ui_click", "sfx_ui_confirm", "sfx_ui_craft", "sfx_ui_inspect", "sfx_ui_invalid", "sfx_ui_nav",
                 "sfx_ui_newObjective", "sfx_ui_objectiveComplete", "sfx_ui_questComplete", "sfx_ui_questStart", "sfx_ui_quest_added",
-                "sfx_ui_spellbook_open", "sfx_ui_spellcastValid", "sfx_ui_textTone", "sfx_ui_toggleInspection", "tut_stinger_sequence" })
+                "sfx_ui_spellbook_open", "sfx_ui_spellcastValid", "sfx_ui_textTone", "sfx_ui_toggleInspection", "tut_stinger_sequence" }.Select(s => "Play_" + s).Append("OpenContainer"))
             {
-                var audioEvent = Asset<WytchAudioEvent>(sound == "OpenContainer" ? sound : "Play_" + sound);
+                var audioEvent = Asset<WytchAudioEvent>(sound);
                 audioEvent.Clip = AudioClip.Create(sound, 1, 1, 44100, false);
                 engine.AudioEvents.Add(audioEvent);
             }
