@@ -239,7 +239,10 @@ namespace Wytchwood.Example
             camera.tag = "MainCamera";
             camera.AddComponent<ObjectVisibility>();
             camera.AddComponent<WytchCamera>().CameraComponent = camera.AddComponent<Camera>();
-            camera.GetComponent<Camera>().fieldOfView = ((CameraSettings)Get<ScriptableObject>(engine, "CameraSettingsPrefab")).DefaultCameraFOV;
+            var cameraSettings = (CameraSettings)Get<ScriptableObject>(engine, "CameraSettingsPrefab");
+            camera.GetComponent<Camera>().fieldOfView = cameraSettings.DefaultCameraFOV;
+            // Turned down toward the point it follows from its height and distance behind it.
+            camera.transform.rotation = Quaternion.Euler(Mathf.Atan2(cameraSettings.DefaultCameraHeight, cameraSettings.DefaultCameraDistance) * Mathf.Rad2Deg, 0f, 0f);
             camera.AddComponent<Wytchwood.Render.RenderHighlight>().highlightMaterial = new Material((Shader)null);
             Child(go, "ParticleEffectManager").AddComponent<ParticleEffectManager>();
             Child(go, "RenderEvents").AddComponent<RenderEvents>();

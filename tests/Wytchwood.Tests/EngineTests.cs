@@ -91,6 +91,12 @@ namespace Wytchwood.Tests
             MBConsole.ExecuteLine("console_ToggleFPS");
             MBConsole.ExecuteLine("console_HidePrompts true");
             Assert.False(UIGame.Instance.InventoryPrompt.GetComponent<InputPrompt>().promptImage.enabled);
+
+            // Once the camera has settled above the witch, an effect at her is on screen and made.
+            UnityHost.RunFrames(60);
+            MBConsole.ExecuteLine("console_PFX itemsparkle");
+            var sparkle = Engine.ParticleEffects["itemsparkle"].gameObject;
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<ParticleEffectSettings>(), p => p.prefab == sparkle && p.transform.position == Wytch.transform.position);
         }
 
         class Listener : MonoBehaviour
