@@ -47,6 +47,8 @@ namespace Wytchwood
 
         public void SetIncapacitated(bool isIncapacitated)
         {
+            IsIncapacitated = isIncapacitated;
+
             if (IsIncapacitated)
                 AnimationController.StopAction();
         }
