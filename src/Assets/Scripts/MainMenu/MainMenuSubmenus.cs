@@ -21,8 +21,9 @@ public class MainMenuGraphics : MonoBehaviour
 
     void ToggleFullScreen()
     {
-        Screen.fullScreen = !Screen.fullScreen;
-        UpdateText();
+        bool full = !Screen.fullScreen;
+        Screen.fullScreen = full;
+        fullScreenButton.SetAfterText(": " + full.AsOnOffLocalized());
     }
 
     void UpdateText()
