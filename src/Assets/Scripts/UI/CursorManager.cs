@@ -54,7 +54,7 @@ public class CursorManager : MonoBehaviour
 
     public void Update()
     {
-        if(feedbackFormOpen)
+        if(feedbackFormOpen || showSystemCursor)
         {
             return;
         }
@@ -86,6 +86,7 @@ public class CursorManager : MonoBehaviour
     public void ShowSystemCursor(bool show)
     {
         showSystemCursor = show;
+        Cursor.visible = show;
         SetCursorActive(!show);
     }
 
