@@ -58,7 +58,6 @@ namespace Wytchwood {
                 Event_ExitInspector.AddListener(UIEvent_ExitInspector);
 
                 UIManager.Instance.Event_InputCancel.AddListener(UIEvent_Cancel);
-                UIManager.Instance.Event_InputCancel.AddListener(UIEvent_Cancel);
 
                 entityInWorldSpace = true;
             }
@@ -232,6 +231,9 @@ namespace Wytchwood {
             }
 
             // Code to allow the hitbox to pick up AI second colliders 
+            if (foundEntity != null) {
+                hitCount = 0;
+            }
             for (int i = 0; i < hitCount; i++) {
                 var hit = hits[i];
 
