@@ -31,10 +31,10 @@ namespace Wytchwood
             }
 
             var newObject = Instantiate(RandomPrefabs[Random.Range(0, RandomPrefabs.Count)]);
+            newObject.transform.SetParent(transform.parent, false);
             newObject.transform.position = transform.position;
             newObject.transform.localRotation *= transform.localRotation;
             newObject.transform.localScale = new Vector3(newObject.transform.localScale.x * transform.localScale.x, newObject.transform.localScale.y * transform.localScale.y, newObject.transform.localScale.z * transform.localScale.z);
-            newObject.transform.parent = transform.parent;
 
             return newObject;
         }
