@@ -467,6 +467,7 @@ namespace Wytchwood
             setToDie = IsDying = true;
             IsSleeping = IsHidden = IsRunning = IsEating = IsFeared = IsHostile = IsSeekingFood = IsFollowing = false;
             InterruptAnimation();
+            animationInterrupted = false;
             StopMovement();
         }
 
