@@ -278,6 +278,7 @@ namespace Wytchwood
             if (planted)
             {
                 plantedMoonPhase = TimeManager.Instance.CurrentMoonPhase; //track moon phase at planting time
+                NodePlantStage = PlantStages.Mound;
             }
             IsPlanted = true;
             TargetGrowthDay = PlantToGrow.GetComponent<Plant>().DaysToGrow;
@@ -296,6 +297,7 @@ namespace Wytchwood
             GameObject starterPlant = Instantiate(PlantStarter, transform.parent.parent);
             starterPlant.transform.position = transform.position;
             Reset();
+            plantDied = false;
         }
 
         void Event_DayEnded()
