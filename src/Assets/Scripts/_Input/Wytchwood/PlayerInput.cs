@@ -596,10 +596,7 @@ namespace Wytchwood
             if (rwPlayer.GetButtonDown(60))
                 UIJournal.Event_TrackQuest.Run();
             
-            if (rwPlayer.GetButtonDown(39))
-                UIManager.Instance.Event_InputConfirm.Run();
-            
-            if (rwPlayer.GetButtonDown(102) || rwPlayer.GetButtonDown(40) || Input.GetKeyDown(KeyCode.Escape))
+            if (rwPlayer.GetButtonDown(102))
                 UIManager.Instance.Event_InputCancel.Run();
 
         }
