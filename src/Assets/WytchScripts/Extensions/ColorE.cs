@@ -17,7 +17,7 @@ namespace Wytchwood
 
         public static Color ToColorFromHex(this string hex)
         {
-            UnityEngine.Color newColor = new UnityEngine.Color();
+            UnityEngine.Color newColor = new UnityEngine.Color(0f, 0f, 0f, 1f);
             hex = hex.Replace("#", "");
             newColor.r = int.Parse(hex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber) / 255.0f;
             newColor.g = int.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber) / 255.0f;
