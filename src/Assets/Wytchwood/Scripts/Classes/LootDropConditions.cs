@@ -53,7 +53,7 @@ namespace Wytchwood
 
             if (RestrictDropAmount)
             {
-                if (dropCountThisDay >= MaximumDropCountPerDay)
+                if (lastDayDropped == TimeManager.Instance.Day && dropCountThisDay >= MaximumDropCountPerDay)
                 {
                     return false;
                 }
@@ -81,6 +81,10 @@ namespace Wytchwood
                 WytchAudio.PostEvent(OnPickupAKEventName, gameObject, false);
             }
 
+            if (lastDayDropped != TimeManager.Instance.Day)
+            {
+                dropCountThisDay = 0;
+            }
             lastDayDropped = TimeManager.Instance.Day;
             
             dropCountThisDay++;
