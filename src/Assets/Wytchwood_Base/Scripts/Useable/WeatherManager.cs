@@ -32,6 +32,8 @@ public class WeatherManager : MonoBehaviour
 
     float SampleMap(int x, int y)
     {
+        if (WindMap == null)
+            return (mapValues[0] * 2f) - 1.0f;
         while (x < 0)
             x += WindMap.width;
         while (y < 0)
