@@ -63,24 +63,31 @@ namespace Wytchwood.Behaviors
 
             if (delta.magnitude <= StoppingDistance)
             {
-                character.SetAgentSpeed(originalSpeed);
-                character.TargetMoveDir = Vector3.zero;
-                if (character.NavMeshAgent != null)
+                if (character != null)
                 {
-                    character.NavMeshAgent.ResetPath();
-                    character.NavMeshAgent.velocity = Vector3.zero;
+                    character.SetAgentSpeed(originalSpeed);
+                    character.TargetMoveDir = Vector3.zero;
+                    if (character.NavMeshAgent != null)
+                    {
+                        character.NavMeshAgent.ResetPath();
+                        character.NavMeshAgent.velocity = Vector3.zero;
+                    }
                 }
                 state = TaskState.Success;
                 return state;
             }
 
-            if (agentSpeed > 0)
+            if (agentSpeed > 0 && character != null)
             {
                 character.SetAgentSpeed(agentSpeed);
             }
 
             if (!isDestSet || followingTransform)
             {
+                if (!isDestSet)
+                {
+                    agentStuckFrameCounter = 0;
+                }
                 if (!agent.isOnNavMesh)
                 {
                     // Note: Some tasks do not require the SetDestination call, such as SummonTask, but may not be on the navMesh
@@ -104,7 +111,6 @@ namespace Wytchwood.Behaviors
                 {
                     Debug.LogWarning($"{behavior.Owner} SetDestination failed. Position: {behavior.Owner.transform.position}", behavior.Owner);                    
                 }
-                agentStuckFrameCounter = 0;                
             }
 
             if (agent.velocity == Vector3.zero)
@@ -139,7 +145,11 @@ namespace Wytchwood.Behaviors
                 agent.ResetPath();
 
             }
-            behavior.Owner.GetComponent<Character>().SetAgentSpeed(originalSpeed);
+            Character character = behavior.Owner.GetComponent<Character>();
+            if (character != null)
+            {
+                character.SetAgentSpeed(originalSpeed);
+            }
             
             base.OnReset();
         }
