@@ -43,11 +43,11 @@ namespace Wytchwood.Behaviors
             }
             else if (Vector3.Distance(behavior.Owner.transform.position, tagetTransform.position + boneOffset) < Vector3.Distance(behavior.Owner.transform.position, tagetTransform.position - boneOffset))
             {
-                return tagetTransform.position + boneOffset;
+                return tagetTransform.position + boneOffset + positionOffset;
             }
             else
             {
-                return tagetTransform.position - boneOffset;
+                return tagetTransform.position - boneOffset + positionOffset;
             }
 
         }
