@@ -20,7 +20,7 @@ namespace Wytchwood.Behaviors
         {
             base.Run();
             
-            var flyingKeyword = Engine.Keywords["Flying"];
+            var flyingKeyword = Keyword;
             if (Value)
                 KeywordFunctions.SetKeyword(ref Entity.Keywords, flyingKeyword);
             else
