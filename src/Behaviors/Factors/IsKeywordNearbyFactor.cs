@@ -62,12 +62,12 @@ namespace Wytchwood.Behaviors
 							closestResult.RelativeToTracker = relativeToBehaviorOwner;
 						}
 
-						return 1f;
+						break;
 					}
 				}
 			}
 	
-			return 0.0f;
+			return closestResult != null ? 1f : 0.0f;
 		}
 	}
 }
