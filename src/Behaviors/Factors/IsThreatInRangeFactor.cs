@@ -72,13 +72,13 @@ namespace Wytchwood.Behaviors
 							closestResult.RelativeToTracker = relativeToBehaviorOwner;
 						}
 
-						return 1.0f;
+						break;
 					}
 				}
 
 			}
 
-			return 0.0f;
+			return closestResult != null ? 1.0f : 0.0f;
 		}
 	}
 }
