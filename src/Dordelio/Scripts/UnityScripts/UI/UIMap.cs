@@ -349,6 +349,10 @@ namespace Wytchwood
         private MapInformationData GetMapData()
         {
             MapInformation mapDataInfo = mapReferenceInfo != null ? mapReferenceInfo : mapInfo;
+            if(mapDataInfo == null)
+            {
+                return null;
+            }
             if(mapDataInfo == lastInfo)
             {
                 return lastData;
@@ -459,6 +463,10 @@ namespace Wytchwood
         private void UpdateHiddenIcons()
         {
             MapInformationData data = GetMapData();
+            if(data == null)
+            {
+                return;
+            }
 
             foreach(MapIcon mapIcon in mapIcons)
             {
@@ -554,7 +562,7 @@ namespace Wytchwood
                 return;
             }
             
-            if(!string.IsNullOrEmpty(mapInfo.SceneToReferenceMapData))
+            if(mapInfo != null && !string.IsNullOrEmpty(mapInfo.SceneToReferenceMapData))
             {
                 Vector2 referencePosition = new Vector2(mapInfo.referenceMapPositionX * MapImage.rectTransform.rect.width, mapInfo.referenceMapPositionY * MapImage.rectTransform.rect.height);
                 PlayerIcon.SetPosition(referencePosition);
@@ -604,6 +612,7 @@ namespace Wytchwood
             MapImage.texture = mapData.texture;
             mapTitle.text = MBEvents.MonoBehaviourSingleton<Engine>.Instance.CurrentSceneProperties.GetDisplayNameLocalized();
             List<Vector2> _points = new List<Vector2>();
+            if(data != null)
             foreach(Vector3 pos in data.visitedPositions)
             {
                 Vector3 viewport = mapCamera.cameraComponent.WorldToViewportPoint(pos);
