@@ -25,7 +25,7 @@ namespace Wytchwood.Behaviors
         {
             WaitTime = waitTimeMin;
             MinRandTimeModifier = 0;
-            MaxRandTimeModifier = waitTimeMax;
+            MaxRandTimeModifier = waitTimeMax - waitTimeMin;
             this.makeIdle = makeIdle;
         }
 
