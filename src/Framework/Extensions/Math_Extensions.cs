@@ -79,7 +79,7 @@ namespace Wytchwood.Extensions
             {
                 float ratio = dividend / divisor;
                 //also known as W
-                Vector3 plToPlaneCol = Vector3.Normalize(lineVec) * ratio;
+                Vector3 plToPlaneCol = lineVec * ratio;
                 intersection = linePoint + plToPlaneCol;
                 return true;
             }
