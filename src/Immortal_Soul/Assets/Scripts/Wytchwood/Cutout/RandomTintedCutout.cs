@@ -72,7 +72,7 @@ namespace Wytchwood
             var x = UnityEngine.Random.Range( 0, Color.width );
             var y = UnityEngine.Random.Range( 0, Color.height );
 
-            var index = x * y;
+            var index = y * Color.width + x;
             c = sampledPixels[ index];
             
             tint = c;
