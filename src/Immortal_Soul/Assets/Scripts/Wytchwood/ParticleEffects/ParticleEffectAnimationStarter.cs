@@ -75,7 +75,7 @@ namespace Wytchwood
 
                 var obj = particleEffectSettings.gameObject;
 
-                if ( particleEffectSettings.HideWithOwner )
+                if ( particleEffectSettings.HideWithOwner && particleEffectSettings.Owner != null )
                 {
                     if ( !particleEffectSettings.Owner.activeInHierarchy && obj.activeInHierarchy )
                     {
@@ -407,8 +407,8 @@ namespace Wytchwood
             if (allEffects.Contains( particle ) )
             {
                 allEffects.Remove( particle );
+                TryPoolParticle(particle);
             }
-            TryPoolParticle(particle);
         }
     }
 }
