@@ -10,6 +10,18 @@ namespace Wytchwood
         public float scaleAdjust = 1;
         
         private Mesh mesh;
+        private Material material;
+
+        private Material GetMaterial()
+        {
+            MeshRenderer meshRenderer = gameObject.GetComponent<MeshRenderer>();
+            if ( material == null )
+            {
+                material = new Material( meshRenderer.sharedMaterial );
+                meshRenderer.sharedMaterial = material;
+            }
+            return material;
+        }
         
         // UVs don't depend on 3d vertex positions, so we normalize the uvs for the vertices of our quad
         static Vector2 uv0 = new Vector2( 0, 0 );
@@ -50,7 +62,7 @@ namespace Wytchwood
                     uvs[ 3 ] = new Vector2( uv3.x * scale.x, uv3.y * scale.y );
                 
                     // textures may be 100x100x100, scaled up
-                    Material mat = new Material( gameObject.GetComponent<MeshRenderer>().sharedMaterial );
+                    Material mat = GetMaterial();
                     mat.mainTextureScale = new Vector2( scale.x / 100f * scaleAdjust, scale.y / 100f * scaleAdjust);
                 }
                 else
@@ -60,7 +72,7 @@ namespace Wytchwood
                     uvs[ 2 ] = uv2;
                     uvs[ 3 ] = uv3;
                     
-                    Material mat = new Material( gameObject.GetComponent<MeshRenderer>().sharedMaterial );
+                    Material mat = GetMaterial();
                     mat.mainTextureScale = new Vector2( 1, 1);
                 }
                 mesh.uv = uvs;
