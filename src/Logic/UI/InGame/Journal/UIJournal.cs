@@ -80,6 +80,7 @@ namespace Wytchwood
         private JournalObjective currentJournalObjective;
         private bool setObjectiveIndicatorToIndex = false;
         private int[] frameCounter;
+        private GameObject noQuestEntry;
 
         public static MBEvent Event_TrackQuest { get; } = new MBEvent();
 
@@ -296,6 +297,7 @@ namespace Wytchwood
             if (!inProgressQuestExists)
             {
                 GameObject newEntry = Instantiate(NoQuestTemplate.gameObject);
+                noQuestEntry = newEntry;
                 newEntry.transform.SetParent(InProgressQuestEntryListRect.transform);
                 newEntry.transform.localScale = Vector3.one;
                 newEntry.SetActive(true);
@@ -694,6 +696,9 @@ namespace Wytchwood
                 }
             }
             
+            if (noQuestEntry) { Destroy(noQuestEntry); }
+            noQuestEntry = null;
+
             // Clean lists
             questEntries.Clear();
             orderedQuests.Clear();
@@ -881,6 +886,7 @@ namespace Wytchwood
             {
                 case JournalFocus.QuestList:
                 case JournalFocus.ObjectiveList:
+                    if (!currentQuestEntry) { break; }
                     if (currentQuestEntry.QuestReference.GameSet_Completed) { break; }
                     WytchAudio.PlayUINavSound(gameObject);
                     if (trackedQuestEntry == currentQuestEntry)
