@@ -27,7 +27,7 @@ namespace Wytchwood
 		{
 			var comp = other.GetComponent<Tag>();
 
-			if (comp == null)
+			if (comp == null && IsPrefab)
 			{
 				return;
 			}
