@@ -10,8 +10,8 @@ namespace Wytchwood
 
 		void Start()
 		{
-			this.Character = this.Character ?? this.GetComponent<Character>();
-			this.Body = this.Body ?? this.GetComponent<Rigidbody>();
+			this.Character = this.Character != null ? this.Character : this.GetComponent<Character>();
+			this.Body = this.Body != null ? this.Body : this.GetComponent<Rigidbody>();
 		}
 
 		void Update()

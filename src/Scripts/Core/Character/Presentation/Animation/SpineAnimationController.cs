@@ -103,7 +103,7 @@ namespace Wytchwood
 
 		private void Awake()
 		{
-			SkeletonAnimation = SkeletonAnimation ?? GetComponentInChildren<SkeletonAnimation>();
+			SkeletonAnimation = SkeletonAnimation != null ? SkeletonAnimation : GetComponentInChildren<SkeletonAnimation>();
 			this.orientationBones = new List<Bone>();
 			this.noMixingAnimations = new List<string>();
 
