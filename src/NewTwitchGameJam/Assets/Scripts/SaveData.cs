@@ -182,7 +182,7 @@ namespace Wytchwood
                 var saveData = allMemberFields[i].GetValue(this) as SaveData;
                 if (saveData != null)
                 {
-                    if (!action(saveData))
+                    if (!saveData.ForEachData(action))
                     {
                         // This will return if you wanted to break out of the loop
                         return false;
@@ -219,6 +219,12 @@ namespace Wytchwood
                     if (!action(this, saveData))
                     {
                         // This will return if you wanted to break out of the loop
+                        return false;
+                    }
+
+                    if (!saveData.ForEachData(action))
+                    {
+                        // This will return if you wanted to break out the loop inside the action
                         return false;
                     }
                 }

@@ -61,7 +61,7 @@ namespace Wytchwood
                         }
                     }
 
-                    if ( !action( saveData ) )
+                    if ( !saveData.ForEachData( action ) )
                     {
                         return false;
                     }
