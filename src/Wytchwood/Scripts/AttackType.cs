@@ -7,7 +7,7 @@ public abstract class AttackType : MonoBehaviour
 {
 	public virtual void StartAttack(GameObject effector)
 	{
-		if (effector != null && this.SpellEffectProperties != null)
+		if (effector != null && this.SpellEffectProperties != null && this.SpellEffectProperties.spellProperties.effectToApply != SpellEffects.None)
 		{
 			string str = "Wytchwood.";
 			var effectToApply = this.SpellEffectProperties.spellProperties.effectToApply;

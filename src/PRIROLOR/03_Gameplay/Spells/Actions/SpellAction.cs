@@ -32,7 +32,7 @@ namespace Wytchwood
 			{
 				string s = "Wytchwood." + spellEffectProperty.spellProperties.effectToApply;
 				spellEffectType = Type.GetType(s);
-				if (effector != null && spellEffectProperty != null)
+				if (effector != null && spellEffectProperty.spellProperties.effectToApply != SpellEffects.None)
 				{
 					SpellEffect spellEffect = effector.GetComponent(spellEffectType) as SpellEffect;
 					
