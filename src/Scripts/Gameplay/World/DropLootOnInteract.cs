@@ -65,8 +65,8 @@ public class DropLootOnInteract : Interactable
 
             int numberToSpawn = Random.Range(1, entry.NumToSpawn + 1);
 
-            // Roll for chance
-            if (!MathE.RandomChance(entry.Chance))
+            // Skip entries that can never drop
+            if (entry.Chance <= 0)
             {
                 conditionsMet = false;
             }
