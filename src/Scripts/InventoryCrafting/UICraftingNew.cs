@@ -567,7 +567,7 @@ namespace Wytchwood
 
         public void ActivateIngredientSelection(bool activate)
         {
-            if (currentSelection.isEmpty)
+            if (currentSelection.isEmpty || (activate && !Player.Instance.Character.DiscoveredRecipes.Contains(currentSelection.CurrentRecipe.name)))
             {
                 return;
             }
