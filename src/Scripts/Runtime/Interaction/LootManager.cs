@@ -114,6 +114,15 @@ namespace Wytchwood
 
             for (int i = 0; i < amount; i++)
             {
+                if (i > 0)
+                {
+                    newItem = GameObject.Instantiate(dropObject);
+                    save = newItem.GetComponent<SaveDataTag>();
+                    if (save != null)
+                    {
+                        save.GenerateUID();
+                    }
+                }
                 ExplodeObject(newItem, position, speed);
             }
             return anyDropped;
