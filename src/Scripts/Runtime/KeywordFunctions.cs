@@ -81,8 +81,9 @@ namespace Wytchwood
 
         public static void SetKeyword(ref List<KeyWord> keyWordsToSetTo, List<KeyWord> keywordsToSet)
         {
+            var keywordsCopy = new List<KeyWord>(keywordsToSet);
             keyWordsToSetTo.Clear();
-            keyWordsToSetTo = keywordsToSet;
+            keyWordsToSetTo.AddRange(keywordsCopy);
         }
     }
     
