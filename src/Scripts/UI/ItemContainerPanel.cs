@@ -221,7 +221,7 @@ namespace Wytchwood
             {
                 // Should not get here, since swapping fruit to an occupied position will swap the items to the old slot.
                 Debug.LogError("TODO: Return slot is taken. Find a new one or drop item to ground.");
-                Inventory.Slots[0].IsEmpty = true;
+                slot.IsEmpty = true;
             }
 
             WytchAudio.PostEvent("Play_sfx_ui_cancel", gameObject);
@@ -319,6 +319,7 @@ namespace Wytchwood
             this.inventory = inventory;
             ClearLayout();
             AddSlots(inventory);
+            if (selectedIndex >= inventory.Slots.Count) selectedIndex = 0;
             // Have to rebuild layout, otherwise can't determine layout max width/height before the 2nd frame
             // https://forum.unity.com/threads/layoutrebuilder-forcerebuildlayoutimmediate.838854/
             LayoutRebuilder.ForceRebuildLayoutImmediate(LayoutGroup.transform as RectTransform);
@@ -502,7 +503,7 @@ namespace Wytchwood
 
         public virtual void ChangeSelectionIndex(int count)
         {
-            selectedIndex = (selectedIndex + count + LayoutGroup.transform.childCount) % LayoutGroup.transform.childCount;
+            selectedIndex = (selectedIndex + count + slotRectTransforms.Count) % slotRectTransforms.Count;
             UpdateInspectorCard();
         }
 
