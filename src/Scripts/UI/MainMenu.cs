@@ -195,8 +195,7 @@ public class MainMenuV2 : MBEvents.MonoBehaviourSingleton<MainMenuV2>, MenuSetIn
 
 		if (!GameEngine.Instance.IsReady())
 		{
-			StartCoroutine(WaitForEngine());
-			yield break;
+			yield return StartCoroutine(WaitForEngine());
 		}
 		else
 		{
