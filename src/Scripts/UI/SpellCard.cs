@@ -237,13 +237,27 @@ namespace Wytchwood
             ItemDescription.text = item.Entity.GetLoreLocalized();
         }
 
+        private List<Inventory> GetIngredientInventories()
+        {
+            var inventories = new List<Inventory> { Player.Instance.Character.Inventory, Player.Instance.Character.HiddenPlayerInventory };
+            if (SaveManager.Instance.GetCurrentSceneData().DisplayName == "Witch House")
+            {
+                foreach (ItemContainer itemContainer in FindObjectsOfType<ItemContainer>())
+                {
+                    Inventory inventory = itemContainer.gameObject.GetComponent<Inventory>();
+                    if (inventory != null) { inventories.Add(inventory); }
+                }
+            }
+            return inventories;
+        }
+
         private void SetCraftButton(Dictionary<string, int> view, Recipe recipe)
         {
-            var playerInventory = Player.Instance.Character.HiddenPlayerInventory;
+            var inventories = GetIngredientInventories();
 
             for (int i = 0; i < view.Keys.Count; i++)
             {
-                var currentCount = InventoryManager.Instance.GetItemCountByName(playerInventory, view.Keys.ElementAt(i), false);
+                var currentCount = inventories.Sum(inventory => InventoryManager.Instance.GetItemCountByName(inventory, view.Keys.ElementAt(i), false));
 
                 var requiredCount = view.Values.ElementAt(i);
 
