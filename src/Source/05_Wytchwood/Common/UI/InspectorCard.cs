@@ -220,7 +220,7 @@ namespace Wytchwood
 					{
 						foreach (SpellEffect spellEffect in spellEffects)
 						{
-							if (spellEffect.ToString() != target.name + " (Wytchwood." + conditional_spell + ")")
+							if (!spellEffects.Any(effect => effect.ToString() == target.name + " (Wytchwood." + conditional_spell + ")"))
 							{
 								display = tieredWeakness.conditionalText;
 								inspectorCardWeakenss.conditional = true;
