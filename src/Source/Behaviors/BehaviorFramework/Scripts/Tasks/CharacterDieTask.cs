@@ -22,12 +22,20 @@ namespace Wytchwood.Behaviors
         public override void Setup()
         {
             base.Setup();
-            character = behavior.Owner.GetComponent<Character>();
+            GameObject target = obj ? obj : behavior.Owner;
+            character = target.GetComponent<Character>();
         }
 
         public override void OnStart()
         {
             base.OnStart();
+
+            if (!string.IsNullOrEmpty(varName))
+            {
+                var vn = behavior.GetVariable<UnityEngine.Object>(varName);
+                GameObject target = vn is Transform ? (vn as Transform).gameObject : vn as GameObject;
+                character = target ? target.GetComponent<Character>() : null;
+            }
 
             if (character)
             {
