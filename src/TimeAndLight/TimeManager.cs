@@ -123,7 +123,7 @@ namespace Wytchwood
         public void SetSpecialMoon(int moonNumber, int duration)
         {
             specialMoon = moonNumber;
-            specialMoonStartsOn = Day++;
+            specialMoonStartsOn = Day + 1;
             specialMoonUntil = Day + duration;
         }
 
