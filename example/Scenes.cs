@@ -558,6 +558,7 @@ namespace Wytchwood.Example
                 Wire(location, "displayText", "displayIcon");
                 crafting.locations.Add(location);
             }
+            crafting.craftButton.gameObject.AddComponent<Image>();
             crafting.craftMBButton = crafting.craftButton.gameObject.AddComponent<MBButton>();
             crafting.craftButtonCanvasGroup = crafting.craftButton.gameObject.AddComponent<CanvasGroup>();
             Wire(crafting.craftButton, crafting, "craftButtonPrompt", "craftButtonFill");
@@ -721,6 +722,7 @@ namespace Wytchwood.Example
             entry.gameObject.AddComponent<CanvasGroup>();
             Wire(entry, "questIcon", "questName", "box", "trackedText", "prompt", "underline", "mbButton", "mbButtonPrompt");
             entry.trackedText.promptText = UI<TextMeshProUGUI>(entry.trackedText.gameObject, "Text");
+            journal.QuestInfoObjectiveTemplate.gameObject.AddComponent<Image>();
             journal.QuestInfoObjectiveTemplate.gameObject.AddComponent<MBButton>();
             var objective = journal.QuestInfoObjectiveTemplate.gameObject.AddComponent<JournalObjective>();
             objective.addedInfo = new List<ObjectiveInfo>();
@@ -776,6 +778,7 @@ namespace Wytchwood.Example
                 var field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
                 var go = Child(parent.gameObject, name);
                 go.AddComponent<RectTransform>();
+                if (typeof(MBButton).IsAssignableFrom(field.FieldType)) go.AddComponent<Image>();
                 object value = field.FieldType == typeof(GameObject) ? go : field.FieldType == typeof(RectTransform) ? go.transform : go.AddComponent(field.FieldType);
                 if (value is UIButton button)
                 {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 namespace Wytchwood
 {
-    [RequireComponent(typeof(Graphics))]
+    [RequireComponent(typeof(Graphic))]
     public class MBButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler
     {
         [Header("Button References")]
@@ -38,7 +38,7 @@ namespace Wytchwood
 
         public virtual void Update()
         {
-            if (isPressed)
+            if (isPressed && isInteractable)
             {
                 OnButton();
             }
@@ -62,7 +62,7 @@ namespace Wytchwood
         public void OnPointerDown(PointerEventData eventData)
         {
             // Only register left mouse button presses
-            if (eventData.button == PointerEventData.InputButton.Left)
+            if (isInteractable && eventData.button == PointerEventData.InputButton.Left)
             {
                 isPressed = true;
                 OnButtonDown();
@@ -79,7 +79,8 @@ namespace Wytchwood
             if (eventData.button == PointerEventData.InputButton.Left)
             {
                 isPressed = false;
-                OnButtonUp();
+                if (isInteractable)
+                    OnButtonUp();
             }
         }
 
