@@ -197,6 +197,7 @@ namespace Wytchwood
             else if (alternatePickup != null)
             {
                 PickUp(character.gameObject);
+                shouldDestroy = 0;
                 if (alternatePickup.DestroyOnPickup) Destroy(pickup);
             }
             else PickUp(character.gameObject);
