@@ -57,7 +57,7 @@ namespace Wytchwood
         {
             try
             {
-                Data = jsonResult == null ? new PreferencesData() : JsonConvert.DeserializeObject<PreferencesData>(jsonResult);
+                Data = (jsonResult == null ? null : JsonConvert.DeserializeObject<PreferencesData>(jsonResult)) ?? new PreferencesData();
             }
             catch (Exception e)
             {
