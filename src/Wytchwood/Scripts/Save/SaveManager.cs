@@ -140,8 +140,8 @@ namespace Wytchwood
             GameObject initializer = Engine.Instance.GameDataInitializer;
             Transform defaultInitializer = initializer.transform.Find("default");
             Transform currentTransform = initializer.transform.Find(sceneName) ?? defaultInitializer;
-            GameObject sceneDataObject = currentTransform.Find("scene").gameObject;
-            GameObject mapDataObject = currentTransform.Find("map").gameObject;
+            GameObject sceneDataObject = currentTransform.Find("scene")?.gameObject;
+            GameObject mapDataObject = currentTransform.Find("map")?.gameObject;
             if (sceneDataObject == null) {
                 Debug.LogError($"{currentTransform.name}'s initializer has no scene object (_GameDataInitializer prefab needs updating).");
                 return false;
