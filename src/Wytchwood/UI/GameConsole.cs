@@ -24,6 +24,7 @@ namespace Wytchwood
 
         private Queue<ConsoleMessage> consoleMessages;
         private GameObject currentConsoleMessage;
+        private Sequence currentSequence;
 
         private bool paused;
 
@@ -60,10 +61,18 @@ namespace Wytchwood
         {
             Transform parent = ConsoleMessageTemplate.transform.parent;
 
+            if (currentConsoleMessage != null)
+            {
+                currentSequence.Kill();
+                DOTween.Kill(currentConsoleMessage.GetComponent<TextMeshProUGUI>().GetCharTweener());
+            }
+
             for (int i = parent.childCount - 1; i > 0; i--)
             {
                 Destroy(parent.GetChild(i).gameObject);
             }
+
+            ConsoleMessageFinishedCallback();
         }
 
         public GameObject AddConsoleMessage(string message, ConsoleMessageType messageType, ConsoleMessageTime messageTime = ConsoleMessageTime.Default)
@@ -127,7 +136,7 @@ namespace Wytchwood
                     {
                         text.alpha = 0;
 
-                        Sequence sequence = DOTween.Sequence();
+                        Sequence sequence = currentSequence = DOTween.Sequence();
                         sequence.Append(text.DOFade(1, lifetime / 4f));
                         sequence.Append(text.DOFade(0, lifetime / 4f).SetDelay(lifetime / 2f));
                         sequence.AppendCallback(ConsoleMessageFinishedCallback);
