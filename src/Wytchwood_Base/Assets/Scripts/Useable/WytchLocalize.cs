@@ -2,6 +2,7 @@ using I2.Loc;
 using MBEvents;
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace Wytchwood
@@ -53,10 +54,8 @@ namespace Wytchwood
 
             if ( term.Contains( "<" ) && term.Contains( ">" ) )
             {
-                var openBracket = term.IndexOf( ">" ) + 1;
-
                 // remove stuff inside < > brackets
-                term = term.Substring( 0, Math.Max( term.IndexOf( "<" ) - 1, 0 ) ) + term.Substring( openBracket, term.Length - openBracket );
+                term = Regex.Replace( Regex.Replace( term, "<[^>]*>", "" ), " {2,}", " " );
             }
 
             string translatedOut;
