@@ -32,7 +32,7 @@ namespace Wytchwood
             for (var i = 0; i < dropCount; i++)
             {
                 var randomSlot = hiddenPlayerInventory ? GetRandomInventoryItemInHiddenInventory() : GetRandomInventoryItem();
-                var item = randomSlot.Item;
+                var item = randomSlot != null ? randomSlot.Item : null;
                 if (item != null)
                 {
                     LootManager.Instance.Explode(transform.position, item.gameObject, 1, false, -1);
@@ -47,7 +47,7 @@ namespace Wytchwood
             int length;
             foreach (InventorySlot loot in targetInventory.Slots)
             {
-                if (loot.IsEmpty || loot.Quantity > 0 ||
+                if (!loot.IsEmpty && loot.Quantity > 0 &&
                     !string.Equals(loot.ItemName, Engine.Instance.SpecialItems.FireflyLantern.name))
                 {
                     allLoot.Add(loot);
@@ -56,7 +56,7 @@ namespace Wytchwood
 
             length = Random.Range(0, allLoot.Count);
 
-            return allLoot[length];
+            return allLoot.Count > 0 ? allLoot[length] : null;
         }
 
         public InventorySlot GetRandomInventoryItemInHiddenInventory()
@@ -65,7 +65,7 @@ namespace Wytchwood
             int length;
             foreach (InventorySlot loot in hiddenPlayerInventory.Slots)
             {
-                if (loot.IsEmpty || loot.Quantity > 0 ||
+                if (!loot.IsEmpty && loot.Quantity > 0 &&
                     !string.Equals(loot.ItemName, Engine.Instance.SpecialItems.FireflyLantern.name))
                 {
                     allLoot.Add(loot);
@@ -74,7 +74,7 @@ namespace Wytchwood
 
             length = Random.Range(0, allLoot.Count);
 
-            return allLoot[length];
+            return allLoot.Count > 0 ? allLoot[length] : null;
         }
 
         public override void Reset()
