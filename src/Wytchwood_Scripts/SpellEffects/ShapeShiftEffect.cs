@@ -36,6 +36,7 @@ namespace Wytchwood
             {
                 Debug.LogError(gameObject.name + " tried to Shapeshift into non-character entity. Ending SpellEffect.");
                 OnEffectEnd();
+                return;
             }
 
             EffectorEntity = GetComponentInChildren<Entity>();
@@ -103,7 +104,10 @@ namespace Wytchwood
 
         public override void OnEffectEnd()
         {
-            CopySettings(EffectorController, EffectorSkeleton, EffectorControllerOriginal, EffectorSkeletonOriginal, EffectorKeywords, EffectorKeywordsOriginal, true);
+            if (EffectorController != null)
+            {
+                CopySettings(EffectorController, EffectorSkeleton, EffectorControllerOriginal, EffectorSkeletonOriginal, EffectorKeywords, EffectorKeywordsOriginal, true);
+            }
             base.OnEffectEnd();
         }
     }
