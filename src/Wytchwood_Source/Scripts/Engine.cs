@@ -645,7 +645,7 @@ namespace Wytchwood
 
         private void OnControllerDisconnected(ControllerStatusChangedEventArgs obj)
         {
-            UIManager.Instance.CurrentLayer.SetControllerMaps();
+            if (UIManager.Instance.CurrentLayer != null) { UIManager.Instance.CurrentLayer.SetControllerMaps(); }
         }
 
         /// <summary>
