@@ -16,6 +16,8 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return Data?.name; } }
 
+        public bool isLoaded { get { return Data != null && Data.loaded; } }
+
         public GameObject[] GetRootGameObjects()
         {
             var r = new List<GameObject>();
@@ -58,6 +60,10 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, Scene> activeSceneChanged;
 
         public static int sceneCountInBuildSettings { get { return registered.Count; } }
+
+        public static int sceneCount { get { return loaded.Count; } }
+
+        public static Scene GetSceneAt(int index) { return new Scene(loaded[index].handle); }
 
         internal static string NameOfBuildIndex(int i) { return i >= 0 && i < registered.Count ? registered[i].Key : null; }
 

@@ -16,9 +16,24 @@ namespace Wytchwood
         #endregion
 
         #region Object Management
+        private static GameObject FindIncludingInactive(string targetName)
+        {
+            var found = GameObject.Find(targetName);
+            if (found) return found;
+            for (int i = 0; i < SceneManager.sceneCount; i++)
+            {
+                var scene = SceneManager.GetSceneAt(i);
+                if (!scene.isLoaded) continue;
+                foreach (var root in scene.GetRootGameObjects())
+                    foreach (var t in root.GetComponentsInChildren<Transform>(true))
+                        if (t.name == targetName) return t.gameObject;
+            }
+            return null;
+        }
+
         public void ActivateObjectInScene(string targetName)
         {
-            var target = GameObject.Find(targetName);
+            var target = FindIncludingInactive(targetName);
             if(!target) {
                 return;
             }
@@ -414,7 +429,7 @@ namespace Wytchwood
 
         public void OnlyIf_TargetCharacterSleeping(Character target)
         {
-            if (target.IsSleeping)
+            if (!target.IsSleeping)
             {
                 WytchEvent.OnlyIfMethod_CanDo = false;
             }
