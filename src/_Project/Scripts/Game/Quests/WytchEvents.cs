@@ -53,7 +53,7 @@ namespace Wytchwood
             bool atLeastOneNonCompleted = false;
             foreach(var o in OnlyIfNotCompleted)
             {
-                if(o.GameSet_Completed == false)
+                if(o && o.GameSet_Completed == false)
                 {
                     atLeastOneNonCompleted = true;
                 }
