@@ -555,7 +555,7 @@ namespace Wytchwood
                             needed++;
                         }
                     }
-                    int numberOfItem = InventoryManager.Instance.GetNumberOfItem(PlayerCharacter.Instance.playerInventories, item.name);
+                    int numberOfItem = PlayerCharacter.Instance.playerInventories.Sum(inventory => InventoryManager.Instance.GetItemCountByName(inventory, item.name));
 
                     element.gameObject.SetActive(true);
                     element.SetDefaultDisplay();

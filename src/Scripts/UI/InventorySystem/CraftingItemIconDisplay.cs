@@ -4,6 +4,7 @@ using DG.Tweening;
 using TMPro;
 using Wytchwood;
 using System;
+using System.Linq;
 
 public class CraftingItemIconDisplay : IconDisplay, IComparable<CraftingItemIconDisplay>
 {
@@ -27,7 +28,7 @@ public class CraftingItemIconDisplay : IconDisplay, IComparable<CraftingItemIcon
         craftable = isCraftable;
 
         SetIcon(currentItem.Sprite);
-        SetAmount(InventoryManager.Instance.GetNumberOfItem(PlayerCharacter.Instance.playerInventories, currentItem.name), false);
+        SetAmount(PlayerCharacter.Instance.playerInventories.Sum(inventory => InventoryManager.Instance.GetItemCountByName(inventory, currentItem.name)), false);
         SetSelected(false);
         selectable = true;
     }

@@ -950,7 +950,7 @@ namespace Wytchwood
             {
                 int totalNeed = ingredientsNeeded[needItem];
 
-                if (GetNumberOfItem(inventories, needItem) < totalNeed)
+                if (inventories.Sum(inv => GetItemCountByName(inv, needItem)) < totalNeed)
                 {
                     hasAll = false;
                 }
@@ -970,7 +970,7 @@ namespace Wytchwood
             {
                 int totalNeed = ingredientsNeeded[needItem];
 
-                if (GetNumberOfItem(inventories, needItem) < totalNeed)
+                if (inventories.Sum(inv => GetItemCountByName(inv, needItem)) < totalNeed)
                 {
                     hasAll = false;
                 }
