@@ -191,6 +191,20 @@ namespace Wytchwood.Tests
             var dead = Load(dryData);
             Assert.Empty(dead.GetComponentsInChildren<Plant>());
             Assert.False(dead.IsPlanted);
+
+            // A seed sown where plants grew takes root; pulled up as its starter by the spell, the bed takes the next seed too.
+            InventoryManager.Instance.AddItem(bag, "item_seed_nightshade", 2);
+            var bed = grown[0].GetComponentInParent<GardenNode>();
+            bed.transform.SetParent(new GameObject("Garden").transform, false);
+            bed.transform.position = Player.Instance.transform.position;
+            seed.Use();
+            Assert.True(bed.IsPlanted);
+            var uproot = NewItem("item_spell_uproot").gameObject.AddComponent<Spell>();
+            uproot.gameObject.AddComponent<DestroyPlantAction>();
+            Assert.True(uproot.Cast(null));
+            Assert.False(bed.IsPlanted);
+            seed.Use();
+            Assert.Equal(3, bed.Plants.Count);
         }
 
         static GardenNodeData Save(GardenNode node)
@@ -263,6 +277,19 @@ namespace Wytchwood.Tests
             Assert.False(made.gameObject.activeSelf);
             Assert.Same(made, ParticleEffectManager.Instance.CreateEffectInWorld(prefab.name, new Vector3(1f, 0f, 1f)));
             Assert.True(made.gameObject.activeSelf);
+
+            // A one-shot effect pooled by Update once played out, then removed by its caller: later effects each get their own.
+            var puff = UnityHost.CreatePrefab("pfx_puff").AddComponent<ParticleEffectSettings>();
+            puff.DestroyOnComplete = true;
+            var main = (puff.ParticleSystem = puff.gameObject.AddComponent<ParticleSystem>()).main;
+            main.loop = false;
+            Engine.ParticleEffects[puff.name] = puff;
+            var spent = ParticleEffectManager.Instance.CreateEffectInWorld(puff.name, Vector3.zero);
+            for (int i = 0; i < 900 && spent.gameObject.activeSelf; i++)
+                UnityHost.RunFrame();
+            Assert.False(spent.gameObject.activeSelf);
+            ParticleEffectManager.Instance.RemoveParticleEffect(spent);
+            Assert.NotSame(ParticleEffectManager.Instance.CreateEffectInWorld(puff.name, Vector3.zero), ParticleEffectManager.Instance.CreateEffectInWorld(puff.name, Vector3.zero));
         }
 
         [Fact]

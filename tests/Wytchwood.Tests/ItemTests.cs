@@ -144,6 +144,20 @@ namespace Wytchwood.Tests
             Assert.Equal(Focus.GAME, UIManager.Instance.Focus);
             Press(115);
             Assert.Equal(1, ItemBar.Instance.SelectedSlotIndex);
+
+            // The one storage panel, left on the 6-slot chest's last slot, opens a 3-slot chest on a slot it has.
+            UnityHost.RunFrames(30);
+            Assert.True(InteractionManager.Instance.Interact(Wytch.gameObject, chest.gameObject));
+            UnityHost.RunFrames(2);
+            UIManager.Instance.Event_InputSelectDown.Run();
+            Assert.Equal(5, UIContainer.Instance.StoragePanel.SelectedSlotIndex);
+            Press(Rewired.ActionID.UICancel, 30);
+            var small = Chest(3, Mushroom, 3);
+            Assert.True(InteractionManager.Instance.Interact(Wytch.gameObject, small.gameObject));
+            UnityHost.RunFrames(2);
+            UIManager.Instance.Event_InputSelectDown.Run();
+            UIManager.Instance.Event_InputConfirm.Run();
+            Assert.Equal(mushrooms + 6, Count(Wytch.HiddenPlayerInventory, Mushroom));
         }
 
         [Fact]
@@ -192,6 +206,20 @@ namespace Wytchwood.Tests
             Input0.SetAxis(0, 1f);
             UnityHost.RunFrames(30);
             Assert.True(Wytch.transform.position.x > at.x + 0.5f);
+
+            // With the sack's twigs gone, two twigs split over two stacks of the item bar still make the recipe.
+            Input0.SetAxis(0, 0f);
+            InventoryManager.Instance.RemoveQuantityFromSlotByName(Wytch.HiddenPlayerInventory, Twig, twigs - 2);
+            Engine.Items[Twig].MaxStack = 1;
+            InventoryManager.Instance.AddItem(Wytch.Inventory, Twig, 1);
+            InventoryManager.Instance.AddItem(Wytch.Inventory, Twig, 1);
+            InventoryManager.Instance.AddItem(Wytch.HiddenPlayerInventory, Mushroom, 1);
+            Press(3, 30);
+            Input0.SetButton(ActionID.UIConfirm, true);
+            UnityHost.RunFrames(90);
+            Input0.SetButton(ActionID.UIConfirm, false);
+            UnityHost.RunFrames(90);
+            Assert.Equal(2, Count(Wytch.Inventory, Lantern));
         }
 
         [Fact]
@@ -295,6 +323,15 @@ namespace Wytchwood.Tests
             Assert.False(InteractionManager.Instance.CanInteract(Wytch.gameObject, bush));
             InteractionManager.Instance.Interact(Wytch.gameObject, bush);
             Assert.Single(InWorld(Mushroom).Except(scene));
+
+            // Held to one drop a day by count instead, the bush drops again on a new day.
+            var conditions = bush.GetComponent<LootDropConditions>();
+            (conditions.OneDropPerDay, conditions.RestrictDropAmount) = (false, true);
+            Assert.False(InteractionManager.Instance.CanInteract(Wytch.gameObject, bush));
+            TimeManager.Instance.Day++;
+            Assert.True(InteractionManager.Instance.CanInteract(Wytch.gameObject, bush));
+            InteractionManager.Instance.Interact(Wytch.gameObject, bush);
+            Assert.Equal(2, InWorld(Mushroom).Except(scene).Count());
         }
 
         [Fact]

@@ -114,6 +114,18 @@ namespace Wytchwood.Tests
         {
             Boot();
             var journal = UIJournal.Instance;
+            UnityHost.RunFrames(180);
+            var exceptions = new List<string>();
+            Action<string, string, LogType> onLog = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+            Application.logMessageReceived += onLog;
+            Press(102, 30); // no quest yet: one placeholder, however often opened
+            Press(ActionID.UICancel, 30);
+            Press(102, 30);
+            Press(60, 30); // track with nothing listed
+            Application.logMessageReceived -= onLog;
+            Assert.Equal(1, journal.InProgressQuestEntryListRect.childCount);
+            Assert.Empty(exceptions);
+            Press(ActionID.UICancel, 30);
             var goat = Engine.Quests["QuestGoat"];
             var find = Scenes.Asset<WytchQuestObjective>("Obj_FindRaven", "Find the raven");
             var raven = AddQuest("QuestRaven", find);
@@ -144,6 +156,12 @@ namespace Wytchwood.Tests
             Press(62, 30); // tab left
             Assert.Equal(Focus.MAP, UIManager.Instance.Focus);
             Press(63, 30); // tab right
+            Assert.Equal(Focus.JOURNAL, UIManager.Instance.Focus);
+            int confirms = 0;
+            UIManager.Instance.Event_InputConfirm.AddListener(() => confirms++);
+            Press(ActionID.UIConfirm, 30); // into the objective list
+            Assert.Equal(1, confirms);
+            Press(ActionID.UICancel, 30); // back to the quest list, the journal stays open
             Assert.Equal(Focus.JOURNAL, UIManager.Instance.Focus);
         }
 
