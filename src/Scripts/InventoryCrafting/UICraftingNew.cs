@@ -555,7 +555,7 @@ namespace Wytchwood
                             needed++;
                         }
                     }
-                    int numberOfItem = InventoryManager.Instance.GetNumberOfItem(PlayerCharacter.Instance.playerInventories, item.name);
+                    int numberOfItem = PlayerCharacter.Instance.playerInventories.Sum(inventory => InventoryManager.Instance.GetItemCountByName(inventory, item.name));
 
                     element.gameObject.SetActive(true);
                     element.SetDefaultDisplay();
@@ -567,7 +567,7 @@ namespace Wytchwood
 
         public void ActivateIngredientSelection(bool activate)
         {
-            if (currentSelection.isEmpty)
+            if (currentSelection.isEmpty || (activate && !Player.Instance.Character.DiscoveredRecipes.Contains(currentSelection.CurrentRecipe.name)))
             {
                 return;
             }
