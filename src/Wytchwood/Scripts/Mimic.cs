@@ -46,7 +46,7 @@ public class Mimic : Character, IIncapacitatable
 			return;
 		}
 		string currentRoot = this.AnimationController.CurrentRoot;
-		float num = (this.NavMeshAgent != null) ? (this.NavMeshAgent.velocity.magnitude * this.movementMultiplier) : 0f;
+		float velocity = (this.NavMeshAgent != null) ? (this.NavMeshAgent.velocity.magnitude * this.movementMultiplier) : 0f;
 		if (this.setToDie)
 		{
 			if (currentRoot != "death")
@@ -88,7 +88,7 @@ public class Mimic : Character, IIncapacitatable
 				this.AnimationController.SetRoot("recover", false);
 			}
 		}
-		else if (num <= 0.001f)
+		else if (velocity <= 0.001f)
 		{
 			if (currentRoot != "idle")
 			{
@@ -103,7 +103,7 @@ public class Mimic : Character, IIncapacitatable
 				this.AnimationController.SetRoot("idle", false);
 			}
 		}
-		else if (num > 0f && !this.NoMoveAnimations && currentRoot != "walk")
+		else if (velocity > 0f && !this.NoMoveAnimations && currentRoot != "walk")
 		{
 			if (currentRoot == "hidden")
 			{
@@ -117,10 +117,10 @@ public class Mimic : Character, IIncapacitatable
 		}
 		if (this.AnimationController.CurrentRoot == "walk")
 		{
-			float num2 = Mathf.Clamp01(this.NavMeshAgent.velocity.magnitude / this.NavMeshAgent.speed);
+			float normSpeed = Mathf.Clamp01(this.NavMeshAgent.velocity.magnitude / this.NavMeshAgent.speed);
 			TrackEntry track = this.AnimationController.GetTrack(AnimationType.Root);
-			float num3 = this.CharacterProperties.WalkSpeedCurve.Evaluate(num2);
-			track.TimeScale = num3 * this.CharacterProperties.WalkAnimationSpeed;
+			float speedMod = this.CharacterProperties.WalkSpeedCurve.Evaluate(normSpeed);
+			track.TimeScale = speedMod * this.CharacterProperties.WalkAnimationSpeed;
 		}
 	}
 
