@@ -20,11 +20,10 @@ namespace Wytchwood.Behaviors
         {
             base.Run();
             
-            var flyingKeyword = Keyword;
             if (Value)
-                KeywordFunctions.SetKeyword(ref Entity.Keywords, flyingKeyword);
+                KeywordFunctions.SetKeyword(ref Entity.Keywords, Keyword);
             else
-                KeywordFunctions.RemoveKeyword(ref Entity.Keywords, flyingKeyword);
+                KeywordFunctions.RemoveKeyword(ref Entity.Keywords, Keyword);
             
             state = TaskState.Success;
             
