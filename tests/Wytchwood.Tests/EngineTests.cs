@@ -418,6 +418,20 @@ namespace Wytchwood.Tests
             PlayerCharacter.Instance.AddHealth(1);
             UnityHost.RunFrames(60);
             Assert.Equal(4, Shown());
+
+            var ping = UIManager.Instance.GameLayer.GrimoireNotification.gameObject;
+            void OpenAndCloseSack()
+            {
+                UIGame.Instance.UIEvent_Inventory();
+                UnityHost.RunFrames(2);
+                UIManager.Instance.Event_InputCancel.Run();
+            }
+            PlayerCharacter.Instance.DiscoveredRecipes.Add("item_tool_fireflyLamp");
+            OpenAndCloseSack();
+            Assert.True(ping.activeSelf);
+            PlayerCharacter.Instance.ViewedRecipes.Add("item_tool_fireflyLamp");
+            OpenAndCloseSack();
+            Assert.False(ping.activeSelf);
         }
 
         [Fact]

@@ -224,7 +224,7 @@ namespace Wytchwood
                     GrimoireNotification.ReturnToDefault();
                     foreach (var VARIABLE in PlayerCharacter.Instance.DiscoveredRecipes)
                     {
-                        if (!PlayerCharacter.Instance.DiscoveredRecipes.Contains(VARIABLE))
+                        if (!PlayerCharacter.Instance.ViewedRecipes.Contains(VARIABLE))
                         {
                             GrimoireNotification.Show();
                             break;
