@@ -6,7 +6,7 @@ using UnityEngine.Rendering.PostProcessing;
 /// A set of post processing options for varying hardware renderer qualities.
 /// </summary>
 [CreateAssetMenu(fileName = "PostProcessingSet", menuName = "Wytchwood/PostProcessingSet")]
-public class PostProcessingQualitySet : ScriptableObject
+public class PostProcessingSet : ScriptableObject
 {
     public List<PostProcessProfile> profilesPerQuality = new List<PostProcessProfile>();
 }
